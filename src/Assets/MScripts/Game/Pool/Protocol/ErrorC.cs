@@ -1,0 +1,26 @@
+using System;
+using ProtoBuf;
+
+namespace Protocol
+{
+    [global::ProtoBuf.ProtoContract(Name=@"EmptyJalvonor")]
+    [Serializable]
+    public partial class EmptyJalvonor : global::ProtoBuf.IExtensible
+    {
+        private int _holder;
+		
+        private global::ProtoBuf.IExtension extensionObject;
+		
+        public EmptyJalvonor() {}
+        
+        [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"holder", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
+        public int holder
+        {
+            get { return _holder; }
+            set { _holder = value; }
+        }
+        IExtension IExtensible.GetExtensionObject(bool createIfMissing)
+        { return global::ProtoBuf.Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+    }
+	
+}

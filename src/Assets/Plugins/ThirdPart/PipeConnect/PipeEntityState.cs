@@ -1,0 +1,6 @@
+public class PipeEntityState : WEntityState
+{
+    public PipeEntityState(WEntityMachine machine) : base(machine)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class PipeNormalState : PipeEntityState
+{
+    public PipeNormalState(WEntityMachine machine) : base(machine)
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class WCallBackEvent
+{
+    public RegisterEvent eventFunc;
+    public object[] eventArgs;
+    public bool isComplete;
+}

@@ -1,0 +1,11 @@
+namespace FenvaNix
+{
+    public enum EAtlasType
+    {
+        common,
+        widgets,
+        test_atlas,
+        pipe,
+        line_entity,
+    }
+}

@@ -1,0 +1,5 @@
+public interface IPanelStyle
+{
+    void DrawPanelSkin();
+    void SetPanelLayout();
+}

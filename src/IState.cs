@@ -1,0 +1,7 @@
+public interface IState
+{
+    void Eat();
+    void Sleep();
+    void Read();
+    void Awaken();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+namespace FenvaNix
+{
+    public class GiftComponentInHome : WPoolUIComponent
+    {
+        public GiftComponentInHome(Transform parent) : base("gift_component", parent)
+        {
+        }
+    }
+}

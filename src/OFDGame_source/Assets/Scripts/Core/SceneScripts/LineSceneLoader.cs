@@ -1,0 +1,11 @@
+using DG.Tweening;
+using UnityEngine;
+namespace FenvaNix
+{
+    public class LineSceneLoader:WSceneLoader
+    {
+        public LineSceneLoader():base()
+        {
+        }
+    }
+}

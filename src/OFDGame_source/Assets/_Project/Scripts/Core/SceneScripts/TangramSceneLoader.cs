@@ -1,0 +1,11 @@
+using UnityEngine;
+using DG.Tweening;
+namespace FenvaNix
+{
+    public class TangramSceneLoader : WSceneLoader
+    {
+        public TangramSceneLoader() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class WSubPanel : WBasePanel
+{
+    public WSubPanel()
+        : base()
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// 音频对象池
+/// </summary>
+public class WAudioPool : WNoneInstancePool
+{
+    public WAudioPool()
+        : base("Audio")
+    {
+    }
+
+}

@@ -1,0 +1,6 @@
+public class WTexturePool : WNoneInstancePool
+{
+    public WTexturePool() : base("Texture")
+    {
+    }
+}

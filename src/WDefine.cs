@@ -1,0 +1,43 @@
+public static class WDefine
+{
+    public const string config_file = "config.ini";
+    public const string SHADER_SUFFIX = ".shader";
+    public const string BUNDLE_SUFFIX = ".bundle";
+    public const int EmptySceneID = 10001;
+    public const string MODEL_RENDER2Texture_ASSET = "我是[特批]的ModelRenderPool允许的假资源地址~";
+    public const string GAMEOBJECT_POOL_ASSET = "我是[特批]的TransfromPool允许的假资源地址~";
+    public const string FIRST_LOADING_PANEL = "first_loading_panel";
+    public const string UI_CANVAS_NAME = "Canvas";
+    public const string OTHER_LOADING_PANEL = "other_loading_panel";
+    public const string UI_CAMERA_NAME = "UICamera";
+    public const string BG_CAMERA_NAME = "BGCamera";
+    public const string project_resources_bundle_folder_name = "bundle_resources";
+    public const string version_info_asset_bundle_name = "assets/version.asset.bundle";
+    public const string xlsx_asset_folder = "Assets/WXlsxAssets";
+    public const string xlsx_file_folder = "WXlsx";
+    public const string sprite_floder_root = "Assets/WSprites";
+    public const string atlas_prefab_root = "Assets/WAtlases";
+    public const string two_d_texture_root = "Assets/W2DTextures";
+    public const string three_d_texture_root = "Assets/W3DTextures";
+    public const string audio_root = "Assets/WAudios";
+    public const string model_prefab_root = "Assets/WModels";
+    public const string effect_prefab_root = "Assets/WEffects";
+    public const string two_d_effect_prefab_root = "Assets/W2DEffects";
+    public const string panel_prefab_root = "Assets/WPanels";
+    public const string component_prefab_root = "Assets/WComponents";
+    public const string scene_root = "Assets/WScenes";
+    public const string sheet_data_root = "Assets/WXlsxAssets";
+    public const int Layer_Default = 0;
+    public const int Layer_TransparentFX = 1;
+    public const int Layer_IgnoreRaycast = 2;
+    public const int Layer_Three = 3;
+    public const int Layer_Water = 4;
+    public const int Layer_UI = 5;
+    public const int Layer_Six = 6;
+    public const int Layer_Seven = 7;
+    public const int Layer_Hide = 31;
+    public const string Opened = "opened";
+    public const string Opening = "opening";
+    public const string Closed = "closed";
+    public const string Closing = "closing";
+}
