@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PlaneGame;
 using UnityEngine;
 using UnityEngine.UI;
 

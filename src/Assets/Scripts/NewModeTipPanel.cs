@@ -1,4 +1,3 @@
-using PlaneGame;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -189,7 +189,7 @@ public class WLoadManager : WLogicManager
         {
             _waitBundleLoaderUnits.Add(_loader);
         }
-        WLoadingState state = WEntry.instance.GetManager<WSceneLoaderManager>().currentLoader;
+        WMultBatchLoader state = WEntry.instance.GetManager<WSceneLoaderManager>().currentLoader;
         if (state != null)
         {
             state.AddListenerTarget(_loader);

@@ -72,7 +72,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
 
     public bool IsFirstPlay
     {
-        get { return PlayerPrefs.GetInt("IsFirstPlay", MyDefine.CurGameType == EGameType.Normal ? 1 : 0) == 1; }
+        get { return PlayerPrefs.GetInt("IsFirstPlay", MyDefine.CurGameType == EGameType.Line ? 1 : 0) == 1; }
         set { PlayerPrefs.SetInt("IsFirstPlay", value == true ? 1 : 0); }
     }
 

@@ -120,7 +120,7 @@ public abstract class WStateMachine:WLogicManager
         if (enterState != null)
         {
             //进入主状态
-            if (enterState.stateLevel == EStateLevel.TRUNK)
+            if (enterState.stateLevel == EStateLevel.Trunk)
             {
                 //已经进入状态,则将进入参数融合到本状态,瞬间完成
                 if (_currentTrunkState == enterState && _currentTrunkState.Merge(stateArgs))

@@ -76,7 +76,7 @@ public class MagicAndroidSDK : MagicSingleton<MagicAndroidSDK>
         string[] strs  = str.Split(',');
         string error_code = strs[0];
         string adType = strs[1];
-        string messageType = strs[0];
+        string messageType = strs[2];
         string ads_id = strs[3];
         
         switch (adType)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
 using DG.Tweening;
-using MPMainUtility;
 
 namespace FenvaNix
 {

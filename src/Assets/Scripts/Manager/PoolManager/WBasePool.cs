@@ -99,7 +99,7 @@ public abstract class WBasePool : WLogic
     /// <param name="shortPath">资源的短路径</param>
     /// <param name="callBack">获得对象完成回调</param>
     /// <param name="callBackArgs">获得对象完成回调的参数</param>
-    public virtual void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack, params object[] callBackArgs)
+    public virtual void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack = null, params object[] callBackArgs)
     {
     }
 

@@ -158,11 +158,40 @@ public abstract class WMultInstancePool : WNoneInstancePool
     }
 
     /// <summary>
+    /// 同步获得对象，资源未加载时返回null
+    /// </summary>
+    public override T GetObjectSync<T>(string shortPath)
+    {
+        UnityEngine.Object asset = null;
+        if (!_path2Asset.TryGetValue(shortPath, out asset) || asset == null)
+        {
+            return null;
+        }
+
+        GameObject obj = null;
+        if (_path2IdleGameObjectListDict.ContainsKey(shortPath) && _path2IdleGameObjectListDict[shortPath].Count > 0)
+        {
+            obj = _path2IdleGameObjectListDict[shortPath][0];
+            _path2IdleGameObjectListDict[shortPath].RemoveAt(0);
+        }
+        if (obj != null)
+        {
+            obj.transform.SetParent(null);
+        }
+        else
+        {
+            obj = GameObject.Instantiate(asset) as GameObject;
+        }
+        _path2UsingGameObjectListDict[shortPath].Add(obj);
+        return obj as T;
+    }
+
+    /// <summary>
     /// 获得对象
     /// </summary>
     /// <param name="path"></param>
     /// <returns></returns>
-    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack, params object[] callBackArgs)
+    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack = null, params object[] callBackArgs)
     {
         if (!_path2IdleGameObjectListDict.ContainsKey(shortPath))
         {

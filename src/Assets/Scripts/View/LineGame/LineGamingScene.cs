@@ -29,7 +29,7 @@ namespace FenvaNix
             if (base.Enter(loader))
             {
                 Input.multiTouchEnabled = false;
-                var rootGameobjs = SceneManager.GetActiveScene().GetRootGameObjects();
+                var rootGameobjs = UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects();
                 foreach (var item in rootGameobjs)
                 {
                     var camera = item.GetComponent<Camera>();
@@ -981,7 +981,7 @@ namespace FenvaNix
                 CellType cellType = CellType.Skin_None;
                 List<LineCell> cellTypeList;
                 bool finished = false;
-                foreach (FenvaNix.BaseIntList item in _currentLevelRowData.lines)
+                foreach (BaseIntList item in _currentLevelRowData.lines)
                 {
                     for (int i = 0, max = item.list.Count; i < max; i++)
                     {

@@ -88,7 +88,7 @@ namespace FenvaNix
                 case EGameType.Pipe:
                     break;
                 case EGameType.Tangram:
-                    WEntry.instance.GetManager<UIManager>().GetPanel<TangramMainPanel>().ShowAllTangramWithDepth();
+                    WEntry.instance.GetManager<UIManager>().GetPanel<TangramMainPanel>().ShowAllTangramWithDepth(true);
                     break;
             }
         }

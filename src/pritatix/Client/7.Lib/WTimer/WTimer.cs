@@ -93,7 +93,7 @@ public class WTimer
     /// </summary>
     /// <param name="reStart">是否重置</param>
     /// <returns></returns>
-    public bool IsExpired(bool reStart)
+    public bool IsExpired(bool reStart = false)
     {
         //如果开始计时 并且当前时间大于超时时间
         if (_isStart && Time.time >= _expireTime)

@@ -62,7 +62,7 @@ public abstract class WState : WLogic
         return false;
     }
 
-    public virtual bool Leave(WState nextState)
+    public virtual bool Leave(WState nextState = null)
     {
         EStatePhase preStatePhase = this._statePhase;
         if (this._statePhase != EStatePhase.Empty)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using WEngine;
 
 //管道游戏
 public class PipePanelMgr : ManagerBase

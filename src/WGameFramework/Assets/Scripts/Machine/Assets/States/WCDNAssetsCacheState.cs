@@ -19,7 +19,7 @@ public sealed class WCDNAssetsCacheState : WAssetsCacheState
     {
         get
         {
-            if (WEntry.instance.config.assets_update_mode == ClientConfig.AssetsUpdateMode.EAM_ForceUpdate)
+            if (WEntry.instance.config.assets_update_mode == EAssetsUpdateMode.Request)
             {
                 return 999999999;
             }

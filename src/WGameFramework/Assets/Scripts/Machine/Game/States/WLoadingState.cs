@@ -7,7 +7,7 @@ public sealed class LoadingStateArgs : StateArgs
     public System.Type nextStateType;
     public StateArgs nextStateArgs;
 
-    public LoadingStateArgs(WMultBatchLoader loader, object[] loaderEnterArgs, System.Type nextStateType, StateArgs nextStateArgs, System.Action<bool> cb = null)
+    public LoadingStateArgs(WMultBatchLoader loader, object[] loaderEnterArgs, System.Type nextStateType, StateArgs nextStateArgs = null, System.Action<bool> cb = null)
         : base(cb)
     {
         this.loader = loader;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using WPFramework;
 using System.Collections.Generic;
 namespace FenvaNix
 {

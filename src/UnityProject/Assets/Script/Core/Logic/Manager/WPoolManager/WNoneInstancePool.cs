@@ -96,8 +96,16 @@ public abstract class WNoneInstancePool : WBasePool
         }
     }
 
+    //--获取资源对象，阻塞
+    public override T GetObjectSync<T>(string shortPath)
+    {
+        Object asset = null;
+        _path2Asset.TryGetValue(shortPath, out asset);
+        return asset as T;
+    }
+
     //--获取资源对象，非阻塞
-    public override void GetObjectNoSync(string shortPath, System.Action<string, Object, object[]> callBack, params object[] callBackArgs)
+    public override void GetObjectNoSync(string shortPath, System.Action<string, Object, object[]> callBack = null, params object[] callBackArgs)
     {
         if (string.IsNullOrEmpty(shortPath))
         {

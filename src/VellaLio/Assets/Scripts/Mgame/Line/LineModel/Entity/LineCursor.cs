@@ -1,4 +1,3 @@
-using WEngine;
 
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WLibrary;
 using System.Collections.Generic;
 using UnityEngine.UI;
 

@@ -8,7 +8,7 @@ public class WAtlasPool : WNoneInstancePool
 
     }
 
-    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack, params object[] callBackArgs)
+    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack = null, params object[] callBackArgs)
     {
         throw new SystemException("AtlasPool 错误的使用姿势!");
     }

@@ -17,7 +17,7 @@ public class WGameObjectPool : WMultInstancePool
         base.Preload(shortPath, count, callBack, args);
     }
 
-    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack, params object[] callBackArgs)
+    public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack = null, params object[] callBackArgs)
     {
         shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
         base.GetObjectNoSync(shortPath, callBack, callBackArgs);

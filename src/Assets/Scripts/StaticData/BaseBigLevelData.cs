@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class BaseBigLevelData : WRowData
+{
+    public int mode;//1 经典 2 六边形
+    public int index;//难度
+    public int titleTextId;//标题文本id
+    public List<int> unlockCondition;//解锁条件 [类型, 数值]
+}

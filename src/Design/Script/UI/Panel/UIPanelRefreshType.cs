@@ -1,0 +1,7 @@
+namespace FenvaNix
+{
+    public enum UIPanelRefreshType : byte
+    {
+        ChangeSkin = 21,
+    }
+}

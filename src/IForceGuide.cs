@@ -1,0 +1,5 @@
+public interface IForceGuide : IGuide
+{
+    void JumpGuide(int guideStep);
+    bool IsGuideEnd { get; }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// 渲染层
+/// </summary>
+public enum ERenderLayer
+{
+    /// <summary>
+    /// 不被相机渲染的层，对象池资源放这里
+    /// </summary>
+    RL_RenderObj = WDefine.Layer_Hide,
+}

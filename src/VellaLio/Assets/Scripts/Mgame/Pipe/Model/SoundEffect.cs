@@ -1,0 +1,7 @@
+namespace FenvaNix
+{
+    public enum SoundEffect
+    {
+        Line_GameScene_RotateUnit = 10012,
+    }
+}

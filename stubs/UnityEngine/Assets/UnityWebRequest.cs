@@ -1,0 +1,109 @@
+// Stand-in for the Unity engine, not Unity: UnityWebRequest over local files only (paths and file:// urls).
+// Any other url fails like an unreachable host. A request completes on the frame after Send.
+using System;
+using System.IO;
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequest : IDisposable
+    {
+        private readonly string _url;
+        private readonly bool _isBundle;
+        private readonly Hash128 _hash;
+        private int _sendFrame = -1;
+        private bool _done;
+        private string _error;
+        private readonly DownloadHandler _handler;
+
+        private UnityWebRequest(string url, bool isBundle, Hash128 hash)
+        {
+            _url = url;
+            _isBundle = isBundle;
+            _hash = hash;
+            _handler = isBundle ? new DownloadHandlerAssetBundle() : new DownloadHandler();
+        }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, false, default);
+        public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) => new UnityWebRequest(uri, true, new Hash128(0, 0, 0, version));
+        public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc) => new UnityWebRequest(uri, true, hash);
+
+        public DownloadHandler downloadHandler { get { Poll(); return _handler; } }
+
+        public AsyncOperation Send()
+        {
+            _sendFrame = Time.frameCount;
+            return new UnityWebRequestAsyncOperation(this);
+        }
+
+        public bool isDone { get { Poll(); return _done; } }
+
+        public string error => isDone ? _error : null;
+        public float downloadProgress => isDone ? 1f : 0f;
+
+        public void Abort()
+        {
+            if (isDone) return;
+            _done = true;
+            _error = "Request aborted";
+        }
+
+        public void Dispose() { }
+
+        private void Poll()
+        {
+            if (_done || _sendFrame < 0 || Time.frameCount <= _sendFrame) return;
+            _done = true;
+            string path = LocalPath(_url);
+            if (path == null) { _error = "Cannot resolve destination host"; return; }
+            string cached = _isBundle && _hash.isValid ? Caching.CachedFile(path, _hash) : null;
+            if (cached != null && File.Exists(cached)) path = cached;
+            else if (!File.Exists(path)) { _error = "Cannot connect to destination host"; return; }
+            else if (cached != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(cached));
+                File.Copy(path, cached, true);
+            }
+            _handler._text = File.ReadAllText(path);
+            _handler._source = Path.GetFullPath(LocalPath(_url));
+        }
+
+        internal static string LocalPath(string url)
+        {
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) return new Uri(url).LocalPath;
+            return url.Contains("://") ? null : Uri.UnescapeDataString(url);
+        }
+    }
+
+    internal sealed class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        private readonly UnityWebRequest _request;
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { _request = request; }
+        public override bool isDone => _request.isDone;
+        public override float progress => _request.downloadProgress;
+    }
+
+    public class DownloadHandler
+    {
+        internal string _text;
+        internal string _source;
+
+        public string text => _text;
+    }
+
+    public sealed class DownloadHandlerAssetBundle : DownloadHandler
+    {
+        private AssetBundle _bundle;
+        private bool _loaded;
+
+        public static AssetBundle GetContent(UnityWebRequest www)
+        {
+            var handler = (DownloadHandlerAssetBundle)www.downloadHandler;
+            if (!handler._loaded && handler._text != null)
+            {
+                handler._loaded = true;
+                handler._bundle = AssetBundle.Load(handler._source, handler._text);
+            }
+            return handler._bundle;
+        }
+    }
+}
