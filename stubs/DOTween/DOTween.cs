@@ -75,9 +75,9 @@ namespace DG.Tweening
 
     public static class DOVirtual
     {
-        public static Tween DelayedCall(float delay, TweenCallback callback)
+        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
         {
-            var sequence = new Sequence { duration = delay, unscaled = true };
+            var sequence = new Sequence { duration = delay, unscaled = ignoreTimeScale };
             sequence.onStepComplete = callback;
             return sequence;
         }

@@ -90,7 +90,7 @@ namespace FenvaNix
                 {
                     // 如果当前难度难度没有解锁
                     bool hasUnlockDifficulty =
-                        PlayerPrefs.GetInt("unlock_" + gameMode + "_" + eInfo.index, 0) == 1;
+                        PlayerPrefs.GetInt("unlock_" + (int)gameMode + "_" + eInfo.index, 0) == 1;
                     if (!hasUnlockDifficulty)
                     {
                         // 不显示，不会产生一件信息

@@ -49,6 +49,8 @@ namespace UnityEngine
     public class Material : Object
     {
         public void SetFloat(string name, float value) { }
+        public void SetColor(string name, Color value) { }
+        public void SetTexture(string name, Texture value) { }
     }
 
     // Nothing is drawn, so a renderer has no extent: its bounds are a point at its position.

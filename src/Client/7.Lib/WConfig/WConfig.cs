@@ -148,7 +148,7 @@ public class WConfig
     {
         get
         {
-            return assets_update_mode == EAssetsUpdateMode.Off
+            return assets_update_mode == EAssetsUpdateMode.Request
                 || (Application.internetReachability != NetworkReachability.NotReachable && 
                 assets_update_mode == EAssetsUpdateMode.Auto)
                 || (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork && 

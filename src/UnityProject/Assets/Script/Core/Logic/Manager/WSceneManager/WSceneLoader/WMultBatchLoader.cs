@@ -130,7 +130,7 @@ public class WMultBatchLoader : WLogic
                     _currentState = EWMultBatchLoaderState.Complete;
                 }
 
-                _progress = 0.99f;
+                _progress = Math.Min(_progress, 0.99f);
 
                 break;
             case EWMultBatchLoaderState.Complete:
