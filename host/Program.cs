@@ -43,7 +43,7 @@ Commands, one a line (end of input quits too):
         if (member is FieldInfo f) f.SetValue(null, gameType); else (member as PropertyInfo)?.SetValue(null, gameType);
         _boot = new GameObject(type.Name);
         _boot.AddComponent(type);
-        StandIn.Wait(BootSeconds);
+        Wait(BootSeconds);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -68,14 +68,26 @@ Commands, one a line (end of input quits too):
             case "move": StandIn.Move(Point(rest)); break;
             case "release": StandIn.Release(); break;
             case "key": StandIn.Key(Enum.Parse<KeyCode>(rest, true)); break;
-            case "wait": StandIn.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return true;
+            case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return true;
             case "show": Show(); return true;
             case "help": Console.WriteLine(Usage); return true;
             case "quit": return false;
             default: Console.WriteLine("? unknown command " + cmd + " (help lists them)"); return true;
         }
-        StandIn.Wait(AfterInput);
+        Wait(AfterInput);
         return true;
+    }
+
+    // Frames at Unity's pace on the wall clock too: the loading panels time themselves by DateTime.Now.
+    static void Wait(float seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float start = Time.unscaledTime; Time.unscaledTime - start < seconds - 1e-4f;)
+        {
+            StandIn.Frame();
+            int ahead = (int)((Time.unscaledTime - start) * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+        }
     }
 
     // "x y" in screen pixels, or the screen point of the topmost active UI node (else world object) named so or ending with the path a/b.

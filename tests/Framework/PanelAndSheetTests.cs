@@ -15,7 +15,7 @@ public class PanelAndSheetTests
 
         TextSheetData sheet = pool.GetSheet<TextSheetData>();
         Assert.Same(sheet, pool.GetSheet<TextSheetData>("text"));
-        Assert.Equal(4, sheet.rows.Count);
+        Assert.Equal(System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(World.PackRoot + "assets/wxlsxassets/text.asset.bundle")).RootElement.GetProperty("_rows").GetArrayLength(), sheet.rows.Count);
         Assert.Equal("Play", 106001.GetLanguageText());
         entry.config.ChangeLanguage(SystemLanguage.Chinese);
         Assert.Equal("开始游戏", 106001.GetLanguageText());

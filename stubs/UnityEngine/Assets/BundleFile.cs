@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -32,8 +33,10 @@ namespace UnityEngine
         }
 
         // {"name":"x"} (with an optional "type") becomes a blank asset of the field's type; other keys set its properties.
+        // {"node":"a/b"} names a component on a node below (e.g. ScrollRect.content): it is set once the tree exists (Node).
         internal static Object Placeholder(JsonElement e, Type fieldType)
         {
+            if (e.TryGetProperty("node", out _)) return null;
             Type t = e.TryGetProperty("type", out JsonElement type) ? Resolve(type.GetString(), fieldType) : fieldType;
             var obj = (Object)Activator.CreateInstance(t, true);
             JsonUtility.Apply(e, obj, true);
@@ -53,6 +56,16 @@ namespace UnityEngine
                 }
             if (e.TryGetProperty("children", out JsonElement children))
                 foreach (JsonElement child in children.EnumerateArray()) Node(child).transform.SetParent(go.transform, false);
+            if (components.ValueKind == JsonValueKind.Object)
+                foreach (JsonProperty c in components.EnumerateObject())
+                    foreach (JsonProperty p in c.Value.EnumerateObject())
+                        if (p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("node", out JsonElement path))
+                        {
+                            Component target = go.GetComponent(Resolve(c.Name, typeof(Component)));
+                            FieldInfo f = target.GetType().GetField(p.Name);
+                            Transform node = go.transform.Find(path.GetString());
+                            f.SetValue(target, node.GetComponent(f.FieldType));
+                        }
             go.SetActive(!e.TryGetProperty("active", out JsonElement active) || active.GetBoolean());
             return go;
         }

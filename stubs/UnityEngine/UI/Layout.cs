@@ -6,6 +6,7 @@ namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+    [System.Serializable]
     public class RectOffset
     {
         public int left, right, top, bottom;

@@ -208,6 +208,8 @@ namespace FenvaNix
                 return "line";
                 case EGameType.Pipe:
                 return "pipe";
+                case EGameType.Tangram:
+                return "tangram";
                 default:
                 return string.Empty;
             }

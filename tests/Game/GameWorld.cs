@@ -1,0 +1,46 @@
+using System.Reflection;
+using FenvaNix;
+using UnityEngine;
+
+// The real start, as the host runs it: GameEntry on the boot scene's one object, in the chosen flavour.
+public static class Game
+{
+    public static UIManager UI => WEntry.instance.GetManager<UIManager>();
+
+    // A fresh world (own PlayerPrefs folder unless one is given), then frames until the home screen is open.
+    public static GameEntry Start(EGameType type, string persistentDir = null)
+    {
+        if (persistentDir == null) World.Reset();
+        else { StandIn.streamingAssetsPath = null; StandIn.Reset(persistentDir); }
+        MyDefine.CurGameType = type;
+        FreshProcess();
+        var entry = new GameObject("GameEntry").AddComponent<GameEntry>();
+        World.Until(() => UI != null && UI.GetPanel<HomePanel>().isOpened, 30);
+        return entry;
+    }
+
+    // Each start is a new process: the game's static state of the last one goes.
+    static void FreshProcess()
+    {
+        typeof(Singleton<PlayerInfoData>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DifficultyPanel.Key2BigLevelDict = null;
+    }
+
+    // A fresh folder holding a player past the first-play guides (they hold the home buttons), today's wheel spun.
+    public static string Returning()
+    {
+        string dir = World.Reset();
+        Singleton<PlayerInfoData>.Instance.IsFirstPlay = false;
+        Singleton<PlayerInfoData>.Instance.NextEnableSpinTime = System.DateTime.Today.AddDays(1);
+        return dir;
+    }
+
+    // Taps a UI node by name or a/b path and lets the game run half a second, as the host does.
+    public static void Tap(string node)
+    {
+        StandIn.TapNode(node);
+        StandIn.Wait(0.5f);
+    }
+
+    public static T Panel<T>() where T : WPanel => UI.GetPanel<T>();
+}

@@ -1,0 +1,25 @@
+using FenvaNix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class HomeTests
+{
+    static string TextOf(WPanel panel, string node) => panel.panelHierarchy.FindNode(node).GetComponent<Text>().text;
+
+    [Fact]
+    public void LevelText_OpensThePlayerLevelPanel_OkClosesIt()
+    {
+        Game.Start(EGameType.Line);
+        StandIn.Wait(1);
+        Game.Tap("Text_lv");
+        var level = Game.Panel<LevelPanel>();
+        Assert.True(level.isOpened);
+        Assert.Equal("1", TextOf(level, "Text_level_info"));
+        Assert.Equal("OK", TextOf(level, "Text_lable"));
+
+        Game.Tap("Button_ok");
+        Assert.True(level.isClosed);
+        Assert.True(Game.Panel<HomePanel>().isOpened);
+    }
+}

@@ -1,0 +1,54 @@
+using FenvaNix;
+using UnityEngine;
+using Xunit;
+
+public class SettingsAndRateTests
+{
+    static WAudioManager Audio => WEntry.instance.GetManager<WAudioManager>();
+
+    [Fact]
+    public void Settings_SwitchesChangeAndKeepTheVolumes_BackReturnsHome()
+    {
+        string dir = Game.Returning();
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1);
+        Game.Tap("Button_setting");
+        Assert.True(Game.Panel<SettingPanel>().isOpened);
+        Assert.False(Game.Panel<HomePanel>().isOpened);
+
+        Game.Tap("Button_sound/Toggle_right");
+        Game.Tap("Button_music/Toggle_right");
+        Assert.Equal(0f, Audio.effect_volume);
+        Assert.Equal(0f, Audio.music_volume);
+        Game.Tap("Button_back");
+        World.Until(() => Game.Panel<HomePanel>().isOpened && Game.Panel<SettingPanel>().isClosed);
+
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1);
+        Assert.Equal(0f, Audio.effect_volume);
+        Assert.Equal(0f, Audio.music_volume);
+        Game.Tap("Button_setting");
+        Game.Tap("Button_sound/Toggle_right");
+        Assert.Equal(1f, Audio.effect_volume);
+        Assert.Equal(0f, Audio.music_volume);
+    }
+
+    [Fact]
+    public void Rate_AStarOpensThanks_OnlyFourOrFiveOpenTheStore()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        StandIn.Wait(1);
+        foreach (int star in new[] { 2, 3 })
+        {
+            Game.Tap("Button_rate");
+            Assert.True(Game.Panel<RatePanel>().isOpened);
+            Game.Tap("Star_btn_" + star);
+            World.Until(() => Game.Panel<RateThanksPanel>().isOpened && Game.Panel<RatePanel>().isClosed);
+            Assert.Equal(star == 3 ? "https://store.example/fenvanix/" : null, StandIn.lastOpenedURL);
+            Game.Tap("Button_ok");
+            World.Until(() => Game.Panel<RateThanksPanel>().isClosed);
+            Assert.True(Game.Panel<HomePanel>().isOpened);
+        }
+        Assert.True(Singleton<PlayerInfoData>.Instance.HasRated);
+    }
+}

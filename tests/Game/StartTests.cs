@@ -1,0 +1,32 @@
+using System.Linq;
+using FenvaNix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class StartTests
+{
+    static T Node<T>(WPanel panel, string node) where T : Component => panel.panelHierarchy.FindNode(node).GetComponent<T>();
+
+    static bool MainMusicPlaying() =>
+        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == "main_music");
+
+    [Fact]
+    public void Start_EachFlavour_ShowsHomeWithLevelCoinsLogoAndMusic_ASecondStartUsesTheCache()
+    {
+        string dir = null;
+        foreach (var (type, logo) in new[] { (EGameType.Line, "lines_logo"), (EGameType.Pipe, "pipes_logo"), (EGameType.Tangram, "tangram_logo") })
+        {
+            dir = World.Reset();
+            Assert.Contains("需要缓存资源", World.Log(() => Game.Start(type, dir)));
+            World.Until(() => Game.Panel<WFirstLoadingPanel>().isClosed && MainMusicPlaying());
+
+            var home = Game.Panel<HomePanel>();
+            Assert.Equal("1", Node<Text>(home, "Text_lv").text);
+            Assert.Equal("50", Node<Text>(home, "Text_home_coin").text);
+            Assert.Equal(logo, Node<Image>(home, "Image_game_name").sprite.name);
+        }
+
+        Assert.DoesNotContain("需要缓存资源", World.Log(() => Game.Start(EGameType.Tangram, dir)));
+    }
+}
