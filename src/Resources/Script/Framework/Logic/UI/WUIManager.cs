@@ -166,58 +166,56 @@ public class WUIManager : WLogicManager
 
     private void OnLanguageChange(SystemLanguage currentLanguage)
     {
-        foreach (WLogic logic in _logicDict.Values)
+        foreach (WLogic logic in loadedPanels)
         {
-            WPanel panel = logic as WPanel;
-            if (panel.gameobject != null)
-            {
-                panel.UpdateLanguage(currentLanguage);
-            }
+            (logic as WPanel).UpdateLanguage(currentLanguage);
         }
     }
 
     //只驱动已加载出实例的界面
+    private IEnumerable<WLogic> loadedPanels
+    {
+        get
+        {
+            foreach (WLogic logic in _logicDict.Values)
+            {
+                if ((logic as WPanel).gameobject != null)
+                {
+                    yield return logic;
+                }
+            }
+        }
+    }
+
     public override void DoUpdate()
     {
-        foreach (WLogic logic in _logicDict.Values)
+        foreach (WLogic logic in loadedPanels)
         {
-            if ((logic as WPanel).gameobject != null)
-            {
-                logic.DoUpdate();
-            }
+            logic.DoUpdate();
         }
     }
 
     public override void DoFixedUpdate()
     {
-        foreach (WLogic logic in _logicDict.Values)
+        foreach (WLogic logic in loadedPanels)
         {
-            if ((logic as WPanel).gameobject != null)
-            {
-                logic.DoFixedUpdate();
-            }
+            logic.DoFixedUpdate();
         }
     }
 
     public override void DoLateUpdate()
     {
-        foreach (WLogic logic in _logicDict.Values)
+        foreach (WLogic logic in loadedPanels)
         {
-            if ((logic as WPanel).gameobject != null)
-            {
-                logic.DoLateUpdate();
-            }
+            logic.DoLateUpdate();
         }
     }
 
     public override void DoOnGUI()
     {
-        foreach (WLogic logic in _logicDict.Values)
+        foreach (WLogic logic in loadedPanels)
         {
-            if ((logic as WPanel).gameobject != null)
-            {
-                logic.DoOnGUI();
-            }
+            logic.DoOnGUI();
         }
     }
 }
