@@ -78,7 +78,7 @@ namespace ProtoBuf.Meta
 {
     public abstract class TypeModel
     {
-        public enum CallbackType { BeforeSerialize, AfterSerialize, BeforeDeserialize, AfterDeserialize }
+        public enum CallbackType { }
     }
 
     public sealed class LockContentedEventArgs : EventArgs { }

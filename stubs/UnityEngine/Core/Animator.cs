@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (Animator), not Unity: no clips are played; a state's normalized time runs one unit a second.
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public class RuntimeAnimatorController : Object { }
 

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5;
-        public float fieldOfView { get; set; } = 60;
+        public float fieldOfView { get; } = 60;
         public Color backgroundColor { get; set; }
 
         // Half the view's height at distance z in front of the camera, in world units.

@@ -23,10 +23,6 @@ namespace UnityEngine
             Attach(new Transform());
             if (!_asset) { StandIn._objects.Add(this); _scene = SceneManager._active; }
         }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         public Transform transform => _transform;
         public GameObject gameObject => this;
@@ -95,12 +91,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => _components.Find(c => type.IsInstanceOfType(c) && !c._destroyed);
         public T[] GetComponents<T>() { var l = new List<T>(); Collect(l, false, true); return l.ToArray(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            Collect(l, true, includeInactive);
-            return l.Count > 0 ? l[0] : default;
-        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var l = new List<T>();
@@ -181,12 +171,9 @@ namespace UnityEngine
         public GameObject gameObject => _go;
         public Transform transform => _go._transform;
         public override string name { get => _go.name; set => _go.name = value; }
-        public string tag { get => _go.tag; set => _go.tag = value; }
         public bool CompareTag(string tag) => _go.CompareTag(tag);
         public T GetComponent<T>() => _go.GetComponent<T>();
         public Component GetComponent(Type type) => _go.GetComponent(type);
-        public T[] GetComponents<T>() => _go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
 

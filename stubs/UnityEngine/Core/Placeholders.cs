@@ -20,7 +20,7 @@ namespace UnityEngine
         public Mesh mesh => _mesh ??= new Mesh { name = "Mesh" };
     }
 
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public enum SpriteDrawMode { Simple, Sliced }
 
     public struct Bounds
     {

@@ -6,7 +6,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         public string name;
-        public bool isLoaded = true;
     }
 
     public struct Scene
@@ -15,7 +14,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { _data = data; }
 
         public string name => _data.name;
-        public bool isLoaded => _data.isLoaded;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -46,7 +44,6 @@ namespace UnityEngine.SceneManagement
                 _loads.RemoveAt(0);
                 foreach (var go in StandIn._objects.ToArray())
                     if (!go._destroyed && go._transform._parent == null && go._scene != _dontDestroy) go.DestroyNow();
-                _active.isLoaded = false;
                 _active = new SceneData { name = name };
                 op._progress = 1;
                 op._isDone = true;

@@ -28,10 +28,7 @@ namespace UnityEngine
             get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
             set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -105,18 +102,7 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get => _anchoredPosition; set => _anchoredPosition = value; }
         public Vector3 anchoredPosition3D
         {
-            get => new Vector3(_anchoredPosition.x, _anchoredPosition.y, _localPosition.z);
             set { _anchoredPosition = value; _localPosition.z = value.z; }
-        }
-        public Vector2 offsetMin
-        {
-            get => _anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
-            set { var max = offsetMax; _sizeDelta = max - value; _anchoredPosition = value + Vector2.Scale(_sizeDelta, _pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get => _anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
-            set { var min = offsetMin; _sizeDelta = value - min; _anchoredPosition = min + Vector2.Scale(_sizeDelta, _pivot); }
         }
 
         // A component that says so (the root Canvas) makes this rect the screen's.

@@ -19,7 +19,6 @@ namespace UnityEngine
         public Canvas() { all.Add(this); }
         public RenderMode renderMode { get => _renderMode; set { _renderMode = value; Fit(); } }
         public Camera worldCamera { get => _worldCamera; set { _worldCamera = value; Fit(); } }
-        public float planeDistance { get => _planeDistance; set { _planeDistance = value; Fit(); } }
 
         void Awake()
         {
@@ -150,10 +149,4 @@ namespace UnityEngine
             return null;
         }
     }
-}
-
-namespace UnityEngine.UI
-{
-    public class CanvasScaler : EventSystems.UIBehaviour { }
-    public class GraphicRaycaster : EventSystems.UIBehaviour { }
 }

@@ -8,19 +8,14 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData { }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
-        public int pointerId;
         public Vector2 position, pressPosition, delta;
-        public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag;
+        public GameObject pointerPress, pointerDrag;
         public bool eligibleForClick, dragging;
     }
 
@@ -31,15 +26,6 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        static EventSystem _current;
-        public static EventSystem current
-        {
-            get { if (_current == null) _current = new GameObject("EventSystem").AddComponent<EventSystem>(); return _current; }
-            set { _current = value; }
-        }
-        void Awake() { _current = this; }
-
-        public int pixelDragThreshold = 10;
         static PointerEventData _pointer;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
@@ -47,7 +33,7 @@ namespace UnityEngine.EventSystems
         {
             StandIn.onInput += Dispatch;
             StandIn.nodeScreenCentre = UIWorld.NodeCentre;
-            StandIn.onReset += () => { _current = null; _pointer = null; };
+            StandIn.onReset += () => { _pointer = null; };
         }
 
         static void Dispatch()
@@ -60,8 +46,6 @@ namespace UnityEngine.EventSystems
             if (down)
             {
                 p = _pointer = new PointerEventData { position = pos, pressPosition = pos, eligibleForClick = true };
-                EnterExit(p, hit);
-                p.rawPointerPress = hit;
                 p.pointerPress = ExecuteHierarchy<IPointerDownHandler>(hit, p, (h, e) => h.OnPointerDown(e)) ?? Handler<IPointerClickHandler>(hit);
                 p.pointerDrag = Handler<IDragHandler>(hit);
                 return;
@@ -75,13 +59,11 @@ namespace UnityEngine.EventSystems
                 if (p.eligibleForClick && p.pointerPress != null && p.pointerPress == Handler<IPointerClickHandler>(hit))
                     Execute<IPointerClickHandler>(p.pointerPress, p, (h, e) => h.OnPointerClick(e));
                 if (p.dragging) Execute<IEndDragHandler>(p.pointerDrag, p, (h, e) => h.OnEndDrag(e));
-                EnterExit(p, null);
                 _pointer = null;
                 return;
             }
-            EnterExit(p, hit);
             if (p.pointerDrag == null) return;
-            int threshold = _current != null ? _current.pixelDragThreshold : 10;
+            const int threshold = 10;
             if (!p.dragging && (p.position - p.pressPosition).sqrMagnitude >= threshold * threshold)
             {
                 Execute<IBeginDragHandler>(p.pointerDrag, p, (h, e) => h.OnBeginDrag(e));
@@ -94,21 +76,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             if (p.dragging && p.delta != Vector2.zero) Execute<IDragHandler>(p.pointerDrag, p, (h, e) => h.OnDrag(e));
-        }
-
-        // exit from the old object up to the common parent, enter from the new one up to it
-        static void EnterExit(PointerEventData p, GameObject target)
-        {
-            if (p.pointerEnter == target) return;
-            Transform common = null;
-            for (var t = target != null ? target.transform : null; t != null && common == null; t = t.parent)
-                for (var o = p.pointerEnter != null ? p.pointerEnter.transform : null; o != null; o = o.parent)
-                    if (o == t) { common = t; break; }
-            for (var o = p.pointerEnter != null ? p.pointerEnter.transform : null; o != null && o != common; o = o.parent)
-                Execute<IPointerExitHandler>(o.gameObject, p, (h, e) => h.OnPointerExit(e));
-            p.pointerEnter = target;
-            for (var t = target != null ? target.transform : null; t != null && t != common; t = t.parent)
-                Execute<IPointerEnterHandler>(t.gameObject, p, (h, e) => h.OnPointerEnter(e));
         }
 
         static List<T> Receivers<T>(GameObject go) where T : class

@@ -45,7 +45,6 @@ namespace UnityEngine.UI
 
         public ToggleGroup group
         {
-            get => _group;
             set
             {
                 if (_group != null) _group.UnregisterToggle(this);
