@@ -15,9 +15,8 @@ namespace ProtoBuf
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class ProtoMemberAttribute : Attribute
     {
-        public ProtoMemberAttribute(int tag) { Tag = tag; }
+        public ProtoMemberAttribute(int tag) { }
 
-        public int Tag { get; private set; }
         public string Name { get; set; }
         public bool IsRequired { get; set; }
         public DataFormat DataFormat { get; set; }

@@ -4,9 +4,6 @@ using UnityEngine.UI;
 
 namespace FenvaNix
 {
-    /// <summary>
-    /// 每日挑战界面
-    /// </summary>
     public class DailyChallengePanel : PuzzledPanel
     {
         private Text _title_text;

@@ -11,11 +11,6 @@ public class WCameraFader : MonoBehaviour
     private float _duration;
     private float _time;
 
-    public float alpha
-    {
-        get { return _alpha; }
-    }
-
     public void FadeIn(float duration, bool rePlay)
     {
         Fade(1, 0, duration, rePlay);

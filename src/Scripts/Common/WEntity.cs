@@ -32,9 +32,6 @@ public class WEntity : WGameObject
         return null;
     }
 
-    /// <summary>
-    /// 加载显示模型，加载完成后挂到实体节点下并调用 InitGameObject
-    /// </summary>
     public void LoadGameObject(string path, bool isSync)
     {
         if (isSync)

@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// 框架工具方法
-/// </summary>
 public static class WTools
 {
-    /// <summary>
-    /// 设置层，recursive 为 true 时包括所有子节点
-    /// </summary>
     public static void SetLayer(this GameObject go, int layer, bool recursive)
     {
         go.layer = layer;
@@ -30,9 +24,6 @@ public static class WTools
         return new List<T>(src);
     }
 
-    /// <summary>
-    /// 资源工程的路径前缀
-    /// </summary>
     public static string GetAssetPathPrefix(EResourcesProject project)
     {
         return project == EResourcesProject.Resources ? WDefine.project_resources_bundle_folder_name : string.Empty;
@@ -89,9 +80,6 @@ public static class WTools
         return infoList;
     }
 
-    /// <summary>
-    /// 按当前语言取多语言文本
-    /// </summary>
     public static string GetLanguageText(this int textId)
     {
         TextRowData rowData = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<TextSheetData>().GetRowData(textId);

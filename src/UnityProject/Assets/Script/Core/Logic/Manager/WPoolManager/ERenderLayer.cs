@@ -1,6 +1,3 @@
-/// <summary>
-/// 渲染层
-/// </summary>
 public enum ERenderLayer
 {
     /// <summary>
