@@ -1,6 +1,8 @@
 // Stand-in for the maker's SDK helper (MagicSDKUtil), not the real thing: no ad network, store or analytics is
-// reached. Ads and events are logged, online parameters are empty, there is no rating board and no cross-promotion
-// icon; store, mail and page links go to Application.OpenURL.
+// reached. Ads and events are logged, there is no rating board; store, mail and page links go to Application.OpenURL.
+// The cross-promotion icon answers from the settings below: offered until the player taps it, at most
+// GuideIconMaxShows times, in style GuideIconHomeStyle on home and GuideIconOverStyle on the result view; the only
+// online parameter is in_game_url, holding the two links the icon opens.
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -8,6 +10,8 @@ public static class MagicSDKUtil
 {
     private const string AppStoreURL = "https://store.example/fenvanix/";
     private const string MailURL = "mailto:support@fenvanix.example";
+    private const int GuideIconMaxShows = 3, GuideIconHomeStyle = 3, GuideIconOverStyle = 4;
+    private const string InGameURL = "{\"guide_icon_url_home\":\"https://games.example/home/\",\"guide_icon_url_result\":\"https://games.example/result/\"}";
 
     public static void ShowBannerAD(int playTimeTrack, bool hasRated, int type = 0)
     {
@@ -32,7 +36,7 @@ public static class MagicSDKUtil
 
     public static string MagicGetOnlineParam(string key)
     {
-        return string.Empty;
+        return key == "in_game_url" ? InGameURL : string.Empty;
     }
 
     public static string ParseUMengOnlineConfig(string config, string key)
@@ -48,17 +52,17 @@ public static class MagicSDKUtil
 
     public static bool CheckOpenGuideIcon(int showCount, int clickCount)
     {
-        return false;
+        return clickCount == 0 && showCount < GuideIconMaxShows;
     }
 
     public static int GetInfo2HomeIcon()
     {
-        return 0;
+        return GuideIconHomeStyle;
     }
 
     public static int GetInfo2OverIcon()
     {
-        return 0;
+        return GuideIconOverStyle;
     }
 
     public static void OpenAppStoreURL()

@@ -108,8 +108,8 @@ namespace UnityEngine
     {
         private static string root => Path.Combine(Application.persistentDataPath, "UnityCache");
 
-        internal static string CachedFile(string path, Hash128 hash) =>
-            Path.Combine(root, Path.GetFullPath(path).TrimStart('/', '\\').Replace(":", ""), hash.ToString());
+        // As Unity: keyed by the url's file name (domain and path stripped) and the hash.
+        internal static string CachedFile(string url, Hash128 hash) => Path.Combine(root, Path.GetFileName(url.Split('?')[0]), hash.ToString());
 
         public static bool ClearCache()
         {
@@ -119,8 +119,7 @@ namespace UnityEngine
 
         public static bool IsVersionCached(string url, Hash128 hash)
         {
-            string path = Networking.UnityWebRequest.LocalPath(url);
-            return path != null && hash.isValid && File.Exists(CachedFile(path, hash));
+            return hash.isValid && File.Exists(CachedFile(url, hash));
         }
     }
 }

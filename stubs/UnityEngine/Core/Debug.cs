@@ -14,6 +14,8 @@ namespace UnityEngine
 
         public static ILogger unityLogger { get; } = new Logger();
 
+        static Debug() => StandIn.onReset += () => unityLogger.logEnabled = true;
+
         static void Write(string prefix, object message)
         {
             if (unityLogger.logEnabled) Console.Error.WriteLine(prefix + message);
