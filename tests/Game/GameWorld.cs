@@ -7,15 +7,15 @@ public static class Game
 {
     public static UIManager UI => WEntry.instance.GetManager<UIManager>();
 
-    // A fresh world (own PlayerPrefs folder unless one is given), then frames until the home screen is open.
-    public static GameEntry Start(EGameType type, string persistentDir = null)
+    // A fresh world (own PlayerPrefs folder and StreamingAssets copy, if given), then frames until the home screen is open.
+    public static GameEntry Start(EGameType type, string persistentDir = null, string streamingAssets = null, bool toHome = true)
     {
         if (persistentDir == null) World.Reset();
-        else { StandIn.streamingAssetsPath = null; StandIn.Reset(persistentDir); }
+        else { StandIn.streamingAssetsPath = streamingAssets; StandIn.Reset(persistentDir); }
         MyDefine.CurGameType = type;
         FreshProcess();
         var entry = new GameObject("GameEntry").AddComponent<GameEntry>();
-        World.Until(() => UI != null && UI.GetPanel<HomePanel>().isOpened, 30);
+        if (toHome) World.Until(() => UI != null && UI.GetPanel<HomePanel>().isOpened, 30);
         return entry;
     }
 
