@@ -29,7 +29,8 @@ public class PipePlayTests
     static Transform Piece(Vector2 pos) => Cell(pos).GetChild(0);
     static int Z(Vector2 pos) => Mathf.RoundToInt(Piece(pos).rotation.eulerAngles.z) % 360;
     static Color Colour(Vector2 pos) => Piece(pos).GetComponent<Image>().color;
-    static Color Shown(PipeColorType c) => c.GetTrueColorByPipeColorType();
+    static Color Shown(Vector3 config) => new Color(config.x, config.y, config.z).GetPipeTypeByConfigColor().GetTrueColorByPipeColorType();
+    static Vector2 Arm(int rotZ) => new[] { new Vector2(1, 0), new Vector2(0, -1), new Vector2(-1, 0), new Vector2(0, 1) }[rotZ / 90 % 4];
 
     static void TapCell(Vector2 pos)
     {
@@ -68,9 +69,9 @@ public class PipePlayTests
     }
 
     // Taps each normal cell round to its solution.
-    static void Solve(int key)
+    static void Solve(int key, Vector2? skip = null)
     {
-        foreach (var r in Rows(key).Where(r => r.type != "i" && r.type != "e"))
+        foreach (var r in Rows(key).Where(r => r.type != "i" && r.type != "e" && r.pos != skip))
             for (int n = ((Z(r.pos) - r.rotTip) / 90 + 4) % 4; n > 0 && !Scene.BIsGameSuccess; n--) TapCell(r.pos);
     }
 
@@ -103,7 +104,7 @@ public class PipePlayTests
             TapCell(led.pos);
         }
         Assert.True(Scene.BIsGameSuccess);
-        Assert.All(Rows(10001).Where(r => r.type != "i"), r => Assert.Equal(Shown(PipeColorType.Red), Colour(r.pos)));
+        Assert.All(Rows(10001).Where(r => r.type != "i"), r => Assert.Equal(Shown(new Vector3(1, 0, 0)), Colour(r.pos)));
         StandIn.Wait(3);
         Assert.True(Node(board, "balance_parent").gameObject.activeSelf);
         Assert.True(Tappable(board, "Button_next"));
@@ -133,8 +134,7 @@ public class PipePlayTests
         float exp = Player.exp;
         Solve(10002);
         Assert.True(Scene.BIsGameSuccess);
-        var colour = source.color == new Vector3(1, 0, 0) ? PipeColorType.Red : source.color == new Vector3(0, 1, 0) ? PipeColorType.Yellow : PipeColorType.Blue;
-        Assert.All(rows.Where(r => r.type != "i"), r => Assert.Equal(Shown(colour), Colour(r.pos)));
+        Assert.All(rows.Where(r => r.type != "i"), r => Assert.Equal(Shown(source.color), Colour(r.pos)));
         StandIn.Wait(3);
         Assert.Equal(exp + 3, Player.exp, 3);
         var board = Game.Panel<PipeGamingPanel>();
@@ -252,20 +252,23 @@ public class PipePlayTests
         Assert.Contains(Node(Game.Panel<MedalPanel>(), "Scroll View/Viewport/Content").GetComponentsInChildren<Text>(), t => t.text == "2/50");
     }
 
-    // Two sources that meet take the mixed colour on to the sink; the level is won only by it.
+    // Two sources that meet take the mixed colour on to the sink; one source alone gives its own colour and does not win.
     [Fact]
-    public void MixingLevels_TwoSourcesGiveTheMixedColourToTheSink()
+    public void MixingLevel_OneSourceAloneDoesNotWin_BothMeetingGiveTheMixedColour()
     {
         Returning(() => Pass(3, 4));
         Enter(3, 5);
         var rows = Rows(Key(3, 5));
-        var sink = rows.Single(r => r.type == "e");
-        Assert.Equal(2, rows.Count(r => r.type == "i"));
-        Assert.Equal(sink.color, rows.Where(r => r.type == "i").Aggregate(Vector3.zero, (a, r) => a + r.color));
-        var tee = rows.Single(r => r.type == "t");
+        var sources = rows.Where(r => r.type == "i").ToList();
+        var tee = rows.Single(r => r.type == "t").pos;
+        var cut = rows.Single(r => r.pos == sources[1].pos + Arm(sources[1].rotZ));
+        for (int n = ((Z(cut.pos) - cut.rotTip) / 90 + 3) % 4; n > 0; n--) TapCell(cut.pos);
+        Solve(Key(3, 5), cut.pos);
+        Assert.False(Scene.BIsGameSuccess);
+        Assert.Equal(Shown(sources[0].color), Colour(tee));
+
         Solve(Key(3, 5));
         Assert.True(Scene.BIsGameSuccess);
-        var mixed = sink.color == new Vector3(1, 1, 0) ? PipeColorType.Orange : sink.color == new Vector3(1, 0, 1) ? PipeColorType.Purple : PipeColorType.Green;
-        Assert.Equal(Shown(mixed), Colour(tee.pos));
+        Assert.Equal(Shown(rows.Single(r => r.type == "e").color), Colour(tee));
     }
 }
