@@ -168,6 +168,8 @@ Commands, one a line (end of input quits too):
             s += sel.IsInteractable() && blocks ? "]" : ", not tappable]";
         }
         if (t.GetComponent<Image>() is Image img && img.enabled && img.sprite != null) s += " [image " + img.sprite.name + "]";
+        if (t.GetComponent<Collider2D>() is Collider2D col && col.enabled)
+            s += " [" + col.GetType().Name + At(ToScreen(t.position, Cam(t.GetComponentInParent<Canvas>()))) + " scale " + F(t.localScale.x) + "]";
         if (panel && group != null && group.alpha < 1) s += " [alpha " + F(group.alpha) + "]";
         if (panel || s != "") Console.WriteLine(new string(' ', 2 * depth++) + (panel ? "panel " : "") + t.name + s);
         foreach (Transform child in t) ShowUI(child, depth, false, blocks);

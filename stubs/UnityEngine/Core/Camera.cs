@@ -5,7 +5,9 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; }
+        bool _orthographic;
+        // a screen-space canvas fills the view anew when the projection changes
+        public bool orthographic { get => _orthographic; set { _orthographic = value; foreach (var c in Canvas.all) if (c && c.worldCamera == this) c.Fit(); } }
         public float orthographicSize { get; set; } = 5;
         public float fieldOfView { get; } = 60;
         public Color backgroundColor { get; set; }
