@@ -158,6 +158,10 @@ namespace FenvaNix
             }
             _bIsDraging = false;
             rectTf.anchoredPosition = GetFingerPos() + _dragOffset;
+            if (BIsGuideMode)
+            {
+                WEntry.instance.GetManager<UIManager>().GetPanel<TangramGuidePanel>().OnEndDragCorrectTangram();
+            }
             if (Vector2.Distance(rectTf.anchoredPosition, _tipPos) <= _snapDistance)
             {
                 rectTf.anchoredPosition = _tipPos;
@@ -172,10 +176,6 @@ namespace FenvaNix
             {
                 ResetToOriginalPos(true);
                 _owner.OnPutTangramFail(this);
-                if (BIsGuideMode)
-                {
-                    WEntry.instance.GetManager<UIManager>().GetPanel<TangramGuidePanel>().OnEndDragCorrectTangram();
-                }
             }
         }
 

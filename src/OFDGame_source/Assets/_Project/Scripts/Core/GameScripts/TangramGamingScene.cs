@@ -248,11 +248,11 @@ namespace FenvaNix
         //是否需要跳出当前地图关卡难度
         public bool NeedJumpDifficulty()
         {
-            if (_curDifficulty == 5 && _curLevel.Equals(50))
+            if (_curDifficulty == 5 && _curLevel.Equals(100))
             {
                 return true;
             }
-            if (_curLevel.Equals(50))
+            if (_curLevel.Equals(100))
             {
                 return true;
             }
