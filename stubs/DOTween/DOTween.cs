@@ -32,8 +32,10 @@ namespace DG.Tweening
             foreach (var tween in _tweens.ToArray())
             {
                 if (!tween.active) continue;
-                if (tween.TargetDestroyed()) tween.DoKill();
-                else tween.Advance(tween.unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
+                if (tween.TargetDestroyed()) { tween.DoKill(); continue; }
+                // safe mode: a tween whose update or callback throws is logged and killed, the others run on
+                try { tween.Advance(tween.unscaled ? Time.unscaledDeltaTime : Time.deltaTime); }
+                catch (Exception e) { Debug.LogWarning("DOTween safe mode: " + e.Message); tween.DoKill(); }
             }
         }
 

@@ -44,13 +44,13 @@ public class TangramPlayTests
     {
         var button = Levels(pack).First(b => b.transform.Find("Text_lable_open").GetComponent<Text>().text == level.ToString());
         StandIn.Tap(ScreenPoint((RectTransform)button.transform));
-        Loaded();
+        Loaded(pack, level);
     }
 
-    // a level loads on the wall clock (the loading panel times itself); its pieces take input half a second after they show
-    static void Loaded()
+    // a level loads on the wall clock (the loading panel times itself, on top till it closes); the pieces take input half a second after they show
+    static void Loaded(int pack, int level)
     {
-        World.Until(() => Scene.CurLevel > 0 && Board.isOpened && Pieces.Count > 0);
+        World.Until(() => (Scene.CurDifficulty, Scene.CurLevel) == (pack, level) && Board.isOpened && Pieces.Count > 0 && Game.Panel<WOtherLoadingPanel>().isClosed, 30);
         StandIn.Wait(1);
     }
 
@@ -172,7 +172,7 @@ public class TangramPlayTests
 
         Game.Tap("Button_menu");
         Game.Tap("Button_restart");
-        Loaded();
+        Loaded(1, 2);
         Assert.True(InTray(Pieces[0]) && InTray(Pieces[1]));
 
         Game.Tap("Button_menu");
@@ -194,5 +194,70 @@ public class TangramPlayTests
         Game.Tap("Button_home");
         World.Until(() => Game.Panel<HomePanel>().isOpened);
         Assert.True(Game.Panel<HomePanel>().isOpened);
+    }
+
+    static void Win()
+    {
+        foreach (var piece in Pieces.ToList()) Place(piece);
+        World.Until(() => ResultShown);
+        World.Until(() => Node<Button>(Hud, "Button_next").IsInteractable());
+        StandIn.Wait(0.5f);
+    }
+
+    // what LevelComponent's tap does, for a level far down a pack's list
+    static void Enter(int pack, int level)
+    {
+        MyTools.EnterLevel(TangramGamingScene.diff2levelDataListDict[pack][level - 1], EGameType.Tangram, EGameMode.Normal);
+        Loaded(pack, level);
+    }
+
+    static void Next(int pack, int level)
+    {
+        Game.Tap("Button_next");
+        Loaded(pack, level);
+    }
+
+    static List<string> MedalRows() => Game.Panel<MedalPanel>().gameobject.GetComponentsInChildren<Transform>()
+        .Where(t => t.name == "Text_level_rate").Select(t => t.parent.parent.Find("Text_level").GetComponent<Text>().text + " " + t.GetComponent<Text>().text).ToList();
+
+    [Fact]
+    public void Next_ToTheNextLevel_AfterLevel100TheNextPack_AfterPack5Pack1_PassesShownAndKept()
+    {
+        string dir = StartTangram();
+        EnterLevel(1, 2);
+        Win();
+        Assert.False(Node<Transform>(Hud, "all_level_pass").gameObject.activeSelf);
+        Next(1, 3);
+        Assert.Equal("3", Node<Text>(Hud, "Text_level").text);
+
+        Enter(1, 100);
+        Win();
+        Next(2, 1);
+        Assert.Equal("Easy", Node<Text>(Hud, "Text_title").text);
+
+        Enter(5, 100);
+        Assert.Equal(4, Pieces.Count);
+        Win();
+        Assert.True(Node<Transform>(Hud, "all_level_pass").gameObject.activeSelf);
+        Next(1, 1);
+        Assert.True(Game.Panel<TangramGuidePanel>().isOpened);
+
+        Game.Tap("Button_back");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        StandIn.Wait(1);
+        var levels = Levels(1).ToList();
+        Assert.All(new[] { 0, 1, 99 }, i => Assert.True(levels[i].transform.Find("Image_bg_open").gameObject.activeSelf && !levels[i].transform.Find("Image_widget").gameObject.activeSelf));
+        Assert.True(levels[2].transform.Find("Image_widget").gameObject.activeSelf);
+        Assert.True(levels[3].transform.Find("Image_bg_close").gameObject.activeSelf);
+
+        Game.Tap("Button_back");
+        StandIn.Wait(1);
+        Game.Tap("Button_data");
+        StandIn.Wait(1);
+        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
+        StartTangram(dir: dir);
+        Game.Tap("Button_data");
+        StandIn.Wait(1);
+        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
     }
 }
