@@ -260,4 +260,60 @@ public class TangramPlayTests
         StandIn.Wait(1);
         Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
     }
+
+    [Fact]
+    public void Snap_OnlyWithinItsDistance_APlacedPieceLiftsOffTheBoardKeepingItsGrip_AndLeavesThePlacedSet()
+    {
+        StartTangram();
+        EnterLevel(1, 2);
+        var (piece, other) = (Pieces[0], Pieces[1]);
+        Place(piece, new Vector2(0, 41));
+        Assert.True(InTray(piece));
+        Place(piece, new Vector2(28, -28));
+        Assert.True(Placed(piece));
+
+        Vector2 grip = piece.TipPos + new Vector2(20, 100);
+        StandIn.Press(grip);
+        StandIn.Frame();
+        Assert.Equal(piece.TipPos, piece.rectTf.anchoredPosition);
+        StandIn.Move(grip + new Vector2(0, 300));
+        StandIn.Frame(3);
+        Assert.Equal(piece.TipPos + new Vector2(0, 300), piece.rectTf.anchoredPosition);
+        StandIn.Release();
+        StandIn.Wait(0.25f);
+        Assert.True(InTray(piece));
+
+        Place(other);
+        StandIn.Wait(2);
+        Assert.False(Scene.BIsSuccess);
+        Drag(other.SmallPos, new Vector2(400, 700));
+        Assert.True(Placed(other));
+        Place(piece);
+        StandIn.Wait(2);
+        Assert.True(Scene.BIsSuccess);
+    }
+
+    [Fact]
+    public void Hint_SkipsPlacedPieces_AndClearsUndo_GuideLocksTheOtherPieces()
+    {
+        StartTangram();
+        Enter(1, 50);
+        var (first, second) = (Pieces[0], Pieces[1]);
+        Place(first);
+        Game.Tap("Button_prompt");
+        Assert.True(Placed(second) && second.BIsTiped);
+        Game.Tap("Button_backStep");
+        Assert.True(Placed(first));
+        Assert.True(InTray(Pieces[2]) && InTray(Pieces[3]));
+
+        Game.Tap("Button_home");
+        World.Until(() => Game.Panel<HomePanel>().isOpened);
+        StandIn.Wait(1);
+        EnterLevel(1, 1);
+        StandIn.Wait(1);
+        Place(Pieces[1]);
+        Assert.True(InTray(Pieces[1]));
+        Place(Pieces[0]);
+        Assert.True(Placed(Pieces[0]));
+    }
 }
