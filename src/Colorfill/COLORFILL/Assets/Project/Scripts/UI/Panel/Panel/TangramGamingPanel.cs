@@ -58,7 +58,7 @@ namespace FenvaNix
 
             if (Singleton<PlayerInfoData>.Instance.coin<25 ||_curScene.BIsSuccess)
             {
-                _button_noCoinTip.gameObject.SetActive(Singleton<PlayerInfoData>.Instance.coin < 25);
+                _button_noCoinTip.gameObject.SetActive(Singleton<PlayerInfoData>.Instance.coin < 25 && !_curScene.BIsSuccess);
                 return;
             }
 
