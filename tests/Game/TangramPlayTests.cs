@@ -27,7 +27,7 @@ public class TangramPlayTests
 
     static Vector2 ScreenPoint(RectTransform rt) => Game.UI.canvas.worldCamera.WorldToScreenPoint(rt.TransformPoint(rt.rect.center));
 
-    // Play, the pack, then the level's button on the pack screen; the pieces take input half a second after they show.
+    // Play, the pack, then the level's button on the pack screen.
     static void EnterLevel(int pack, int level)
     {
         Game.Tap("Button_play");
@@ -54,7 +54,7 @@ public class TangramPlayTests
         StandIn.Wait(1);
     }
 
-    // Panel_bottom spans the screen, so a piece's anchored position is its origin's screen point.
+    // the middle of a piece's outline, where a piece lifted from the tray sits under the finger
     static Vector2 Centre(TangramComponent piece)
     {
         var points = piece.gameObject.GetComponent<PolygonCollider2D>().points;
@@ -72,6 +72,7 @@ public class TangramPlayTests
         StandIn.Wait(0.25f);
     }
 
+    // Panel_bottom spans the screen, so a piece's anchored position is its origin's screen point.
     static void Place(TangramComponent piece, Vector2 off = default) => Drag(piece.SmallPos, piece.TipPos + Centre(piece) + off);
 
     static bool InTray(TangramComponent piece) =>
