@@ -1,6 +1,6 @@
 // Stand-in for the maker's SDK helper (MagicSDKUtil), not the real thing: no ad network, store or analytics is
-// reached. Ads and events are logged, online parameters are empty, there is no rating board and no cross-promotion
-// icon; store, mail and page links go to Application.OpenURL.
+// reached. Ads and events are logged, online parameters are empty, the rating board is offered from the play count
+// alone, there is no cross-promotion icon; store, mail and page links go to Application.OpenURL.
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -8,6 +8,8 @@ public static class MagicSDKUtil
 {
     private const string AppStoreURL = "https://store.example/fenvanix/";
     private const string MailURL = "mailto:support@fenvanix.example";
+    // A player who has not rated is offered the rating board every this many won levels.
+    private const int RateBoardEveryWins = 3;
 
     public static void ShowBannerAD(int playTimeTrack, bool hasRated, int type = 0)
     {
@@ -21,8 +23,8 @@ public static class MagicSDKUtil
 
     public static bool ShowRateBoard(int playTimeTrack, bool hasRated, out bool canShowSpecialRating)
     {
-        canShowSpecialRating = false;
-        return false;
+        canShowSpecialRating = playTimeTrack / RateBoardEveryWins % 2 == 1;
+        return !hasRated && playTimeTrack > 0 && playTimeTrack % RateBoardEveryWins == 0;
     }
 
     public static void MagicOnEvent(string eventName)
