@@ -99,4 +99,135 @@ public class LinePlayTests
         StandIn.Wait(1);
         Assert.True(Node<Button>(Game.Panel<HomePanel>(), "Button_setting").enabled);
     }
+
+    // Beginner 3:  A 3,2,1,0   B 4,5,6,7,11   C 10,9,8,12   D 13,14,15
+    [Fact]
+    public void Drawing_StepsOnlyToNeighbours_ReleaseBesideTheEndJoins_AnEndpointErasesItsLine_OwnCellBacktracks()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        Draw(3, 1);
+        Assert.Equal(new[] { 3, 2, 1, 0 }, Line(3));
+        Draw(3);
+        Assert.Equal(new[] { 3 }, Line(3));
+        Assert.Single(Line(2));
+
+        Draw(4, 5, 6, 7, 5);
+        Assert.Equal(new[] { 4, 5 }, Line(4));
+    }
+
+    [Fact]
+    public void Drawing_CrossingCutsTheOtherLine_BackingOutRestoresIt_ReleasingKeepsTheCut()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        Draw(4, 5, 6);
+        StandIn.Press(At(10));
+        StandIn.Frame();
+        StandIn.Move(At(6));
+        StandIn.Frame();
+        Assert.Equal(new[] { 4, 5 }, Line(4));
+        Assert.Equal(new[] { 10, 6 }, Line(10));
+        StandIn.Move(At(10));
+        StandIn.Frame();
+        Assert.Equal(new[] { 4, 5, 6 }, Line(4));
+        StandIn.Move(At(6));
+        StandIn.Frame();
+        StandIn.Release();
+        StandIn.Frame();
+        Assert.Equal(new[] { 4, 5 }, Line(4));
+        Assert.Equal(new[] { 10, 6 }, Line(10));
+    }
+
+    // Beginner 4: A 0,4,8,12,13,9,5,1,2   B 6,10,14,15,11,7,3
+    [Fact]
+    public void Win_OnlyWithEveryPairJoinedAndNoCellEmpty_EmptyCellsTwinkle()
+    {
+        Play(EGameMode.Normal, 1, 4);
+        Draw(0, 1, 2);
+        Draw(6, 7, 3);
+        Assert.False(Scene.IsPass);
+        Assert.NotNull(Scene.GetCell(8).TwinkleSequence);
+        Assert.Null(Scene.GetCell(1).TwinkleSequence);
+
+        DrawSolution();
+        Assert.True(Scene.IsPass);
+        Assert.True(Singleton<PlayerInfoData>.Instance.GetLevelInfo(EGameType.Line, EGameMode.Normal, 1, 4) != null);
+    }
+
+    [Fact]
+    public void Hint_LaysAndLocksTheNextLineFor25Coins_WithFewerCoinsNoCoinTipOpensAndCloses()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        Game.Tap("Button_prompt");
+        Assert.Equal(new[] { 3, 2, 1, 0 }, Line(3));
+        Assert.True(Scene.GetCell(3).IsHint);
+        Assert.Equal(25, Singleton<PlayerInfoData>.Instance.coin);
+        Draw(3);
+        Assert.Equal(new[] { 3, 2, 1, 0 }, Line(3));
+
+        Game.Tap("Button_prompt");
+        Game.Tap("Button_prompt");
+        Assert.Equal(new[] { 4, 5, 6, 7, 11 }, Line(4));
+        Assert.Equal(0, Singleton<PlayerInfoData>.Instance.coin);
+        var tip = Node<Button>(Panel, "NoCoinTip").gameObject;
+        Assert.True(tip.activeSelf);
+        Game.Tap("Button_close_no_coin");
+        Assert.False(tip.activeSelf);
+        Assert.Single(Line(10));
+    }
+
+    [Fact]
+    public void Undo_ErasesTheLastStartedLine()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        Draw(4, 5, 6);
+        Draw(13, 14);
+        Game.Tap("Button_backStep");
+        Assert.Equal(new[] { 13 }, Line(13));
+        Assert.Equal(new[] { 4, 5, 6 }, Line(4));
+        Game.Tap("Button_backStep");
+        Assert.Equal(new[] { 4 }, Line(4));
+    }
+
+    [Fact]
+    public void Menu_ContinueKeepsTheLines_RestartClearsThem_ChooseLevelAndHomeLeaveTheLevel()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        Draw(4, 5, 6);
+        Game.Tap("Button_menu");
+        Assert.True(Game.Panel<OptionPanel>().isOpened);
+        Game.Tap("Button_continue");
+        World.Until(() => Game.Panel<OptionPanel>().isClosed);
+        Assert.Equal(new[] { 4, 5, 6 }, Line(4));
+
+        Game.Tap("Button_menu");
+        Game.Tap("Button_restart");
+        Assert.Equal(new[] { 4 }, Line(4));
+
+        Game.Tap("Button_menu");
+        Game.Tap("Button_choose");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        StandIn.Wait(1);
+
+        Enter(EGameMode.Normal, 1, 3);
+        Game.Tap("Button_menu");
+        Game.Tap("BG/Button_home");
+        World.Until(() => Game.Panel<HomePanel>().isOpened);
+        Assert.False(Panel.isOpened);
+    }
+
+    [Fact]
+    public void BackButtonAndEscape_ReturnToThePackScreenWithThePackOpen()
+    {
+        Play(EGameMode.Normal, 2, 1);
+        Game.Tap("Button_back");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        StandIn.Wait(1);
+        var pack = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<Transform>().First(t => t.name == "Normal_2");
+        Assert.Contains(pack.GetComponentsInChildren<Text>(), t => t.name == "Text_lable_open");
+
+        Enter(EGameMode.Normal, 2, 1);
+        StandIn.Key(KeyCode.Escape);
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        Assert.False(Panel.isOpened);
+    }
 }
