@@ -230,4 +230,136 @@ public class LinePlayTests
         World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
         Assert.False(Panel.isOpened);
     }
+
+    static bool Playing(string clip) =>
+        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+
+    [Fact]
+    public void LastLevelOfAPack_ShowsAllPassed_NextReturnsToThePackScreen()
+    {
+        Play(EGameMode.Normal, 1, 5);
+        DrawSolution();
+        WaitForResult();
+        Assert.True(Node<RectTransform>(Panel, "all_level_pass").gameObject.activeSelf);
+        Assert.False(Node<RectTransform>(Panel, "normal_level_pass").gameObject.activeSelf);
+        Game.Tap("Button_next");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        Assert.False(Panel.isOpened);
+    }
+
+    [Fact]
+    public void EnoughExp_RaisesThePlayerLevel_TheResultPlaysTheLevelUp_HomeShowsIt()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        var player = Singleton<PlayerInfoData>.Instance;
+        player.exp = MyTools.GetLevelRowData(2).reqExp - 1;
+        Enter(EGameMode.Normal, 1, 3);
+        DrawSolution();
+        World.Until(() => Playing("level_up"));
+        Assert.Equal(2, player.level);
+        WaitForResult();
+        Assert.Equal("2", Node<Text>(Panel, "level_star_text").text);
+
+        StandIn.Key(KeyCode.Escape);
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        StandIn.Wait(1);
+        Game.Tap("Button_back");
+        Assert.Equal("2", Node<Text>(Game.Panel<HomePanel>(), "Text_lv").text);
+    }
+
+    [Fact]
+    public void Hex_TheTabListsTheHexPacks_FirstHexWinUnlocksTheDailyChallenge_GoAndSeeShowsItsButtonAtHome()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        StandIn.Wait(1);
+        Game.Tap("Button_play");
+        StandIn.Wait(1);
+        Game.Tap("button_hex");
+        StandIn.Wait(1);
+        Game.Tap("Hex_1");
+        StandIn.Wait(1);
+        Game.Tap("Text_lable_open");
+        World.Until(() => Scene.currentLevelRowData != null && Panel.isOpened);
+        StandIn.Wait(1.5f);
+        Assert.IsType<HexLineCell>(Scene.GetCell(0));
+
+        Draw(0, 2);
+        Assert.Single(Line(0));
+        DrawSolution();
+        Assert.True(Scene.IsPass);
+        World.Until(() => Game.Panel<DailyUnlockTipPanel>().isOpened);
+        WaitForResult();
+        Assert.True(Singleton<PlayerInfoData>.Instance.EnableShowDailyChallenge);
+
+        Game.Tap("button_go_and_see");
+        World.Until(() => Game.Panel<HomePanel>().isOpened);
+        var mask = Node<RectTransform>(Game.Panel<HomePanel>(), "Alpha_mask").gameObject;
+        World.Until(() => mask.activeSelf);
+        StandIn.Wait(3);
+        Assert.False(mask.activeSelf);
+        var daily = Node<Button>(Game.Panel<HomePanel>(), "Button_daily");
+        Assert.True(daily.gameObject.activeInHierarchy);
+        Assert.Equal(Vector3.one, daily.transform.localScale);
+    }
+
+    [Fact]
+    public void FifthNormalWinWithoutHex_OpensNewModeTip_ItsButtonGoesToThePacks_ItsCloseStaysInTheLevel()
+    {
+        Play(EGameMode.Normal, 1, 3);
+        foreach (bool close in new[] { true, false })
+        {
+            Singleton<PlayerInfoData>.Instance.NormalPlayTime = 4;
+            DrawSolution();
+            World.Until(() => Game.Panel<NewModeTipPanel>().isOpened);
+            WaitForResult();
+            Game.Tap(close ? "button_close" : "BackToSelectButton");
+            World.Until(() => Game.Panel<NewModeTipPanel>().isClosed);
+            if (close)
+            {
+                Assert.True(Panel.isOpened);
+                Game.Tap("Button_next");
+            }
+        }
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+    }
+
+    [Fact]
+    public void AWinReachingAPacksLevel_OpensEnableUnlockTip_GoAndSeeOpensThePackScreen()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        var pack = DifficultyPanel.Key2BigLevelDict.Values.First(p => p.unlockCondition[0] == 1);
+        var player = Singleton<PlayerInfoData>.Instance;
+        while (player.level < pack.unlockCondition[1] - 1) player.exp += MyTools.GetLevelRowData(player.level + 1).reqExp;
+        player.exp = MyTools.GetLevelRowData(player.level + 1).reqExp - 1;
+        Enter(EGameMode.Normal, 1, 3);
+        DrawSolution();
+        World.Until(() => Game.Panel<EnableUnlockTipPanel>().isOpened);
+        StandIn.Wait(1);
+        Game.Tap("button_go_and_see");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        Assert.Equal((EGameMode)pack.mode == EGameMode.Normal, !Node<Button>(Game.Panel<DifficultyPanel>(), "button_normal").interactable);
+    }
+
+    [Fact]
+    public void RateBoard_OfferedEveryFewWinsInBothVariants_NotOnceRated()
+    {
+        Play(EGameMode.Normal, 1, 2);
+        var player = Singleton<PlayerInfoData>.Instance;
+        foreach (var (track, rated, type) in new[] { (3, false, "Rate_Type_1"), (6, false, "Rate_Type_2"), (4, false, null), (6, true, null) })
+        {
+            player.PlayTimeTrack = track;
+            player.HasRated = rated;
+            DrawSolution();
+            WaitForResult();
+            var rate = Game.Panel<RatePanel>();
+            Assert.Equal(type != null, rate.isOpened);
+            if (type != null)
+            {
+                Assert.True(Node<Transform>(rate, type).gameObject.activeSelf);
+                Game.Tap("Button_thanks");
+                World.Until(() => rate.isClosed);
+            }
+            Game.Tap("Button_next");
+        }
+    }
 }

@@ -1151,6 +1151,7 @@ namespace FenvaNix
             if (_curLevel.Equals(_maxLineLevel))
             {
                 WEntry.instance.GetManager<WUIManager>().GetPanel<LineGamingPanel>().BackToChooseDifficultyPanel();
+                return;
             }
             else if (_curLevel.Equals(_maxLineLevel))
             {
