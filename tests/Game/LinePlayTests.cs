@@ -69,6 +69,8 @@ public class LinePlayTests
         Assert.False(Node<Button>(Game.Panel<HomePanel>(), "Button_setting").enabled);
         Game.Tap("Button_play");
         StandIn.Wait(1);
+        var welcome = Game.Panel<DifficultyPanel>().CurWelcomeGuide;
+        Assert.False(welcome.IsGuideEnd);
         Game.Tap("Normal_1");
         StandIn.Wait(1);
         Game.Tap("Text_lable_open");
@@ -90,6 +92,7 @@ public class LinePlayTests
         Assert.Equal(Singleton<PlayerInfoData>.Instance.expProgress, Node<Slider>(Panel, "Img_bar_slider").value);
         Assert.True(Node<Slider>(Panel, "Img_bar_slider").value > 0);
         Assert.False(Singleton<PlayerInfoData>.Instance.IsFirstPlay);
+        Assert.True(welcome.IsGuideEnd);
 
         Game.Tap("Button_next");
         Assert.Equal(2, Scene.currentLevelRowData.index);
@@ -337,7 +340,10 @@ public class LinePlayTests
         StandIn.Wait(1);
         Game.Tap("button_go_and_see");
         World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
-        Assert.Equal((EGameMode)pack.mode == EGameMode.Normal, !Node<Button>(Game.Panel<DifficultyPanel>(), "button_normal").interactable);
+        StandIn.Wait(2);
+        var row = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<RectTransform>().First(t => t.name == (EGameMode)pack.mode + "_" + pack.index);
+        Assert.True(row.anchoredPosition.y < 0);
+        Assert.Equal(-row.anchoredPosition.y, ((RectTransform)row.parent).anchoredPosition.y, 1);
     }
 
     [Fact]
@@ -360,6 +366,25 @@ public class LinePlayTests
                 World.Until(() => rate.isClosed);
             }
             Game.Tap("Button_next");
+        }
+    }
+
+    // Hint lays a level's lines one by one from its data, by the drawing rules.
+    [Fact]
+    public void EveryLevelOfBothModes_IsWonByItsLines()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        foreach (var mode in new[] { EGameMode.Normal, EGameMode.Hex })
+        {
+            Enter(mode, 1, 2);
+            foreach (var level in LineGamingScene.GetLevelDataInfoByMode(mode).Values.SelectMany(pack => pack).Skip(1))
+            {
+                Scene.CreatePass(level.difficulty, level.index);
+                StandIn.Wait(0.1f);
+                for (int n = 0; n < level.lines.Count && !Scene.IsPass; n++) Assert.True(Scene.Hint());
+                Assert.True(Scene.IsPass, mode + " " + level.key);
+            }
+            StandIn.Wait(2);
         }
     }
 }
