@@ -12,19 +12,18 @@ public class LinePlayTests
     static T Node<T>(WPanel panel, string node) where T : Component => panel.panelHierarchy.FindNode(node).GetComponent<T>();
 
     // What a level's pack row on the pack screen does: enter the level, then frames until its board is built.
-    static LineGamingScene Enter(EGameMode mode, int diff, int index)
+    static void Enter(EGameMode mode, int diff, int index)
     {
         var row = LineGamingScene.GetLevelDataInfoByMode(mode)[diff][index - 1];
         MyTools.EnterLevel(row, EGameType.Line, mode);
         World.Until(() => Scene.currentLevelRowData == row && Panel.isOpened);
         StandIn.Wait(1.5f);
-        return Scene;
     }
 
-    static LineGamingScene Play(EGameMode mode, int diff, int index)
+    static void Play(EGameMode mode, int diff, int index)
     {
         Game.Start(EGameType.Line, Game.Returning());
-        return Enter(mode, diff, index);
+        Enter(mode, diff, index);
     }
 
     static Vector2 At(int cell) => Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(cell).transform.position);
@@ -279,6 +278,9 @@ public class LinePlayTests
         StandIn.Wait(1);
         Game.Tap("button_hex");
         StandIn.Wait(1);
+        var packs = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<Button>().Select(b => b.name).ToList();
+        Assert.Equal(LineGamingScene.GetLevelDataInfoByMode(EGameMode.Hex).Keys.Select(d => "Hex_" + d), packs.Where(n => n.StartsWith("Hex_")));
+        Assert.DoesNotContain(packs, n => n.StartsWith("Normal_"));
         Game.Tap("Hex_1");
         StandIn.Wait(1);
         Game.Tap("Text_lable_open");
