@@ -244,9 +244,13 @@ public class LinePlayTests
         WaitForResult();
         Assert.True(Node<RectTransform>(Panel, "all_level_pass").gameObject.activeSelf);
         Assert.False(Node<RectTransform>(Panel, "normal_level_pass").gameObject.activeSelf);
-        Game.Tap("Button_next");
-        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        string log = World.Log(() =>
+        {
+            Game.Tap("Button_next");
+            World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        });
         Assert.False(Panel.isOpened);
+        Assert.DoesNotContain("progression Fail", log);
     }
 
     [Fact]
