@@ -1,8 +1,8 @@
 // Stand-in for the maker's SDK helper (MagicSDKUtil), not the real thing: no ad network, store or analytics is
-// reached. Ads and events are logged, there is no rating board; store, mail and page links go to Application.OpenURL.
-// The cross-promotion icon answers from the settings below: offered until the player taps it, at most
-// GuideIconMaxShows times, in style GuideIconHomeStyle on home and GuideIconOverStyle on the result view; the only
-// online parameter is in_game_url, holding the two links the icon opens.
+// reached. Ads and events are logged, the rating board is offered from the play count alone; store, mail and page
+// links go to Application.OpenURL. The cross-promotion icon answers from the settings below: offered until the player
+// taps it, at most GuideIconMaxShows times, in style GuideIconHomeStyle on home and GuideIconOverStyle on the result
+// view; the only online parameter is in_game_url, holding the two links the icon opens.
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -12,6 +12,8 @@ public static class MagicSDKUtil
     private const string MailURL = "mailto:support@fenvanix.example";
     private const int GuideIconMaxShows = 3, GuideIconHomeStyle = 3, GuideIconOverStyle = 4;
     private const string InGameURL = "{\"guide_icon_url_home\":\"https://games.example/home/\",\"guide_icon_url_result\":\"https://games.example/result/\"}";
+    // A player who has not rated is offered the rating board every this many won levels.
+    private const int RateBoardEveryWins = 3;
 
     public static void ShowBannerAD(int playTimeTrack, bool hasRated, int type = 0)
     {
@@ -25,8 +27,8 @@ public static class MagicSDKUtil
 
     public static bool ShowRateBoard(int playTimeTrack, bool hasRated, out bool canShowSpecialRating)
     {
-        canShowSpecialRating = false;
-        return false;
+        canShowSpecialRating = playTimeTrack / RateBoardEveryWins % 2 == 1;
+        return !hasRated && playTimeTrack > 0 && playTimeTrack % RateBoardEveryWins == 0;
     }
 
     public static void MagicOnEvent(string eventName)
