@@ -92,6 +92,7 @@ public class MedalAndPacksTests
         Assert.Equal(5, content.Find("Normal_4/Scroll_level/Content").childCount);
 
         Tap("Button_back");
+        Assert.Equal("0", Node(Game.Panel<HomePanel>(), "Text_home_coin").GetComponent<Text>().text);
         Tap("Button_data");
         Assert.Equal(new[] { "Beginner 0/5", "Easy 0/5", "Medium 0/5", "Hard 0/5" }, MedalRows());
     }

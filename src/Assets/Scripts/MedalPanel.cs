@@ -169,6 +169,7 @@ namespace FenvaNix
 
                     break;
                 case EGameType.Pipe:
+                case EGameType.Tangram:
                     _parent_select_mode.gameObject.SetActive(false);
                     _scroll_rect.transform.localPosition = new Vector3(0, 0, 0);
                     break;

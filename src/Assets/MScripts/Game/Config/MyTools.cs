@@ -192,8 +192,9 @@ namespace FenvaNix
 		}
 
         public static string FormationTimes(float second){
+            second = Mathf.CeilToInt(second);
             int min = Mathf.FloorToInt(second/60);
-            second = Mathf.CeilToInt(second)%60;
+            second %= 60;
             if(second <10){
                 return min+":0"+second;
             }else{
