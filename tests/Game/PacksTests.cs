@@ -45,27 +45,33 @@ public class PacksTests
         .Select(r => r.Find("Text_level").GetComponent<Text>().text + " " + r.Find("Image_level_bg/Text_level_rate").GetComponent<Text>().text
             + " " + r.Find("Image_time_bg/Text_time_rate").GetComponent<Text>().text).ToList();
 
+    // A locked pack tapped: its unlock panel shows text on a button that cannot be tapped; close leaves it locked.
+    static void CannotUnlock<T>(string pack, string button, string label, string text) where T : WPanel
+    {
+        Assert.True(Locked(pack));
+        Tap(pack);
+        var unlock = Game.Panel<T>();
+        Assert.True(unlock.isOpened);
+        Assert.Equal(text, TextOf(unlock, label));
+        Assert.False(Node(unlock, button).GetComponent<Button>().interactable);
+        Tap("button_close");
+        Assert.True(unlock.isClosed);
+        Assert.True(Locked(pack));
+    }
+
     [Fact]
     public void LevelLockedPack_BelowItsLevelCannotUnlock_AtItUnlocksAndStaysOpenAfterANewStart()
     {
         string dir = StartReturning(EGameType.Line, () => Player.level = 2);
         Tap("Button_play");
-        Assert.True(Locked("Normal_3"));
-        Tap("Normal_3");
-        var unlock = Game.Panel<LevelUnlockLevelPanel>();
-        Assert.True(unlock.isOpened);
-        Assert.Equal("Level 2/3", TextOf(unlock, "button_level_text"));
-        Assert.False(Node(unlock, "button_level").GetComponent<Button>().interactable);
-        Tap("button_close");
-        Assert.True(unlock.isClosed);
-        Assert.True(Locked("Normal_3"));
+        CannotUnlock<LevelUnlockLevelPanel>("Normal_3", "button_level", "button_level_text", "Level 2/3");
 
         Player.level = 3;
         Restart(EGameType.Line, dir);
         Tap("Button_play");
         Assert.True(Locked("Normal_3"));
         Tap("Normal_3");
-        unlock = Game.Panel<LevelUnlockLevelPanel>();
+        var unlock = Game.Panel<LevelUnlockLevelPanel>();
         Assert.Equal("UNLOCK", TextOf(unlock, "button_level_text"));
         Tap("button_level");
         Assert.True(unlock.isClosed);
@@ -86,14 +92,7 @@ public class PacksTests
     {
         StartReturning(EGameType.Line, () => Player.coin = 299);
         Tap("Button_play");
-        Tap("Normal_4");
-        var unlock = Game.Panel<LevelUnlockCoinPanel>();
-        Assert.True(unlock.isOpened);
-        Assert.Equal("300", TextOf(unlock, "text_buy"));
-        Assert.False(Node(unlock, "button_buy_level").GetComponent<Button>().interactable);
-        Tap("button_close");
-        Assert.True(unlock.isClosed);
-        Assert.True(Locked("Normal_4"));
+        CannotUnlock<LevelUnlockCoinPanel>("Normal_4", "button_buy_level", "text_buy", "300");
         Assert.Equal(299, Player.coin);
     }
 
