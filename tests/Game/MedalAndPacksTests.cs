@@ -90,6 +90,12 @@ public class MedalAndPacksTests
         Assert.Equal(1, PlayerPrefs.GetInt("unlock_1_4"));
         Assert.False(content.Find("Normal_4/Image_lock").gameObject.activeSelf);
         Assert.Equal(5, content.Find("Normal_4/Scroll_level/Content").childCount);
+        Tap("Text_lable_open");
+        World.Until(() => WEntry.instance.GetLogic<LineGamingScene>().currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
+        StandIn.Wait(1);
+        Assert.Equal("0", Node(Game.Panel<LineGamingPanel>(), "Text_coin").GetComponent<Text>().text);
+        Tap("Button_back");
+        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
 
         Tap("Button_back");
         Assert.Equal("0", Node(Game.Panel<HomePanel>(), "Text_home_coin").GetComponent<Text>().text);

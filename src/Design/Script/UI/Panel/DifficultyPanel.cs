@@ -594,7 +594,7 @@ namespace FenvaNix
 
                 DOVirtual.DelayedCall(0.3f, () =>
                 {
-                    _currentComponent.FlipToLevel();
+                    temD.FlipToLevel();
                 });
             }
             else
