@@ -131,4 +131,71 @@ public class PacksTests
         Assert.Equal(new[] { "Beginner 0/5 00:00", "Easy 2/5 2:00" }, MedalRows());
         Assert.Equal(type == EGameType.Line, Node(Game.Panel<MedalPanel>(), "Parent_select_mode").gameObject.activeSelf);
     }
+
+    static GamingPanel Playing(EGameType type) => type == EGameType.Pipe ? Game.Panel<PipeGamingPanel>()
+        : type == EGameType.Tangram ? Game.Panel<TangramGamingPanel>() : Game.Panel<LineGamingPanel>();
+
+    static void UntilOpened(WPanel panel)
+    {
+        World.Until(() => panel.isOpened && Game.Panel<WOtherLoadingPanel>().isClosed);
+        StandIn.Wait(2);
+    }
+
+    // From the pack screen: Beginner's NEW level, won with hints (coins 25 each), the result played out,
+    // NEXT, then back to the pack screen. Returns the hints taken.
+    static int WinBeginnerByHints(EGameType type, int index)
+    {
+        Tap("Normal_1");
+        Tap("Image_widget");
+        UntilOpened(Playing(type));
+        int hints = 0;
+        for (; hints < 20 && Player.GetLevelInfo(type, EGameMode.Normal, 1, index) == null; hints++) Game.Tap("Button_prompt");
+        StandIn.Wait(8);
+        Tap("Button_next");
+        UntilOpened(Playing(type));
+        Tap("Button_back");
+        UntilOpened(Game.Panel<DifficultyPanel>());
+        return hints;
+    }
+
+    [Theory]
+    [InlineData(EGameType.Line)]
+    public void AWin_ShowsTheLevelPassedAndOpensTheNext_AndCountsInTheMedals(EGameType type)
+    {
+        StartReturning(type, () => Player.coin = 400);
+        Tap("Button_play");
+        WinBeginnerByHints(type, 1);
+        Assert.Equal(new[] { "open", "new", "closed", "closed", "closed" }, Cells("Normal_1"));
+
+        Tap("Button_back");
+        Tap("Button_data");
+        Assert.Matches(@"^Beginner 1/5 0:\d\d$", MedalRows()[0]);
+    }
+
+    // One exp short of level 2: the win levels up, its award of 10 coins shows in the game and on home.
+    [Fact]
+    public void LevelUp_GrantsItsAward_HomeShowsLevelExpAndCoins_AllKeptAcrossAStart()
+    {
+        string dir = StartReturning(EGameType.Line, () => { Player.coin = 400; PlayerPrefs.SetInt("exp", 39); });
+        Tap("Button_play");
+        int coins = 400 - 25 * WinBeginnerByHints(EGameType.Line, 1) + 10;
+        Assert.Equal(2, Player.level);
+        Assert.Equal(coins, Player.coin);
+        Tap("Button_back");
+        var home = Game.Panel<HomePanel>();
+        foreach (var _ in new[] { 0, 1 })
+        {
+            Assert.Equal("2", TextOf(home, "Text_lv"));
+            Assert.Equal(9f / 60, Node(home, "Slider_exp").GetComponent<Slider>().value, 3);
+            Assert.Equal(coins.ToString(), TextOf(home, "Text_home_coin"));
+            Tap("Text_lv");
+            Assert.Equal("2", TextOf(Game.Panel<LevelPanel>(), "Text_level_info"));
+            Tap("Button_ok");
+            Tap("Button_play");
+            Tap("Normal_1");
+            Assert.Equal(new[] { "open", "new", "closed", "closed", "closed" }, Cells("Normal_1"));
+            Restart(EGameType.Line, dir);
+            home = Game.Panel<HomePanel>();
+        }
+    }
 }

@@ -33,7 +33,7 @@ public class LevelInfoData
         this.EGameMode = eGameMode;
         this.eDifficulty = eDiff;
         this.levelIndex = levelIndex;
-        this.passTimes = (int) passTimes;
+        this.passTimes = passTimes;
     }
 }
 
