@@ -30,6 +30,7 @@ public static class Game
     public static string Returning()
     {
         string dir = World.Reset();
+        FreshProcess();
         Singleton<PlayerInfoData>.Instance.IsFirstPlay = false;
         Singleton<PlayerInfoData>.Instance.NextEnableSpinTime = System.DateTime.Today.AddDays(1);
         return dir;

@@ -38,7 +38,7 @@ public class PacksTests
 
     // Each level cell of an expanded pack: its number, then "new", "open" or "closed".
     static List<string> Cells(string pack) => Pack(pack).Find("Scroll_level/Content").Cast<Transform>().Select(c =>
-        c.Find("Image_widget").gameObject.activeSelf ? "new" : c.Find("Text_lable_open").gameObject.activeSelf ? "open" : "closed").ToList();
+        c.Find("Image_widget").gameObject.activeSelf ? "new" : c.Find("Text_lable_open").gameObject.activeSelf ? "open" : "closed").Take(5).ToList();
 
     static List<string> MedalRows() => Node(Game.Panel<MedalPanel>(), "Scroll View/Viewport/Content").Cast<Transform>()
         .Where(r => r.gameObject.activeSelf)
@@ -117,10 +117,10 @@ public class PacksTests
 
     // Easy: best times 119 s and 120 s, shown as their average rounded up to whole seconds.
     [Theory]
-    [InlineData(EGameType.Line)]
-    [InlineData(EGameType.Pipe)]
-    [InlineData(EGameType.Tangram)]
-    public void Medals_ShowPerOpenPackLevelsPassedAndAverageBestTime(EGameType type)
+    [InlineData(EGameType.Line, 5)]
+    [InlineData(EGameType.Pipe, 50)]
+    [InlineData(EGameType.Tangram, 100)]
+    public void Medals_ShowPerOpenPackLevelsPassedAndAverageBestTime(EGameType type, int count)
     {
         StartReturning(type, () =>
         {
@@ -128,7 +128,7 @@ public class PacksTests
             Player.UpdateLevelInfo(type, EGameMode.Normal, 2, 2, 120);
         });
         Tap("Button_data");
-        Assert.Equal(new[] { "Beginner 0/5 00:00", "Easy 2/5 2:00" }, MedalRows());
+        Assert.Equal(new[] { "Beginner 0/" + count + " 00:00", "Easy 2/" + count + " 2:00" }, MedalRows());
         Assert.Equal(type == EGameType.Line, Node(Game.Panel<MedalPanel>(), "Parent_select_mode").gameObject.activeSelf);
     }
 
@@ -150,7 +150,8 @@ public class PacksTests
         UntilOpened(Playing(type));
         int hints = 0;
         for (; hints < 20 && Player.GetLevelInfo(type, EGameMode.Normal, 1, index) == null; hints++) Game.Tap("Button_prompt");
-        StandIn.Wait(8);
+        var next = Node(Playing(type), "Button_next").GetComponent<Button>();
+        World.Until(() => next.isActiveAndEnabled && next.interactable);
         Tap("Button_next");
         UntilOpened(Playing(type));
         Tap("Button_back");
@@ -159,26 +160,28 @@ public class PacksTests
     }
 
     [Theory]
-    [InlineData(EGameType.Line)]
-    public void AWin_ShowsTheLevelPassedAndOpensTheNext_AndCountsInTheMedals(EGameType type)
+    [InlineData(EGameType.Line, 5)]
+    [InlineData(EGameType.Pipe, 50)]
+    [InlineData(EGameType.Tangram, 100)]
+    public void AWin_ShowsTheLevelPassedAndOpensTheNext_AndCountsInTheMedals(EGameType type, int count)
     {
-        StartReturning(type, () => Player.coin = 400);
+        StartReturning(type, () => { Player.coin = 400; Player.UpdateLevelInfo(type, EGameMode.Normal, 1, 1, 30); });
         Tap("Button_play");
-        WinBeginnerByHints(type, 1);
-        Assert.Equal(new[] { "open", "new", "closed", "closed", "closed" }, Cells("Normal_1"));
+        WinBeginnerByHints(type, 2);
+        Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_1"));
 
         Tap("Button_back");
         Tap("Button_data");
-        Assert.Matches(@"^Beginner 1/5 0:\d\d$", MedalRows()[0]);
+        Assert.Matches(@"^Beginner 2/" + count + @" 0:\d\d$", MedalRows()[0]);
     }
 
     // One exp short of level 2: the win levels up, its award of 10 coins shows in the game and on home.
     [Fact]
     public void LevelUp_GrantsItsAward_HomeShowsLevelExpAndCoins_AllKeptAcrossAStart()
     {
-        string dir = StartReturning(EGameType.Line, () => { Player.coin = 400; PlayerPrefs.SetInt("exp", 39); });
+        string dir = StartReturning(EGameType.Line, () => { Player.coin = 400; PlayerPrefs.SetInt("exp", 39); Player.UpdateLevelInfo(EGameType.Line, EGameMode.Normal, 1, 1, 30); });
         Tap("Button_play");
-        int coins = 400 - 25 * WinBeginnerByHints(EGameType.Line, 1) + 10;
+        int coins = 400 - 25 * WinBeginnerByHints(EGameType.Line, 2) + 10;
         Assert.Equal(2, Player.level);
         Assert.Equal(coins, Player.coin);
         Tap("Button_back");
@@ -193,7 +196,7 @@ public class PacksTests
             Tap("Button_ok");
             Tap("Button_play");
             Tap("Normal_1");
-            Assert.Equal(new[] { "open", "new", "closed", "closed", "closed" }, Cells("Normal_1"));
+            Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_1"));
             Restart(EGameType.Line, dir);
             home = Game.Panel<HomePanel>();
         }
