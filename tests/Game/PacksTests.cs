@@ -175,10 +175,12 @@ public class PacksTests
         Assert.Matches(@"^Beginner 2/" + count + @" 0:\d\d$", MedalRows()[0]);
     }
 
-    // One exp short of level 2: the win levels up, its award of 10 coins shows in the game and on home.
+    // One exp short of level 2: the win levels up and its award of 10 coins shows on home; home, the
+    // player-level panel, the pack and the medal show the same after a new start.
     [Fact]
     public void LevelUp_GrantsItsAward_HomeShowsLevelExpAndCoins_AllKeptAcrossAStart()
     {
+        string medal = null;
         string dir = StartReturning(EGameType.Line, () => { Player.coin = 400; PlayerPrefs.SetInt("exp", 39); Player.UpdateLevelInfo(EGameType.Line, EGameMode.Normal, 1, 1, 30); });
         Tap("Button_play");
         int coins = 400 - 25 * WinBeginnerByHints(EGameType.Line, 2) + 10;
@@ -197,6 +199,9 @@ public class PacksTests
             Tap("Button_play");
             Tap("Normal_1");
             Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_1"));
+            Tap("Button_back");
+            Tap("Button_data");
+            Assert.Equal(medal ??= MedalRows()[0], MedalRows()[0]);
             Restart(EGameType.Line, dir);
             home = Game.Panel<HomePanel>();
         }
