@@ -36,7 +36,7 @@ public class PacksTests
     static Transform Pack(string name) => Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content/" + name);
     static bool Locked(string pack) => Pack(pack).Find("Image_lock").gameObject.activeSelf;
 
-    // Each level cell of an expanded pack: its number, then "new", "open" or "closed".
+    // The first five level cells of an expanded pack: "new", "open" (passed) or "closed".
     static List<string> Cells(string pack) => Pack(pack).Find("Scroll_level/Content").Cast<Transform>().Select(c =>
         c.Find("Image_widget").gameObject.activeSelf ? "new" : c.Find("Text_lable_open").gameObject.activeSelf ? "open" : "closed").Take(5).ToList();
 
