@@ -132,47 +132,43 @@ public class PacksTests
         Assert.Equal(type == EGameType.Line, Node(Game.Panel<MedalPanel>(), "Parent_select_mode").gameObject.activeSelf);
     }
 
-    static GamingPanel Playing(EGameType type) => type == EGameType.Pipe ? Game.Panel<PipeGamingPanel>()
-        : type == EGameType.Tangram ? Game.Panel<TangramGamingPanel>() : Game.Panel<LineGamingPanel>();
-
     static void UntilOpened(WPanel panel)
     {
         World.Until(() => panel.isOpened && Game.Panel<WOtherLoadingPanel>().isClosed);
         StandIn.Wait(2);
     }
 
-    // From the pack screen: Beginner's NEW level, won with hints (coins 25 each), the result played out,
-    // NEXT, then back to the pack screen. Returns the hints taken.
-    static int WinBeginnerByHints(EGameType type, int index)
+    // From the pack screen: Beginner's NEW level (Line), won with hints (coins 25 each), the result played
+    // out, NEXT, then back to the pack screen. Returns the hints taken.
+    static int WinBeginnerByHints(int index)
     {
+        var playing = Game.Panel<LineGamingPanel>();
         Tap("Normal_1");
         Tap("Image_widget");
-        UntilOpened(Playing(type));
+        UntilOpened(playing);
         int hints = 0;
-        for (; hints < 20 && Player.GetLevelInfo(type, EGameMode.Normal, 1, index) == null; hints++) Game.Tap("Button_prompt");
-        var next = Node(Playing(type), "Button_next").GetComponent<Button>();
+        for (; hints < 20 && Player.GetLevelInfo(EGameType.Line, EGameMode.Normal, 1, index) == null; hints++) Game.Tap("Button_prompt");
+        var next = Node(playing, "Button_next").GetComponent<Button>();
         World.Until(() => next.isActiveAndEnabled && next.interactable);
         Tap("Button_next");
-        UntilOpened(Playing(type));
+        UntilOpened(playing);
         Tap("Button_back");
         UntilOpened(Game.Panel<DifficultyPanel>());
         return hints;
     }
 
-    [Theory]
-    [InlineData(EGameType.Line, 5)]
-    [InlineData(EGameType.Pipe, 50)]
-    [InlineData(EGameType.Tangram, 100)]
-    public void AWin_ShowsTheLevelPassedAndOpensTheNext_AndCountsInTheMedals(EGameType type, int count)
+    // Pipe and Tangram wins on these screens: PipePlayTests and TangramPlayTests.
+    [Fact]
+    public void AWin_ShowsTheLevelPassedAndOpensTheNext_AndCountsInTheMedals()
     {
-        StartReturning(type, () => { Player.coin = 400; Player.UpdateLevelInfo(type, EGameMode.Normal, 1, 1, 30); });
+        StartReturning(EGameType.Line, () => { Player.coin = 400; Player.UpdateLevelInfo(EGameType.Line, EGameMode.Normal, 1, 1, 30); });
         Tap("Button_play");
-        WinBeginnerByHints(type, 2);
+        WinBeginnerByHints(2);
         Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_1"));
 
         Tap("Button_back");
         Tap("Button_data");
-        Assert.Matches(@"^Beginner 2/" + count + @" 0:\d\d$", MedalRows()[0]);
+        Assert.Matches(@"^Beginner 2/5 0:\d\d$", MedalRows()[0]);
     }
 
     // One exp short of level 2: the win levels up and its award of 10 coins shows on home; home, the
@@ -183,7 +179,7 @@ public class PacksTests
         string medal = null;
         string dir = StartReturning(EGameType.Line, () => { Player.coin = 400; PlayerPrefs.SetInt("exp", 39); Player.UpdateLevelInfo(EGameType.Line, EGameMode.Normal, 1, 1, 30); });
         Tap("Button_play");
-        int coins = 400 - 25 * WinBeginnerByHints(EGameType.Line, 2) + 10;
+        int coins = 400 - 25 * WinBeginnerByHints(2) + 10;
         Assert.Equal(2, Player.level);
         Assert.Equal(coins, Player.coin);
         Tap("Button_back");
