@@ -56,9 +56,9 @@ namespace FenvaNix
                 return;
             }
 
+            if (Singleton<PlayerInfoData>.Instance.coin < 25 && !_curScene.BIsSuccess) _button_noCoinTip.gameObject.SetActive(true);
             if (Singleton<PlayerInfoData>.Instance.coin<25 ||_curScene.BIsSuccess)
             {
-                _button_noCoinTip.gameObject.SetActive(Singleton<PlayerInfoData>.Instance.coin < 25 && !_curScene.BIsSuccess);
                 return;
             }
 
