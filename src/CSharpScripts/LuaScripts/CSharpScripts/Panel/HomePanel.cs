@@ -231,13 +231,14 @@ namespace FenvaNix
             {
                 DOVirtual.DelayedCall(0.1f, () =>
                 {
-                    _dial_parent.gameObject.SetActive(Singleton<PlayerInfoData>.Instance.NextEnableSpinTime.Equals(DateTime.Today));
+                    _dial_parent.gameObject.SetActive(Singleton<PlayerInfoData>.Instance.NextEnableSpinTime <= DateTime.Today);
                 });
             }
         }
 
         private void CheckDailyChallenge()
         {
+            _ = MagicSingleton<ChallengeMgr>.Instance; // its Awake starts a new day
             if (Singleton<PlayerInfoData>.Instance.EnableShowDailyChallenge)
             {
                 return;

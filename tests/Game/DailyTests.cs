@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using FenvaNix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DailyTests
+{
+    static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
+    static GameObject Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node).gameObject;
+    static string TextOf(WPanel panel, string node) => Node(panel, node).GetComponent<Text>().text;
+
+    static string ReturningWith(Action<PlayerInfoData> set)
+    {
+        string dir = Game.Returning();
+        set(Player);
+        return dir;
+    }
+
+    [Fact]
+    public void Wheel_SpinAddsAPrize_NextSpinTomorrowWithCountdown_CloseHides_SameDayStartShowsNone()
+    {
+        string dir = ReturningWith(p => p.NextEnableSpinTime = DateTime.Today);
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(0.2f);
+        var home = Game.Panel<HomePanel>();
+        Assert.True(Node(home, "dial_parent").activeInHierarchy);
+
+        Game.Tap("button_spin");
+        StandIn.Wait(6);
+        int prize = int.Parse(TextOf(home, "text_bonous"));
+        Assert.Contains(prize, new[] { 5, 10, 20, 30, 50 });
+        Assert.Equal(50 + prize, Player.coin);
+        Assert.Equal(DateTime.Today.AddDays(1), Player.NextEnableSpinTime);
+        Assert.False(Node(home, "button_spin").activeInHierarchy);
+        Assert.False(Node(home, "button_ad_spin").GetComponent<Button>().interactable);
+        Assert.StartsWith("NEXT SPIN ", TextOf(home, "button_ad_spin_text"));
+
+        StandIn.Wait(2);
+        Game.Tap("button_close");
+        Assert.False(Node(home, "dial_parent").activeInHierarchy);
+
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(0.2f);
+        Assert.False(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+    }
+
+    [Fact]
+    public void Wheel_IsDueAfterAMissedDay_NotOnFirstPlay()
+    {
+        Game.Start(EGameType.Line, ReturningWith(p => p.NextEnableSpinTime = DateTime.Today.AddDays(-3)));
+        StandIn.Wait(0.2f);
+        Assert.True(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+
+        Game.Start(EGameType.Line);
+        StandIn.Wait(0.2f);
+        Assert.False(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+    }
+}
+
+public class DailyChallengeTests
+{
+    static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
+    static Transform Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node);
+
+    static bool Shakes(Transform button)
+    {
+        for (int i = 0; i < 120; i++, StandIn.Frame())
+            if (button.localEulerAngles.z != 0) { StandIn.Wait(1.5f); return true; }
+        return false;
+    }
+
+    static string[] Queue(DailyChallengePanel panel) => Enumerable.Range(1, Node(panel, "Level_parent").childCount - 1)
+        .Select(i => Node(panel, "Level_parent").GetChild(i))
+        .Select(t => t.Find("Text_index").GetComponent<Text>().text + (t.Find("complete").gameObject.activeSelf ? "+" : "")).ToArray();
+
+    [Fact]
+    public void Daily_LockedUntilEnabled_PanelShowsTodaysQueueAndBonus_KeptAcrossAStart_NewDayBringsAFreshOne()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        Assert.False(Node(Game.Panel<HomePanel>(), "Button_daily").gameObject.activeInHierarchy);
+
+        string dir = Game.Returning();
+        Player.EnableShowDailyChallenge = true;
+        Game.Start(EGameType.Line, dir);
+        Assert.True(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
+        Game.Tap("Button_daily");
+        var panel = Game.Panel<DailyChallengePanel>();
+        Assert.True(panel.isOpened);
+        var today = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Daily_challengeSheetData>(string.Empty).key2RowDataDict[1000 + (int)DateTime.Now.DayOfWeek];
+        int count = 3 + (today.level_pool_4[0] != -1 ? 1 : 0) + (today.level_pool_5[0] != -1 ? 1 : 0);
+        Assert.Equal(Enumerable.Range(1, count).Select(i => i.ToString()), Queue(panel));
+        Assert.Equal("+" + today.bonousCoin, Node(panel, "Text_bonous").GetComponent<Text>().text);
+        string queue = Player.ChallengeLevelInfo;
+        Assert.Equal(count, queue.Split('&').Length);
+
+        Game.Tap("Button_back");
+        Assert.True(Game.Panel<HomePanel>().isOpened);
+
+        Player.CurComChallengeNum = 1;
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1.5f);
+        Game.Tap("Button_daily");
+        Assert.Equal(queue, Player.ChallengeLevelInfo);
+        Assert.Equal("1+", Queue(Game.Panel<DailyChallengePanel>())[0]);
+
+        Player.HasEnterChallengeToday = true;
+        Player.NextDailyChallengeRefreshTime = DateTime.Today;
+        Player.ChallengeLevelInfo = "0_1_1001";
+        Game.Start(EGameType.Line, dir);
+        Assert.True(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
+        Game.Tap("Button_daily");
+        Assert.Equal(count, Player.ChallengeLevelInfo.Split('&').Length);
+        Assert.Equal(0, Player.CurComChallengeNum);
+        Assert.Equal(DateTime.Today.AddDays(1), Player.NextDailyChallengeRefreshTime);
+    }
+}
