@@ -30,12 +30,13 @@ public class DailyTests
         Game.Tap("button_spin");
         StandIn.Wait(6);
         int prize = int.Parse(TextOf(home, "text_bonous"));
-        Assert.Contains(prize, new[] { 5, 10, 20, 30, 50 });
+        var angles = new System.Collections.Generic.Dictionary<int, int[]> { { 5, new[] { 0, 180 } }, { 10, new[] { 45, 225 } }, { 20, new[] { 90, 270 } }, { 30, new[] { 135 } }, { 50, new[] { 315 } } };
+        Assert.Contains((int)Math.Round(Node(home, "dial").transform.localEulerAngles.z) % 360, angles[prize]);
         Assert.Equal(50 + prize, Player.coin);
         Assert.Equal(DateTime.Today.AddDays(1), Player.NextEnableSpinTime);
         Assert.False(Node(home, "button_spin").activeInHierarchy);
         Assert.False(Node(home, "button_ad_spin").GetComponent<Button>().interactable);
-        Assert.StartsWith("NEXT SPIN ", TextOf(home, "button_ad_spin_text"));
+        Assert.Matches(@"^NEXT SPIN \d+:\d\d$", TextOf(home, "button_ad_spin_text"));
 
         StandIn.Wait(2);
         Game.Tap("button_close");
