@@ -116,4 +116,59 @@ public class DailyChallengeTests
         Assert.Equal(0, Player.CurComChallengeNum);
         Assert.Equal(DateTime.Today.AddDays(1), Player.NextDailyChallengeRefreshTime);
     }
+
+    static LineGamingScene Scene => WEntry.instance.GetLogic<LineGamingScene>();
+
+    // Draws each line of the level's solution with the finger, cell by cell, then frames until NEXT can be tapped.
+    static void Win()
+    {
+        World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
+        StandIn.Wait(1.5f);
+        foreach (var line in Scene.currentLevelRowData.lines)
+        {
+            for (int i = 0; i < line.list.Count; i++)
+            {
+                Vector2 at = Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(line.list[i]).transform.position);
+                if (i == 0) StandIn.Press(at); else StandIn.Move(at);
+                StandIn.Frame();
+            }
+            StandIn.Release();
+            StandIn.Frame();
+        }
+        var next = Node(Game.Panel<LineGamingPanel>(), "Button_next").GetComponent<Button>();
+        World.Until(() => next.gameObject.activeInHierarchy && next.IsInteractable() && next.transform.localScale == Vector3.one);
+    }
+
+    [Fact]
+    public void Daily_PlayStartsTheHead_NextPlaysTheNext_CompleteReturnsToThePanelWhichGrantsTheBonusOnce()
+    {
+        string dir = Game.Returning();
+        Player.EnableShowDailyChallenge = true;
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1.5f);
+        Game.Tap("Button_daily");
+        var queue = Player.ChallengeLevelInfo.Split('&');
+        int coins = 0, bonus = Player.DailyChallengeBonous;
+        Game.Tap("Button_play");
+        for (int i = 0; i < queue.Length; i++)
+        {
+            Win();
+            var (mode, key) = (queue[i].Split('_')[1], int.Parse(queue[i].Split('_')[2]));
+            Assert.Equal(key, Scene.currentLevelRowData.key);
+            Assert.Equal(mode, ((int)MyDefine.CurGameMode).ToString());
+            Assert.Equal(i + 1, Player.CurComChallengeNum);
+            Assert.Equal(i + 1 < queue.Length ? "NEXT" : "COMPLETE", Node(Game.Panel<LineGamingPanel>(), "Button_next_text").GetComponent<Text>().text, ignoreCase: true);
+            coins = Player.coin;
+            Game.Tap("Button_next");
+        }
+        World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
+        Assert.Equal(Enumerable.Range(1, queue.Length).Select(i => i + "+"), Queue(Game.Panel<DailyChallengePanel>()));
+        Assert.Equal(coins + bonus, Player.coin);
+
+        Game.Tap("Button_back");
+        Assert.False(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
+        Game.Tap("Button_daily");
+        Assert.Equal(coins + bonus, Player.coin);
+        Assert.False(Node(Game.Panel<DailyChallengePanel>(), "Button_play").GetComponent<Button>().interactable);
+    }
 }
