@@ -171,4 +171,31 @@ public class DailyChallengeTests
         Assert.Equal(coins + bonus, Player.coin);
         Assert.False(Node(Game.Panel<DailyChallengePanel>(), "Button_play").GetComponent<Button>().interactable);
     }
+
+    [Fact]
+    public void BackFromAChallengeLevel_ReturnsToThePanel_APackLevelAfterIsNoChallenge()
+    {
+        string dir = Game.Returning();
+        Player.EnableShowDailyChallenge = true;
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1.5f);
+        Game.Tap("Button_daily");
+        Game.Tap("Button_play");
+        World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
+        StandIn.Wait(1.5f);
+        Game.Tap("Button_back");
+        World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
+        Assert.Equal("1", Queue(Game.Panel<DailyChallengePanel>())[0]);
+
+        Game.Tap("Button_back");
+        StandIn.Wait(1);
+        Game.Tap("Button_play");
+        StandIn.Wait(1);
+        Game.Tap("Normal_1");
+        StandIn.Wait(1);
+        Game.Tap("Text_lable_open");
+        Win();
+        Assert.Equal(0, Player.CurComChallengeNum);
+        Assert.NotEqual("DAILY", Node(Game.Panel<LineGamingPanel>(), "Balance_Text_diffculty").GetComponent<Text>().text);
+    }
 }
