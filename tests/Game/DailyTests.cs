@@ -8,68 +8,69 @@ using Xunit;
 public class DailyTests
 {
     static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
-    static GameObject Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node).gameObject;
+    static Transform Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node);
     static string TextOf(WPanel panel, string node) => Node(panel, node).GetComponent<Text>().text;
 
-    static string ReturningWith(Action<PlayerInfoData> set)
-    {
-        string dir = Game.Returning();
-        set(Player);
-        return dir;
-    }
+    static bool Shown(string node) => Node(Game.Panel<HomePanel>(), node).gameObject.activeInHierarchy;
 
     [Fact]
     public void Wheel_SpinAddsAPrize_NextSpinTomorrowWithCountdown_CloseHides_SameDayStartShowsNone()
     {
-        string dir = ReturningWith(p => p.NextEnableSpinTime = DateTime.Today);
+        string dir = Game.Returning();
+        Player.NextEnableSpinTime = DateTime.Today;
         Game.Start(EGameType.Line, dir);
         StandIn.Wait(0.2f);
         var home = Game.Panel<HomePanel>();
-        Assert.True(Node(home, "dial_parent").activeInHierarchy);
+        Assert.True(Shown("dial_parent"));
 
         Game.Tap("button_spin");
         StandIn.Wait(6);
         int prize = int.Parse(TextOf(home, "text_bonous"));
         var angles = new System.Collections.Generic.Dictionary<int, int[]> { { 5, new[] { 0, 180 } }, { 10, new[] { 45, 225 } }, { 20, new[] { 90, 270 } }, { 30, new[] { 135 } }, { 50, new[] { 315 } } };
-        Assert.Contains((int)Math.Round(Node(home, "dial").transform.localEulerAngles.z) % 360, angles[prize]);
+        Assert.Contains((int)Math.Round(Node(home, "dial").localEulerAngles.z) % 360, angles[prize]);
         Assert.Equal(50 + prize, Player.coin);
         Assert.Equal(DateTime.Today.AddDays(1), Player.NextEnableSpinTime);
-        Assert.False(Node(home, "button_spin").activeInHierarchy);
+        Assert.False(Shown("button_spin"));
         Assert.False(Node(home, "button_ad_spin").GetComponent<Button>().interactable);
         Assert.Matches(@"^NEXT SPIN \d+:\d\d$", TextOf(home, "button_ad_spin_text"));
 
         StandIn.Wait(2);
         Game.Tap("button_close");
-        Assert.False(Node(home, "dial_parent").activeInHierarchy);
+        Assert.False(Shown("dial_parent"));
 
         Game.Start(EGameType.Line, dir);
         StandIn.Wait(0.2f);
-        Assert.False(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+        Assert.False(Shown("dial_parent"));
     }
 
     [Fact]
     public void Wheel_IsDueAfterAMissedDay_NotOnFirstPlay()
     {
-        Game.Start(EGameType.Line, ReturningWith(p => p.NextEnableSpinTime = DateTime.Today.AddDays(-3)));
+        string dir = Game.Returning();
+        Player.NextEnableSpinTime = DateTime.Today.AddDays(-3);
+        Game.Start(EGameType.Line, dir);
         StandIn.Wait(0.2f);
-        Assert.True(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+        Assert.True(Shown("dial_parent"));
 
         Game.Start(EGameType.Line);
         StandIn.Wait(0.2f);
-        Assert.False(Node(Game.Panel<HomePanel>(), "dial_parent").activeInHierarchy);
+        Assert.False(Shown("dial_parent"));
     }
-}
-
-public class DailyChallengeTests
-{
-    static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
-    static Transform Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node);
 
     static bool Shakes(Transform button)
     {
-        for (int i = 0; i < 120; i++, StandIn.Frame())
-            if (button.localEulerAngles.z != 0) { StandIn.Wait(1.5f); return true; }
+        for (int i = 0; i < 180; i++, StandIn.Frame())
+            if (button.localEulerAngles.z != 0) return true;
         return false;
+    }
+
+    // A returning player with the challenge unlocked (or the one kept in dir), at home after its opening animation.
+    static string Home(string dir = null)
+    {
+        if (dir == null) { dir = Game.Returning(); Player.EnableShowDailyChallenge = true; }
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1.5f);
+        return dir;
     }
 
     static string[] Queue(DailyChallengePanel panel) => Enumerable.Range(1, Node(panel, "Level_parent").childCount - 1)
@@ -80,11 +81,9 @@ public class DailyChallengeTests
     public void Daily_LockedUntilEnabled_PanelShowsTodaysQueueAndBonus_KeptAcrossAStart_NewDayBringsAFreshOne()
     {
         Game.Start(EGameType.Line, Game.Returning());
-        Assert.False(Node(Game.Panel<HomePanel>(), "Button_daily").gameObject.activeInHierarchy);
+        Assert.False(Shown("Button_daily"));
 
-        string dir = Game.Returning();
-        Player.EnableShowDailyChallenge = true;
-        Game.Start(EGameType.Line, dir);
+        string dir = Home();
         Assert.True(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
         Game.Tap("Button_daily");
         var panel = Game.Panel<DailyChallengePanel>();
@@ -100,8 +99,7 @@ public class DailyChallengeTests
         Assert.True(Game.Panel<HomePanel>().isOpened);
 
         Player.CurComChallengeNum = 1;
-        Game.Start(EGameType.Line, dir);
-        StandIn.Wait(1.5f);
+        Home(dir);
         Game.Tap("Button_daily");
         Assert.Equal(queue, Player.ChallengeLevelInfo);
         Assert.Equal("1+", Queue(Game.Panel<DailyChallengePanel>())[0]);
@@ -109,7 +107,7 @@ public class DailyChallengeTests
         Player.HasEnterChallengeToday = true;
         Player.NextDailyChallengeRefreshTime = DateTime.Today;
         Player.ChallengeLevelInfo = "0_1_1001";
-        Game.Start(EGameType.Line, dir);
+        Home(dir);
         Assert.True(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
         Game.Tap("Button_daily");
         Assert.Equal(count, Player.ChallengeLevelInfo.Split('&').Length);
@@ -120,10 +118,15 @@ public class DailyChallengeTests
     static LineGamingScene Scene => WEntry.instance.GetLogic<LineGamingScene>();
 
     // Draws each line of the level's solution with the finger, cell by cell, then frames until NEXT can be tapped.
-    static void Win()
+    static void InLevel()
     {
         World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
         StandIn.Wait(1.5f);
+    }
+
+    static void Win()
+    {
+        InLevel();
         foreach (var line in Scene.currentLevelRowData.lines)
         {
             for (int i = 0; i < line.list.Count; i++)
@@ -142,10 +145,7 @@ public class DailyChallengeTests
     [Fact]
     public void Daily_PlayStartsTheHead_NextPlaysTheNext_CompleteReturnsToThePanelWhichGrantsTheBonusOnce()
     {
-        string dir = Game.Returning();
-        Player.EnableShowDailyChallenge = true;
-        Game.Start(EGameType.Line, dir);
-        StandIn.Wait(1.5f);
+        Home();
         Game.Tap("Button_daily");
         var queue = Player.ChallengeLevelInfo.Split('&');
         int coins = 0, bonus = Player.DailyChallengeBonous;
@@ -175,14 +175,10 @@ public class DailyChallengeTests
     [Fact]
     public void BackFromAChallengeLevel_ReturnsToThePanel_APackLevelAfterIsNoChallenge()
     {
-        string dir = Game.Returning();
-        Player.EnableShowDailyChallenge = true;
-        Game.Start(EGameType.Line, dir);
-        StandIn.Wait(1.5f);
+        Home();
         Game.Tap("Button_daily");
         Game.Tap("Button_play");
-        World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
-        StandIn.Wait(1.5f);
+        InLevel();
         Game.Tap("Button_back");
         World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
         Assert.Equal("1", Queue(Game.Panel<DailyChallengePanel>())[0]);
