@@ -11,6 +11,7 @@ public class DailyTests
     static Transform Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node);
     static string TextOf(WPanel panel, string node) => Node(panel, node).GetComponent<Text>().text;
 
+    static T Sheet<T>() where T : class => WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<T>(string.Empty);
     static bool Shown(string node) => Node(Game.Panel<HomePanel>(), node).gameObject.activeInHierarchy;
 
     [Fact]
@@ -75,7 +76,11 @@ public class DailyTests
 
     static string[] Queue(DailyChallengePanel panel) => Enumerable.Range(1, Node(panel, "Level_parent").childCount - 1)
         .Select(i => Node(panel, "Level_parent").GetChild(i))
-        .Select(t => t.Find("Text_index").GetComponent<Text>().text + (t.Find("complete").gameObject.activeSelf ? "+" : "")).ToArray();
+        .Select(t => t.Find("Text_index").GetComponent<Text>().text + " " + t.Find("Image_icon").GetComponent<Image>().sprite.name + (t.Find("complete").gameObject.activeSelf ? "+" : "")).ToArray();
+
+    // What the panel should list for the saved queue ("type_mode_key&..."), the first done ones marked.
+    static string[] Listed(int done) => Player.ChallengeLevelInfo.Split('&')
+        .Select((c, i) => (i + 1) + (c.Split('_')[1] == "1" ? " line_normal" : " line_hex") + (i < done ? "+" : "")).ToArray();
 
     [Fact]
     public void Daily_LockedUntilEnabled_PanelShowsTodaysQueueAndBonus_KeptAcrossAStart_NewDayBringsAFreshOne()
@@ -88,12 +93,15 @@ public class DailyTests
         Game.Tap("Button_daily");
         var panel = Game.Panel<DailyChallengePanel>();
         Assert.True(panel.isOpened);
-        var today = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Daily_challengeSheetData>(string.Empty).key2RowDataDict[1000 + (int)DateTime.Now.DayOfWeek];
-        int count = 3 + (today.level_pool_4[0] != -1 ? 1 : 0) + (today.level_pool_5[0] != -1 ? 1 : 0);
-        Assert.Equal(Enumerable.Range(1, count).Select(i => i.ToString()), Queue(panel));
-        Assert.Equal("+" + today.bonousCoin, Node(panel, "Text_bonous").GetComponent<Text>().text);
+        var today = Sheet<Daily_challengeSheetData>().key2RowDataDict[1000 + (int)DateTime.Now.DayOfWeek];
+        var packs = Sheet<Line_big_levelSheetData>().key2RowDataDict;
+        var packsOfTheDay = new[] { today.level_pool_1, today.level_pool_2, today.level_pool_3, today.level_pool_4, today.level_pool_5 }
+            .Where(pool => pool[0] != -1).Select(pool => packs[pool[1]].mode + "_" + packs[pool[1]].index);
         string queue = Player.ChallengeLevelInfo;
-        Assert.Equal(count, queue.Split('&').Length);
+        Assert.Equal(packsOfTheDay, queue.Split('&').Select(c => c.Split('_')).Select(c => c[1] + "_" + (c[1] == "1"
+            ? Sheet<Line_levelSheetData>().key2RowDataDict[int.Parse(c[2])].difficulty : Sheet<Line_level_hexesSheetData>().key2RowDataDict[int.Parse(c[2])].difficulty)));
+        Assert.Equal(Listed(0), Queue(panel));
+        Assert.Equal("+" + today.bonousCoin, Node(panel, "Text_bonous").GetComponent<Text>().text);
 
         Game.Tap("Button_back");
         Assert.True(Game.Panel<HomePanel>().isOpened);
@@ -102,7 +110,7 @@ public class DailyTests
         Home(dir);
         Game.Tap("Button_daily");
         Assert.Equal(queue, Player.ChallengeLevelInfo);
-        Assert.Equal("1+", Queue(Game.Panel<DailyChallengePanel>())[0]);
+        Assert.Equal(Listed(1), Queue(Game.Panel<DailyChallengePanel>()));
 
         Player.HasEnterChallengeToday = true;
         Player.NextDailyChallengeRefreshTime = DateTime.Today;
@@ -110,7 +118,7 @@ public class DailyTests
         Home(dir);
         Assert.True(Shakes(Node(Game.Panel<HomePanel>(), "Button_daily")));
         Game.Tap("Button_daily");
-        Assert.Equal(count, Player.ChallengeLevelInfo.Split('&').Length);
+        Assert.Equal(packsOfTheDay.Count(), Player.ChallengeLevelInfo.Split('&').Length);
         Assert.Equal(0, Player.CurComChallengeNum);
         Assert.Equal(DateTime.Today.AddDays(1), Player.NextDailyChallengeRefreshTime);
     }
@@ -162,7 +170,7 @@ public class DailyTests
             Game.Tap("Button_next");
         }
         World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
-        Assert.Equal(Enumerable.Range(1, queue.Length).Select(i => i + "+"), Queue(Game.Panel<DailyChallengePanel>()));
+        Assert.Equal(Listed(queue.Length), Queue(Game.Panel<DailyChallengePanel>()));
         Assert.Equal(coins + bonus, Player.coin);
 
         Game.Tap("Button_back");
@@ -181,7 +189,7 @@ public class DailyTests
         InLevel();
         Game.Tap("Button_back");
         World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
-        Assert.Equal("1", Queue(Game.Panel<DailyChallengePanel>())[0]);
+        Assert.Equal(Listed(0), Queue(Game.Panel<DailyChallengePanel>()));
 
         Game.Tap("Button_back");
         StandIn.Wait(1);

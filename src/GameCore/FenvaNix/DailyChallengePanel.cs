@@ -65,6 +65,7 @@ namespace FenvaNix
                 Text indexText = go.transform.Find("Text_index").GetComponent<Text>();
                 GameObject complete = go.transform.Find("complete").gameObject;
                 int diff = int.Parse(challengeList[i].Split('~')[1]);
+                iconImage.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, challengeList[i].Split('~')[0]);
                 iconImage.color = MyDefine.Type_Color_Dic[(diff - 1) % MyDefine.Type_Color_Dic.Count].LevelBGColor;
                 indexText.text = (i + 1).ToString();
                 DailyLevelItem item = new DailyLevelItem(iconImage, complete.transform.Find("Image_complete").GetComponent<Image>(), indexText, complete);
