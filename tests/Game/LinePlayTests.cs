@@ -12,19 +12,18 @@ public class LinePlayTests
     static T Node<T>(WPanel panel, string node) where T : Component => panel.panelHierarchy.FindNode(node).GetComponent<T>();
 
     // What a level's pack row on the pack screen does: enter the level, then frames until its board is built.
-    static LineGamingScene Enter(EGameMode mode, int diff, int index)
+    static void Enter(EGameMode mode, int diff, int index)
     {
         var row = LineGamingScene.GetLevelDataInfoByMode(mode)[diff][index - 1];
         MyTools.EnterLevel(row, EGameType.Line, mode);
         World.Until(() => Scene.currentLevelRowData == row && Panel.isOpened);
         StandIn.Wait(1.5f);
-        return Scene;
     }
 
-    static LineGamingScene Play(EGameMode mode, int diff, int index)
+    static void Play(EGameMode mode, int diff, int index)
     {
         Game.Start(EGameType.Line, Game.Returning());
-        return Enter(mode, diff, index);
+        Enter(mode, diff, index);
     }
 
     static Vector2 At(int cell) => Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(cell).transform.position);
@@ -69,6 +68,8 @@ public class LinePlayTests
         Assert.False(Node<Button>(Game.Panel<HomePanel>(), "Button_setting").enabled);
         Game.Tap("Button_play");
         StandIn.Wait(1);
+        var welcome = Game.Panel<DifficultyPanel>().CurWelcomeGuide;
+        Assert.False(welcome.IsGuideEnd);
         Game.Tap("Normal_1");
         StandIn.Wait(1);
         Game.Tap("Text_lable_open");
@@ -90,6 +91,7 @@ public class LinePlayTests
         Assert.Equal(Singleton<PlayerInfoData>.Instance.expProgress, Node<Slider>(Panel, "Img_bar_slider").value);
         Assert.True(Node<Slider>(Panel, "Img_bar_slider").value > 0);
         Assert.False(Singleton<PlayerInfoData>.Instance.IsFirstPlay);
+        Assert.True(welcome.IsGuideEnd);
 
         Game.Tap("Button_next");
         Assert.Equal(2, Scene.currentLevelRowData.index);
@@ -242,9 +244,13 @@ public class LinePlayTests
         WaitForResult();
         Assert.True(Node<RectTransform>(Panel, "all_level_pass").gameObject.activeSelf);
         Assert.False(Node<RectTransform>(Panel, "normal_level_pass").gameObject.activeSelf);
-        Game.Tap("Button_next");
-        World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        string log = World.Log(() =>
+        {
+            Game.Tap("Button_next");
+            World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
+        });
         Assert.False(Panel.isOpened);
+        Assert.DoesNotContain("progression Fail", log);
     }
 
     [Fact]
@@ -276,6 +282,9 @@ public class LinePlayTests
         StandIn.Wait(1);
         Game.Tap("button_hex");
         StandIn.Wait(1);
+        var packs = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<Button>().Select(b => b.name).ToList();
+        Assert.Equal(LineGamingScene.GetLevelDataInfoByMode(EGameMode.Hex).Keys.Select(d => "Hex_" + d), packs.Where(n => n.StartsWith("Hex_")));
+        Assert.DoesNotContain(packs, n => n.StartsWith("Normal_"));
         Game.Tap("Hex_1");
         StandIn.Wait(1);
         Game.Tap("Text_lable_open");
@@ -337,7 +346,10 @@ public class LinePlayTests
         StandIn.Wait(1);
         Game.Tap("button_go_and_see");
         World.Until(() => Game.Panel<DifficultyPanel>().isOpened);
-        Assert.Equal((EGameMode)pack.mode == EGameMode.Normal, !Node<Button>(Game.Panel<DifficultyPanel>(), "button_normal").interactable);
+        StandIn.Wait(2);
+        var row = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<RectTransform>().First(t => t.name == (EGameMode)pack.mode + "_" + pack.index);
+        Assert.True(row.anchoredPosition.y < 0);
+        Assert.Equal(-row.anchoredPosition.y, ((RectTransform)row.parent).anchoredPosition.y, 1);
     }
 
     [Fact]
@@ -360,6 +372,25 @@ public class LinePlayTests
                 World.Until(() => rate.isClosed);
             }
             Game.Tap("Button_next");
+        }
+    }
+
+    // Hint lays a level's lines one by one from its data, by the drawing rules.
+    [Fact]
+    public void EveryLevelOfBothModes_IsWonByItsLines()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        foreach (var mode in new[] { EGameMode.Normal, EGameMode.Hex })
+        {
+            Enter(mode, 1, 2);
+            foreach (var level in LineGamingScene.GetLevelDataInfoByMode(mode).Values.SelectMany(pack => pack).Skip(1))
+            {
+                Scene.CreatePass(level.difficulty, level.index);
+                StandIn.Wait(0.1f);
+                for (int n = 0; n < level.lines.Count && !Scene.IsPass; n++) Assert.True(Scene.Hint());
+                Assert.True(Scene.IsPass, mode + " " + level.key);
+            }
+            StandIn.Wait(2);
         }
     }
 }
