@@ -393,4 +393,14 @@ public class LinePlayTests
             StandIn.Wait(2);
         }
     }
+
+    [Fact]
+    public void ResultIcon_TapOpensTheResultLink()
+    {
+        Play(EGameMode.Normal, 1, 1);
+        DrawSolution();
+        WaitForResult();
+        Game.Tap("button_icon");
+        Assert.Equal("https://games.example/result/", StandIn.lastOpenedURL);
+    }
 }

@@ -559,7 +559,7 @@ namespace FenvaNix
 			{
 				PlayerInfoData.Instance.ShowFlowGuideNumber++;
 				int gameType = MagicSDKUtil.GetInfo2OverIcon();
-				_flowGuide = new ItemIconComponent(this, gameobject.GetComponent<RectTransform>(), IconType.homeIcon);
+				_flowGuide = new ItemIconComponent(this, gameobject.GetComponent<RectTransform>(), IconType.overIcon);
 				_flowGuide.gameObject.transform.localPosition = new Vector3(500, -50);
 				_flowGuide.gameObject.transform.DOLocalMoveX(250, 0.75f);
 				_flowGuide.ShowOtherGameIcon( gameType);
