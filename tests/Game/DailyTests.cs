@@ -4,12 +4,11 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class DailyTests
 {
     static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
-    static Transform Node(WPanel panel, string node) => panel.panelHierarchy.FindNode(node);
-    static string TextOf(WPanel panel, string node) => Node(panel, node).GetComponent<Text>().text;
 
     static T Sheet<T>() where T : class => WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<T>(string.Empty);
     static bool Shown(string node) => Node(Game.Panel<HomePanel>(), node).gameObject.activeInHierarchy;

@@ -1,6 +1,7 @@
 using System.Reflection;
 using FenvaNix;
 using UnityEngine;
+using UnityEngine.UI;
 
 // The real start, as the host runs it: GameEntry on the boot scene's one object, in the chosen flavour.
 public static class Game
@@ -44,4 +45,11 @@ public static class Game
     }
 
     public static T Panel<T>() where T : WPanel => UI.GetPanel<T>();
+
+    public static Transform Node(WPanel panel, string path) => panel.panelHierarchy.FindNode(path);
+    public static T Node<T>(WPanel panel, string path) where T : Component => Node(panel, path).GetComponent<T>();
+    public static string TextOf(WPanel panel, string path) => Node<Text>(panel, path).text;
+
+    // The screen point at the centre of a UI node, as the finger would touch it.
+    public static Vector2 ScreenPoint(RectTransform rt) => rt.GetComponentInParent<Canvas>().worldCamera.WorldToScreenPoint(rt.TransformPoint(rt.rect.center));
 }

@@ -2,10 +2,10 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class HomeTests
 {
-    static string TextOf(WPanel panel, string node) => panel.panelHierarchy.FindNode(node).GetComponent<Text>().text;
 
     [Fact]
     public void LevelText_OpensThePlayerLevelPanel_OkClosesIt()

@@ -4,12 +4,12 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class LinePlayTests
 {
     static LineGamingScene Scene => WEntry.instance.GetLogic<LineGamingScene>();
     static LineGamingPanel Panel => Game.Panel<LineGamingPanel>();
-    static T Node<T>(WPanel panel, string node) where T : Component => panel.panelHierarchy.FindNode(node).GetComponent<T>();
 
     // What a level's pack row on the pack screen does: enter the level, then frames until its board is built.
     static void Enter(EGameMode mode, int diff, int index)

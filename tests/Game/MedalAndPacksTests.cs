@@ -4,6 +4,7 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class MedalAndPacksTests
 {
@@ -23,7 +24,6 @@ public class MedalAndPacksTests
         StandIn.Wait(1);
     }
 
-    static Transform Node(WPanel panel, string path) => panel.panelHierarchy.FindNode(path);
 
     // "title rate" of each medal row shown
     static List<string> MedalRows()

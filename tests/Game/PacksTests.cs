@@ -5,6 +5,7 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class PacksTests
 {
@@ -31,8 +32,6 @@ public class PacksTests
         StandIn.Wait(1);
     }
 
-    static Transform Node(WPanel panel, string path) => panel.panelHierarchy.FindNode(path);
-    static string TextOf(WPanel panel, string path) => Node(panel, path).GetComponent<Text>().text;
     static Transform Pack(string name) => Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content/" + name);
     static bool Locked(string pack) => Pack(pack).Find("Image_lock").gameObject.activeSelf;
 

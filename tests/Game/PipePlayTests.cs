@@ -5,12 +5,12 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class PipePlayTests
 {
     static PipeGamingScene Scene => (PipeGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene;
     static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
-    static Transform Node(WPanel panel, string path) => panel.panelHierarchy.FindNode(path);
     static bool Tappable(WPanel panel, string node) => Node(panel, node).GetComponent<Button>().interactable;
 
     static List<Transform> Cells()
@@ -34,11 +34,10 @@ public class PipePlayTests
 
     static void TapCell(Vector2 pos)
     {
-        TapAt((RectTransform)Cell(pos));
+        StandIn.Tap(ScreenPoint((RectTransform)Cell(pos)));
         StandIn.Wait(0.7f);
     }
 
-    static void TapAt(RectTransform rt) => StandIn.Tap(rt.GetComponentInParent<Canvas>().worldCamera.WorldToScreenPoint(rt.TransformPoint(rt.rect.center)));
 
     static List<Pipe_mapRowData> Rows(int key) =>
         World.Logic<WSheetDataPool>().GetSheet<Pipe_mapSheetData>(string.Empty).rows.Where(r => r.level == key).ToList();
@@ -116,7 +115,7 @@ public class PipePlayTests
         Returning(() => Pass(1, 1));
         Game.Tap("Normal_1");
         StandIn.Wait(1);
-        TapAt((RectTransform)Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content").Find("Normal_1").GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("level_component")).ElementAt(1).transform);
+        StandIn.Tap(ScreenPoint((RectTransform)Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content").Find("Normal_1").GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("level_component")).ElementAt(1).transform));
         StandIn.Wait(2.5f);
         Assert.Equal(2, Scene.CurLevel);
         Assert.False(Scene.BIsInGuideMode);

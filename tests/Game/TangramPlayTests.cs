@@ -4,6 +4,7 @@ using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class TangramPlayTests
 {
@@ -23,9 +24,7 @@ public class TangramPlayTests
         return dir;
     }
 
-    static T Node<T>(WPanel panel, string path) where T : Component => panel.panelHierarchy.FindNode(path).GetComponent<T>();
 
-    static Vector2 ScreenPoint(RectTransform rt) => Game.UI.canvas.worldCamera.WorldToScreenPoint(rt.TransformPoint(rt.rect.center));
 
     // Play, the pack, then the level's button on the pack screen.
     static void EnterLevel(int pack, int level)
