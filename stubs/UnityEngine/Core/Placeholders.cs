@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        [System.NonSerialized] Mesh _mesh;
+        Mesh _mesh;
         public Mesh mesh => _mesh ??= new Mesh { name = "Mesh" };
     }
 

@@ -133,8 +133,8 @@ namespace UnityEngine
             return true;
         }
 
-        // StandIn.TapNode: the screen centre of the topmost active UI node named so, or ending with the path a/b/c
-        internal static Vector2? NodeCentre(string nameOrPath)
+        // StandIn.TapNode and the host: the topmost active UI node named so, or ending with the path a/b/c
+        internal static Node? Find(string nameOrPath)
         {
             var names = nameOrPath.Split('/');
             var nodes = DrawOrder();
@@ -143,10 +143,14 @@ namespace UnityEngine
                 var t = nodes[i].tf;
                 int k = names.Length - 1;
                 for (var p = t; k >= 0 && p != null && p.name == names[k]; p = p.parent) k--;
-                if (k >= 0 || !(t is RectTransform rt)) continue;
-                return ToScreen(rt.TransformPoint(rt.rect.center), nodes[i].cam);
+                if (k < 0 && t is RectTransform) return nodes[i];
             }
             return null;
         }
+
+        // the screen point of a node: its rect's centre, else its position
+        internal static Vector2 Centre(Node n) => ToScreen(n.tf is RectTransform rt ? rt.TransformPoint(rt.rect.center) : n.tf.position, n.cam);
+
+        internal static Vector2? NodeCentre(string nameOrPath) => Find(nameOrPath) is Node n ? Centre(n) : null;
     }
 }
