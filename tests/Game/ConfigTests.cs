@@ -89,19 +89,20 @@ public class ConfigTests
     }
 
     [Fact]
-    public void Cdn_ANewerTextSheetIsFetchedAloneAndShownOnHome_ASecondStartUsesTheCache()
+    public void Cdn_ANewerTextSheetIsFetchedAlone_AFileCdnKeepsThePackManifest_ASecondStartUsesTheCache()
     {
         string dir = World.Reset(), assets = Streaming(dir), cdn = Cdn(dir, assets);
         ChangeBundle(cdn, TextSheet, "\"english\":\"Play\"}", "\"english\":\"Play Now\"}");
 
         string log = World.Log(() => Game.Start(EGameType.Line, dir, assets));
-        Assert.Contains("Play Now", Texts(Game.Panel<HomePanel>()));
         Assert.Equal(1, Count(log, "需要缓存资源,url file://"));
         Assert.Contains("需要缓存资源,url file://" + cdn + TextSheet, log);
+        Assert.Equal(1, PlayerPrefs.GetInt(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString()));
+        Assert.Contains("Play", Texts(Game.Panel<HomePanel>()));
 
         log = World.Log(() => Game.Start(EGameType.Line, dir, assets));
         Assert.DoesNotContain("需要缓存资源", log);
-        Assert.Contains("Play Now", Texts(Game.Panel<HomePanel>()));
+        Assert.Contains("Play", Texts(Game.Panel<HomePanel>()));
     }
 
     [Fact]

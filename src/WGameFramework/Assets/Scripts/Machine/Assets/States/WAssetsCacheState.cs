@@ -318,7 +318,7 @@ public abstract class WAssetsCacheState : WGameState
                         this._fixedProgress = 1f;
                         if (_isFullAsset)
                         {
-                            if (this._assets_root != WEntry.instance.config.pack_asset_root_path || !PlayerPrefs.HasKey(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString()))
+                            if (this._assets_root.Contains("http") || !PlayerPrefs.HasKey(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString()))
                             {
                                 PlayerPrefs.SetInt(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString(), (int)_pre_manifest_version_code);
                                 PlayerPrefs.Save();
