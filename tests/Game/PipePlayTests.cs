@@ -143,7 +143,7 @@ public class PipePlayTests
     }
 
     [Fact]
-    public void Undo_TurnsTheLastCellBack_HintCosts25AndLocksSolvedCells_NoCoinTipWhenShort()
+    public void Undo_TurnsTheLastCellBack_HintCosts25AndLocksSolvedCells()
     {
         Returning(() => { Pass(1, 2); Player.coin = 25; });
         Enter(1, 3);
@@ -159,9 +159,6 @@ public class PipePlayTests
         Game.Tap("Button_prompt");
         Assert.Equal(0, Player.coin);
         Game.Tap("Button_prompt");
-        Assert.True(Node(board, "NoCoinTip").gameObject.activeSelf);
-        Game.Tap("NoCoinTip");
-        Assert.False(Node(board, "NoCoinTip").gameObject.activeSelf);
         StandIn.Wait(1);
         var locked = rows.Where(r => Cell(r.pos).GetComponent<Image>().sprite?.name == "img_box_tipped").ToList();
         Assert.Equal(rows.Count / 4, locked.Count);

@@ -146,7 +146,7 @@ public class TangramPlayTests
     }
 
     [Fact]
-    public void Undo_Hint_NoCoinTip_Menu_AndBackToThePack()
+    public void Undo_Hint_Menu_AndBackToThePack()
     {
         StartTangram();
         Coins = 30;
@@ -160,9 +160,7 @@ public class TangramPlayTests
         Assert.Equal(5, Coins);
         Assert.True(Placed(piece) && Pieces[0].BIsTiped);
         Game.Tap("Button_prompt");
-        Assert.True(Node<Button>(Hud, "NoCoinTip").gameObject.activeSelf);
         Assert.True(InTray(Pieces[1]));
-        Game.Tap("Button_close_no_coin");
 
         Game.Tap("Button_menu");
         Assert.True(Game.Panel<OptionPanel>().isOpened);

@@ -116,7 +116,6 @@ namespace FenvaNix
 
         protected override void OnClickButtonPrompt()
         {
-            if (Singleton<PlayerInfoData>.Instance.coin < 25 && !_curScene.BIsGameSuccess) _button_noCoinTip.gameObject.SetActive(true);
             if (Singleton<PlayerInfoData>.Instance.coin < 25 || _curScene.BIsGameSuccess)
                 return;
             base.OnClickButtonPrompt();

@@ -56,7 +56,6 @@ namespace FenvaNix
                 return;
             }
 
-            if (Singleton<PlayerInfoData>.Instance.coin < 25 && !_curScene.BIsSuccess) _button_noCoinTip.gameObject.SetActive(true);
             if (Singleton<PlayerInfoData>.Instance.coin<25 ||_curScene.BIsSuccess)
             {
                 return;
