@@ -199,6 +199,5 @@ public class DailyTests
         Game.Tap("Text_lable_open");
         Win();
         Assert.Equal(0, Player.CurComChallengeNum);
-        Assert.NotEqual("DAILY", Node(Game.Panel<LineGamingPanel>(), "Balance_Text_diffculty").GetComponent<Text>().text);
     }
 }

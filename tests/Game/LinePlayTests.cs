@@ -85,8 +85,6 @@ public class LinePlayTests
         Assert.True(Scene.IsPass);
         WaitForResult();
 
-        Assert.Equal("Beginner", Node<Text>(Panel, "Balance_Text_diffculty").text);
-        Assert.Equal("1", Node<Text>(Panel, "Balance_Text_level").text);
         Assert.True(Node<RectTransform>(Panel, "normal_level_pass").gameObject.activeSelf);
         Assert.Equal(Singleton<PlayerInfoData>.Instance.expProgress, Node<Slider>(Panel, "Img_bar_slider").value);
         Assert.True(Node<Slider>(Panel, "Img_bar_slider").value > 0);

@@ -547,8 +547,6 @@ namespace FenvaNix
 			}
 			PlayerPrefs.Save();
 			_balance_parent.gameObject.SetActive(true);
-			_balance_text_diffculty.text = _title_text.text;
-			_balance_text_level.text = _level_text.text;
 			_button_next.interactable = false;
 			_button_next.transform.localScale = Vector3.zero;
 
