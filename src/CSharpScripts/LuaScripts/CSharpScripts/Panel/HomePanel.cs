@@ -238,7 +238,7 @@ namespace FenvaNix
 
         private void CheckDailyChallenge()
         {
-            _ = MagicSingleton<ChallengeMgr>.Instance; // its Awake starts a new day
+            ChallengeMgr challengeMgr = MagicSingleton<ChallengeMgr>.Instance; //创建时检测新的一天
             if (Singleton<PlayerInfoData>.Instance.EnableShowDailyChallenge)
             {
                 return;
