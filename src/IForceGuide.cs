@@ -1,5 +1,3 @@
 public interface IForceGuide : IGuide
 {
-    void JumpGuide(int guideStep);
-    bool IsGuideEnd { get; }
 }
