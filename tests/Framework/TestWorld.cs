@@ -5,9 +5,8 @@ using System.IO;
 using System.Threading;
 using FenvaNix;
 using UnityEngine;
-using UnityEngine.UI;
 
-// WEntry with the framework's managers, until GameEntry joins.
+// WEntry with the framework's managers alone, for tests of the framework without the game.
 public class TestEntry : WEntry
 {
     public bool? hasFullAsset;
@@ -17,7 +16,7 @@ public class TestEntry : WEntry
         AddManager<WLoadManager>();
         AddManager<WCallBackManager>();
         AddManager<GamePoolManager>();
-        AddManager<TestUIManager>();
+        AddManager<WUIManager>();
         AddManager<TestSceneLoaderManager>();
     }
 
@@ -63,33 +62,6 @@ public class BranchState : TestState
 {
     public BranchState(WGameMachine machine) : base(machine) { }
     public override EStateLevel stateLevel => EStateLevel.Branch;
-}
-
-public class TestUIManager : WUIManager
-{
-    public override void Initialize()
-    {
-        base.Initialize();
-        AddLogic<TestPanel>();
-    }
-}
-
-public class TestPanel : WPanel
-{
-    public Slider bar;
-    public Text text;
-    public int opened, closed;
-    public TestPanel() : base(WDefine.OTHER_LOADING_PANEL) { }
-
-    public override void DoStart()
-    {
-        base.DoStart();
-        bar = GetComponentInNode<Slider>("progress_bar");
-        text = GetComponentInNode<Text>("other_loading_panel/progress_text");
-    }
-
-    protected override void Opened() { base.Opened(); opened++; }
-    protected override void Closed() { base.Closed(); closed++; }
 }
 
 public class TestSceneLoaderManager : WSceneLoaderManager

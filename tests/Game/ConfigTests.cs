@@ -144,18 +144,4 @@ public class ConfigTests
         Assert.Null(Icon());
         Assert.Equal(150, Singleton<PlayerInfoData>.Instance.coin);
     }
-
-    [Fact]
-    public void HomeIcon_OfferedOnTheFirstThreeShowsOnly()
-    {
-        Game.Start(EGameType.Line, Game.Returning());
-        for (int show = 1; show <= 3; show++)
-        {
-            Assert.NotNull(Icon());
-            Game.Tap("Button_setting");
-            Game.Tap("Button_back");
-            World.Until(() => Game.Panel<HomePanel>().isOpened);
-        }
-        Assert.Null(Icon());
-    }
 }

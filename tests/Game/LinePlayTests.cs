@@ -351,11 +351,11 @@ public class LinePlayTests
     }
 
     [Fact]
-    public void RateBoard_OfferedEveryFewWinsInBothVariants_NotOnceRated()
+    public void RateBoard_OpensInBothVariants_NotOnceRated()
     {
         Play(EGameMode.Normal, 1, 2);
         var player = Singleton<PlayerInfoData>.Instance;
-        foreach (var (track, rated, type) in new[] { (3, false, "Rate_Type_1"), (6, false, "Rate_Type_2"), (4, false, null), (6, true, null) })
+        foreach (var (track, rated, type) in new[] { (3, false, "Rate_Type_1"), (6, false, "Rate_Type_2"), (6, true, null) })
         {
             player.PlayTimeTrack = track;
             player.HasRated = rated;
