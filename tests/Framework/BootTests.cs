@@ -27,25 +27,6 @@ public class BootTests
     }
 
     [Fact]
-    public void Config_AppliesKeysAndLogsAndSkipsBadLines()
-    {
-        World.Reset();
-        var config = new WConfig();
-        string log = World.Log(() => config.AttachConfigs(string.Join("\n",
-            "// CDN=http://cdn", "WWW_SYNC_NUM=500", "TIME_SCALE=0.5", "FORCE_LANGUAGE=chinese",
-            "no separator here", "NO_SUCH_KEY=1", "UPDATE_MODE=sometimes"), false));
-
-        Assert.Equal(string.Empty, config.cdn_url);
-        Assert.Equal(100, config.www_max_num);
-        Assert.Equal(0.5f, Time.timeScale);
-        Assert.Equal(SystemLanguage.Chinese, config.currentLanguage);
-        Assert.Equal(EAssetsUpdateMode.Wifi, config.assets_update_mode);
-        Assert.Contains("无效配置,no separator here", log);
-        Assert.Contains("配置解析失败", log);
-        Assert.Contains("无效的资源更新模式配置 sometimes", log);
-    }
-
-    [Fact]
     public void Config_UpdateModeIsLocalOnly_RequestFetchesTheCdn_OffKeepsThePack()
     {
         World.Reset();

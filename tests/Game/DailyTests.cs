@@ -124,29 +124,19 @@ public class DailyTests
 
     static LineGamingScene Scene => WEntry.instance.GetLogic<LineGamingScene>();
 
-    // Draws each line of the level's solution with the finger, cell by cell, then frames until NEXT can be tapped.
+    // Frames until the level's board is built.
     static void InLevel()
     {
         World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGamingPanel>().isOpened);
         StandIn.Wait(1.5f);
     }
 
+    // Draws each line of the level's solution with the finger, then frames until NEXT can be tapped.
     static void Win()
     {
         InLevel();
-        foreach (var line in Scene.currentLevelRowData.lines)
-        {
-            for (int i = 0; i < line.list.Count; i++)
-            {
-                Vector2 at = Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(line.list[i]).transform.position);
-                if (i == 0) StandIn.Press(at); else StandIn.Move(at);
-                StandIn.Frame();
-            }
-            StandIn.Release();
-            StandIn.Frame();
-        }
-        var next = Node(Game.Panel<LineGamingPanel>(), "Button_next").GetComponent<Button>();
-        World.Until(() => next.gameObject.activeInHierarchy && next.IsInteractable() && next.transform.localScale == Vector3.one);
+        DrawSolution();
+        WaitForResult();
     }
 
     [Fact]
@@ -190,12 +180,9 @@ public class DailyTests
         World.Until(() => Game.Panel<DailyChallengePanel>().isOpened);
         Assert.Equal(Listed(0), Queue(Game.Panel<DailyChallengePanel>()));
 
-        Game.Tap("Button_back");
-        StandIn.Wait(1);
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        TapAndWait("Button_back");
+        TapAndWait("Button_play");
+        TapAndWait("Normal_1");
         Game.Tap("Text_lable_open");
         Win();
         Assert.Equal(0, Player.CurComChallengeNum);

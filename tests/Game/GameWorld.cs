@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using FenvaNix;
 using UnityEngine;
@@ -37,11 +40,28 @@ public static class Game
         return dir;
     }
 
+    // A returning player of the flavour (prefs set before the start reads them), once the home buttons have popped in.
+    public static string StartReturning(EGameType type, Action prefs = null)
+    {
+        string dir = Returning();
+        prefs?.Invoke();
+        Start(type, dir);
+        StandIn.Wait(1);
+        return dir;
+    }
+
     // Taps a UI node by name or a/b path and lets the game run half a second, as the host does.
     public static void Tap(string node)
     {
         StandIn.TapNode(node);
         StandIn.Wait(0.5f);
+    }
+
+    // A tap, then time for the screens it opens to slide in (rows, popups and the home buttons are animated).
+    public static void TapAndWait(string node)
+    {
+        Tap(node);
+        StandIn.Wait(1);
     }
 
     public static T Panel<T>() where T : WPanel => UI.GetPanel<T>();
@@ -52,4 +72,43 @@ public static class Game
 
     // The screen point at the centre of a UI node, as the finger would touch it.
     public static Vector2 ScreenPoint(RectTransform rt) => rt.GetComponentInParent<Canvas>().worldCamera.WorldToScreenPoint(rt.TransformPoint(rt.rect.center));
+
+    public static bool Playing(string clip) =>
+        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+
+    // "title passed/levels average-time" of each medal row shown
+    public static List<string> MedalRows() => Node(Panel<MedalPanel>(), "Scroll View/Viewport/Content").Cast<Transform>()
+        .Where(r => r.gameObject.activeSelf)
+        .Select(r => r.Find("Text_level").GetComponent<Text>().text + " " + r.Find("Image_level_bg/Text_level_rate").GetComponent<Text>().text
+            + " " + r.Find("Image_time_bg/Text_time_rate").GetComponent<Text>().text).ToList();
+
+    static LineGamingScene LineScene => WEntry.instance.GetLogic<LineGamingScene>();
+    // Line: the screen point of a cell.
+    public static Vector2 At(int cell) => LineScene.gamingCamera.camera.WorldToScreenPoint(LineScene.GetCell(cell).transform.position);
+
+    // Line: the finger down on the first cell, over the others, up.
+    public static void Draw(params int[] cells)
+    {
+        StandIn.Press(At(cells[0]));
+        StandIn.Frame();
+        foreach (int cell in cells.Skip(1))
+        {
+            StandIn.Move(At(cell));
+            StandIn.Frame();
+        }
+        StandIn.Release();
+        StandIn.Frame();
+    }
+
+    public static void DrawSolution()
+    {
+        foreach (var line in LineScene.currentLevelRowData.lines) Draw(line.list.ToArray());
+    }
+
+    // Line: frames until the result shows and NEXT can be tapped.
+    public static void WaitForResult()
+    {
+        var panel = Panel<LineGamingPanel>();
+        World.Until(() => Node(panel, "balance_parent").gameObject.activeSelf && Node<Button>(panel, "Button_next").interactable && Node(panel, "Button_next").localScale == Vector3.one);
+    }
 }

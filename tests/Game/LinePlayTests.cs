@@ -26,22 +26,6 @@ public class LinePlayTests
         Enter(mode, diff, index);
     }
 
-    static Vector2 At(int cell) => Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(cell).transform.position);
-
-    // The finger down on the first cell, over the others, up.
-    static void Draw(params int[] cells)
-    {
-        StandIn.Press(At(cells[0]));
-        StandIn.Frame();
-        foreach (int cell in cells.Skip(1))
-        {
-            StandIn.Move(At(cell));
-            StandIn.Frame();
-        }
-        StandIn.Release();
-        StandIn.Frame();
-    }
-
     // The line through cell, from the end it was started at.
     static int[] Line(int cell)
     {
@@ -52,13 +36,6 @@ public class LinePlayTests
         return line.ToArray();
     }
 
-    static void DrawSolution()
-    {
-        foreach (var line in Scene.currentLevelRowData.lines) Draw(line.list.ToArray());
-    }
-
-    static void WaitForResult() => World.Until(() => Node<Transform>(Panel, "balance_parent").gameObject.activeSelf && Node<Button>(Panel, "Button_next").interactable && Node<Button>(Panel, "Button_next").transform.localScale == Vector3.one);
-
     [Fact]
     public void FirstStart_GuideShowsTheFirstLine_DrawingWins_ResultShowsLevelAndExp_NextOpensLevelTwo()
     {
@@ -66,12 +43,10 @@ public class LinePlayTests
         Game.Start(EGameType.Line, dir);
         StandIn.Wait(1);
         Assert.False(Node<Button>(Game.Panel<HomePanel>(), "Button_setting").enabled);
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
         var welcome = Game.Panel<DifficultyPanel>().CurWelcomeGuide;
         Assert.False(welcome.IsGuideEnd);
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        TapAndWait("Normal_1");
         Game.Tap("Text_lable_open");
         World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGuidePanel>().isOpened);
         StandIn.Wait(1);
@@ -231,9 +206,6 @@ public class LinePlayTests
         Assert.False(Panel.isOpened);
     }
 
-    static bool Playing(string clip) =>
-        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
-
     [Fact]
     public void LastLevelOfAPack_ShowsAllPassed_NextReturnsToThePackScreen()
     {
@@ -276,15 +248,12 @@ public class LinePlayTests
     {
         Game.Start(EGameType.Line, Game.Returning());
         StandIn.Wait(1);
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
-        Game.Tap("button_hex");
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
+        TapAndWait("button_hex");
         var packs = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<Button>().Select(b => b.name).ToList();
         Assert.Equal(LineGamingScene.GetLevelDataInfoByMode(EGameMode.Hex).Keys.Select(d => "Hex_" + d), packs.Where(n => n.StartsWith("Hex_")));
         Assert.DoesNotContain(packs, n => n.StartsWith("Normal_"));
-        Game.Tap("Hex_1");
-        StandIn.Wait(1);
+        TapAndWait("Hex_1");
         Game.Tap("Text_lable_open");
         World.Until(() => Scene.currentLevelRowData != null && Panel.isOpened);
         StandIn.Wait(1.5f);

@@ -45,12 +45,9 @@ public class PipePlayTests
     static int Key(int diff, int level) => 10000 + (diff - 1) * 50 + level;
 
     // A returning player whose passed levels are set before the start, on the pack screen.
-    static void Returning(Action prefs = null)
+    static void ReturningOnThePackScreen(Action prefs)
     {
-        string dir = Game.Returning();
-        prefs?.Invoke();
-        Game.Start(EGameType.Pipe, dir);
-        StandIn.Wait(1);
+        StartReturning(EGameType.Pipe, prefs);
         Game.Tap("Button_play");
         StandIn.Wait(1.5f);
     }
@@ -81,8 +78,7 @@ public class PipePlayTests
         StandIn.Wait(1);
         Game.Tap("Button_play");
         StandIn.Wait(1.5f);
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        TapAndWait("Normal_1");
         Game.Tap("Text_lable_open");
         StandIn.Wait(1.5f);
         var board = Game.Panel<PipeGamingPanel>();
@@ -112,9 +108,8 @@ public class PipePlayTests
     [Fact]
     public void NormalLevel_TapsTurnNormalCells_ColourFlows_WonLevelShowsExpAndNext()
     {
-        Returning(() => Pass(1, 1));
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        ReturningOnThePackScreen(() => Pass(1, 1));
+        TapAndWait("Normal_1");
         StandIn.Tap(ScreenPoint((RectTransform)Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content").Find("Normal_1").GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("level_component")).ElementAt(1).transform));
         StandIn.Wait(2.5f);
         Assert.Equal(2, Scene.CurLevel);
@@ -145,7 +140,7 @@ public class PipePlayTests
     [Fact]
     public void Undo_TurnsTheLastCellBack_HintCosts25AndLocksSolvedCells()
     {
-        Returning(() => { Pass(1, 2); Player.coin = 25; });
+        ReturningOnThePackScreen(() => { Pass(1, 2); Player.coin = 25; });
         Enter(1, 3);
         var rows = Rows(Key(1, 3)).Where(r => r.type != "i" && r.type != "e").ToList();
         TapCell(rows[0].pos);
@@ -158,8 +153,7 @@ public class PipePlayTests
         var board = Game.Panel<PipeGamingPanel>();
         Game.Tap("Button_prompt");
         Assert.Equal(0, Player.coin);
-        Game.Tap("Button_prompt");
-        StandIn.Wait(1);
+        TapAndWait("Button_prompt");
         var locked = rows.Where(r => Cell(r.pos).GetComponent<Image>().sprite?.name == "img_box_tipped").ToList();
         Assert.Equal(rows.Count / 4, locked.Count);
         Assert.All(locked, r => Assert.Equal(r.rotTip, Z(r.pos)));
@@ -171,14 +165,13 @@ public class PipePlayTests
     [Fact]
     public void Menu_ContinueRestartChooseHome_BackReturnsToThePack()
     {
-        Returning(() => Pass(2, 2));
+        ReturningOnThePackScreen(() => Pass(2, 2));
         Enter(2, 3);
         var normal = Rows(Key(2, 3)).First(r => r.type != "i" && r.type != "e");
         TapCell(normal.pos);
         Game.Tap("Button_menu");
         Assert.True(Game.Panel<OptionPanel>().isOpened);
-        Game.Tap("Button_continue");
-        StandIn.Wait(1);
+        TapAndWait("Button_continue");
         Assert.True(Game.Panel<OptionPanel>().isClosed);
         Assert.Equal((normal.rotZ + 270) % 360, Z(normal.pos));
 
@@ -209,7 +202,7 @@ public class PipePlayTests
     [Fact]
     public void Next_GoesToTheNextLevel_ThenTheNextPack_AfterTheLastBackToTheFirst()
     {
-        Returning(() => { for (int d = 1; d <= 5; d++) Pass(d, 49); });
+        ReturningOnThePackScreen(() => { for (int d = 1; d <= 5; d++) Pass(d, 49); });
         foreach (var (d, l, nd, nl) in new[] { (1, 2, 1, 3), (1, 50, 2, 1), (5, 50, 1, 1) })
         {
             Enter(d, l);
@@ -237,14 +230,11 @@ public class PipePlayTests
         StandIn.Wait(1);
         Game.Tap("Button_play");
         StandIn.Wait(1.5f);
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        TapAndWait("Normal_1");
         var open = Node(Game.Panel<DifficultyPanel>(), "scroll_view_normal/Viewport/Content").Find("Normal_1").GetComponentsInChildren<Text>().Where(t => t.name == "Text_lable_open").Select(t => t.text);
         Assert.Equal(new[] { "1", "2", "3" }, open);
-        Game.Tap("Button_back");
-        StandIn.Wait(1);
-        Game.Tap("Button_data");
-        StandIn.Wait(1);
+        TapAndWait("Button_back");
+        TapAndWait("Button_data");
         Assert.Contains(Node(Game.Panel<MedalPanel>(), "Scroll View/Viewport/Content").GetComponentsInChildren<Text>(), t => t.text == "2/50");
     }
 
@@ -252,7 +242,7 @@ public class PipePlayTests
     [Fact]
     public void MixingLevel_OneSourceAloneDoesNotWin_BothMeetingGiveTheMixedColour()
     {
-        Returning(() => Pass(3, 4));
+        ReturningOnThePackScreen(() => Pass(3, 4));
         Enter(3, 5);
         var rows = Rows(Key(3, 5));
         var sources = rows.Where(r => r.type == "i").ToList();

@@ -1,4 +1,3 @@
-using System.Linq;
 using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,10 +6,6 @@ using static Game;
 
 public class StartTests
 {
-
-    static bool MainMusicPlaying() =>
-        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == "main_music");
-
     [Fact]
     public void Start_EachFlavour_ShowsHomeWithLevelCoinsLogoAndMusic_ASecondStartUsesTheCache()
     {
@@ -19,7 +14,7 @@ public class StartTests
         {
             dir = World.Reset();
             Assert.Contains("需要缓存资源", World.Log(() => Game.Start(type, dir)));
-            World.Until(() => Game.Panel<WFirstLoadingPanel>().isClosed && MainMusicPlaying());
+            World.Until(() => Game.Panel<WFirstLoadingPanel>().isClosed && Playing("main_music"));
 
             var home = Game.Panel<HomePanel>();
             Assert.Equal("1", Node<Text>(home, "Text_lv").text);

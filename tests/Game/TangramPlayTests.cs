@@ -29,10 +29,8 @@ public class TangramPlayTests
     // Play, the pack, then the level's button on the pack screen.
     static void EnterLevel(int pack, int level)
     {
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
-        Game.Tap("Normal_" + pack);
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
+        TapAndWait("Normal_" + pack);
         TapLevel(pack, level);
     }
 
@@ -215,9 +213,6 @@ public class TangramPlayTests
         Loaded(pack, level);
     }
 
-    static List<string> MedalRows() => Game.Panel<MedalPanel>().gameobject.GetComponentsInChildren<Transform>()
-        .Where(t => t.name == "Text_level_rate").Select(t => t.parent.parent.Find("Text_level").GetComponent<Text>().text + " " + t.GetComponent<Text>().text).ToList();
-
     [Fact]
     public void Next_ToTheNextLevel_AfterLevel100TheNextPack_AfterPack5Pack1_PassesShownAndKept()
     {
@@ -248,15 +243,12 @@ public class TangramPlayTests
         Assert.True(levels[2].transform.Find("Image_widget").gameObject.activeSelf);
         Assert.True(levels[3].transform.Find("Image_bg_close").gameObject.activeSelf);
 
-        Game.Tap("Button_back");
-        StandIn.Wait(1);
-        Game.Tap("Button_data");
-        StandIn.Wait(1);
-        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
+        TapAndWait("Button_back");
+        TapAndWait("Button_data");
+        Assert.Matches(@"^Beginner 3/100 \d+:\d\d,Easy 0/100 00:00$", string.Join(",", MedalRows()));
         StartTangram(dir: dir);
-        Game.Tap("Button_data");
-        StandIn.Wait(1);
-        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
+        TapAndWait("Button_data");
+        Assert.Matches(@"^Beginner 3/100 \d+:\d\d,Easy 0/100 00:00$", string.Join(",", MedalRows()));
     }
 
     [Fact]
