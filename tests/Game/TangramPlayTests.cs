@@ -189,7 +189,8 @@ public class TangramPlayTests
         Game.Tap("Button_menu");
         Game.Tap("Button_home");
         World.Until(() => Game.Panel<HomePanel>().isOpened);
-        Assert.True(Game.Panel<HomePanel>().isOpened);
+        Assert.True(Board.isClosed && Hud.isClosed);
+        Assert.Null(Singleton<PlayerInfoData>.Instance.GetLevelInfo(EGameType.Tangram, EGameMode.Normal, 1, 2));
     }
 
     static void Win()
