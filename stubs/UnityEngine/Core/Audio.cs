@@ -15,8 +15,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
-        public bool loop { get; }
-        public bool isPlaying => _playing && !_paused && clip != null && (loop || Time.unscaledTime < _endTime);
+        public bool isPlaying => _playing && !_paused && clip != null && Time.unscaledTime < _endTime;
 
         public void Play() { _playing = true; _paused = false; _endTime = Time.unscaledTime + (clip == null ? 0 : clip.length); }
         public void Stop() => _playing = _paused = false;

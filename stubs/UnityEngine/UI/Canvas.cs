@@ -14,7 +14,6 @@ namespace UnityEngine
         Camera _worldCamera;
         float _planeDistance = 100;
         public int sortingOrder;
-        public bool overrideSorting;
 
         public Canvas() { all.Add(this); }
         public RenderMode renderMode { get => _renderMode; set { _renderMode = value; Fit(); } }
@@ -87,7 +86,6 @@ namespace UnityEngine
         {
             if (!tf.gameObject.activeInHierarchy) return;
             var canvas = tf.GetComponent<Canvas>();
-            if (canvas != null && canvas.enabled && canvas.overrideSorting) order = canvas.sortingOrder;
             var group = tf.GetComponent<CanvasGroup>();
             if (group != null && group.enabled) blocks = (blocks || group.ignoreParentGroups) && group.blocksRaycasts;
             nodes.Add(new Node { tf = tf, cam = cam, key = ((long)layer << 32) + order + int.MaxValue / 2, blocks = blocks, clip = clip });

@@ -35,10 +35,8 @@ namespace UnityEngine.UI
             if (!wasOff && Signature() == _signature) return;
             var children = Children();
             var fitter = GetComponent<ContentSizeFitter>();
-            if (fitter != null && fitter.enabled)
-                for (int axis = 0; axis < 2; axis++)
-                    if ((axis == 0 ? fitter.horizontalFit : fitter.verticalFit) != ContentSizeFitter.FitMode.Unconstrained)
-                        rectTransform.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, PreferredSize(children, axis));
+            if (fitter != null && fitter.enabled && fitter.verticalFit != ContentSizeFitter.FitMode.Unconstrained)
+                rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, PreferredSize(children, 1));
             Place(children);
             _signature = Signature();
         }
@@ -202,6 +200,6 @@ namespace UnityEngine.UI
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
+        public FitMode verticalFit;
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         static int _serial;
         internal readonly int serial = ++_serial;
         public bool isTrigger;
-        public Vector2 offset;
 
         public Collider2D() { all.Add(this); }
 
@@ -20,11 +19,11 @@ namespace UnityEngine
         protected Vector2[] World(IList<Vector2> local)
         {
             var w = new Vector2[local.Count];
-            for (int i = 0; i < w.Length; i++) w[i] = transform.TransformPoint(offset + local[i]);
+            for (int i = 0; i < w.Length; i++) w[i] = transform.TransformPoint(local[i]);
             return w;
         }
 
-        internal virtual bool Contains(Vector2 p)
+        internal bool Contains(Vector2 p)
         {
             bool inside = false;
             foreach (var path in WorldPaths())
@@ -37,7 +36,7 @@ namespace UnityEngine
         }
 
         // distance along the ray to the shape's edge, 0 when it starts inside
-        internal virtual float RayDistance(Vector2 o, Vector2 d)
+        internal float RayDistance(Vector2 o, Vector2 d)
         {
             if (Contains(o)) return 0;
             float best = float.PositiveInfinity;
@@ -54,35 +53,10 @@ namespace UnityEngine
         }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size = Vector2.one;
-        internal override List<Vector2[]> WorldPaths()
-        {
-            float x = size.x / 2, y = size.y / 2;
-            return new List<Vector2[]> { World(new[] { new Vector2(-x, -y), new Vector2(-x, y), new Vector2(x, y), new Vector2(x, -y) }) };
-        }
-    }
-
     public class PolygonCollider2D : Collider2D
     {
         public Vector2[] points = new Vector2[0];
         internal override List<Vector2[]> WorldPaths() { return new List<Vector2[]> { World(points) }; }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal Vector2 centre => transform.TransformPoint(offset);
-        internal float worldRadius => radius * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y));
-        internal override bool Contains(Vector2 p) { return (p - centre).magnitude <= worldRadius + Geo.Eps; }
-        internal override float RayDistance(Vector2 o, Vector2 d)
-        {
-            if (Contains(o)) return 0;
-            Vector2 m = o - centre;
-            float b = Vector2.Dot(m, d), c = m.sqrMagnitude - worldRadius * worldRadius, disc = b * b - c;
-            return b > 0 || disc < 0 ? float.PositiveInfinity : -b - Mathf.Sqrt(disc);
-        }
     }
 
     public class Collision2D { }
@@ -115,16 +89,6 @@ namespace UnityEngine
         // touching counts as overlapping
         internal static bool Overlap(Collider2D a, Collider2D b)
         {
-            if (a is CircleCollider2D ca && b is CircleCollider2D cb) return (ca.centre - cb.centre).magnitude <= ca.worldRadius + cb.worldRadius + Eps;
-            if (a is CircleCollider2D) (a, b) = (b, a);
-            if (b is CircleCollider2D c)
-            {
-                if (a.Contains(c.centre)) return true;
-                foreach (var path in a.WorldPaths())
-                    for (int i = 0, j = path.Length - 1; i < path.Length; j = i++)
-                        if (SegmentDistance(c.centre, path[j], path[i]) <= c.worldRadius + Eps) return true;
-                return false;
-            }
             List<Vector2[]> pa = a.WorldPaths(), pb = b.WorldPaths();
             foreach (var p in pa)
                 foreach (var q in pb)

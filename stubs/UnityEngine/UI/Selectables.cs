@@ -103,13 +103,12 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         public float minValue = 0, maxValue = 1;
-        public bool wholeNumbers;
         float _value;
 
         public float value
         {
             get => _value;
-            set { var v = Mathf.Clamp(value, minValue, maxValue); _value = wholeNumbers ? Mathf.Round(v) : v; }
+            set { _value = Mathf.Clamp(value, minValue, maxValue); }
         }
     }
 
