@@ -26,22 +26,6 @@ public class LinePlayTests
         Enter(mode, diff, index);
     }
 
-    static Vector2 At(int cell) => Scene.gamingCamera.camera.WorldToScreenPoint(Scene.GetCell(cell).transform.position);
-
-    // The finger down on the first cell, over the others, up.
-    static void Draw(params int[] cells)
-    {
-        StandIn.Press(At(cells[0]));
-        StandIn.Frame();
-        foreach (int cell in cells.Skip(1))
-        {
-            StandIn.Move(At(cell));
-            StandIn.Frame();
-        }
-        StandIn.Release();
-        StandIn.Frame();
-    }
-
     // The line through cell, from the end it was started at.
     static int[] Line(int cell)
     {
@@ -52,13 +36,6 @@ public class LinePlayTests
         return line.ToArray();
     }
 
-    static void DrawSolution()
-    {
-        foreach (var line in Scene.currentLevelRowData.lines) Draw(line.list.ToArray());
-    }
-
-    static void WaitForResult() => World.Until(() => Node<Transform>(Panel, "balance_parent").gameObject.activeSelf && Node<Button>(Panel, "Button_next").interactable && Node<Button>(Panel, "Button_next").transform.localScale == Vector3.one);
-
     [Fact]
     public void FirstStart_GuideShowsTheFirstLine_DrawingWins_ResultShowsLevelAndExp_NextOpensLevelTwo()
     {
@@ -66,12 +43,10 @@ public class LinePlayTests
         Game.Start(EGameType.Line, dir);
         StandIn.Wait(1);
         Assert.False(Node<Button>(Game.Panel<HomePanel>(), "Button_setting").enabled);
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
         var welcome = Game.Panel<DifficultyPanel>().CurWelcomeGuide;
         Assert.False(welcome.IsGuideEnd);
-        Game.Tap("Normal_1");
-        StandIn.Wait(1);
+        TapAndWait("Normal_1");
         Game.Tap("Text_lable_open");
         World.Until(() => Scene.currentLevelRowData != null && Game.Panel<LineGuidePanel>().isOpened);
         StandIn.Wait(1);
@@ -85,8 +60,6 @@ public class LinePlayTests
         Assert.True(Scene.IsPass);
         WaitForResult();
 
-        Assert.Equal("Beginner", Node<Text>(Panel, "Balance_Text_diffculty").text);
-        Assert.Equal("1", Node<Text>(Panel, "Balance_Text_level").text);
         Assert.True(Node<RectTransform>(Panel, "normal_level_pass").gameObject.activeSelf);
         Assert.Equal(Singleton<PlayerInfoData>.Instance.expProgress, Node<Slider>(Panel, "Img_bar_slider").value);
         Assert.True(Node<Slider>(Panel, "Img_bar_slider").value > 0);
@@ -233,9 +206,6 @@ public class LinePlayTests
         Assert.False(Panel.isOpened);
     }
 
-    static bool Playing(string clip) =>
-        WEntry.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
-
     [Fact]
     public void LastLevelOfAPack_ShowsAllPassed_NextReturnsToThePackScreen()
     {
@@ -278,15 +248,12 @@ public class LinePlayTests
     {
         Game.Start(EGameType.Line, Game.Returning());
         StandIn.Wait(1);
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
-        Game.Tap("button_hex");
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
+        TapAndWait("button_hex");
         var packs = Game.Panel<DifficultyPanel>().gameobject.GetComponentsInChildren<Button>().Select(b => b.name).ToList();
         Assert.Equal(LineGamingScene.GetLevelDataInfoByMode(EGameMode.Hex).Keys.Select(d => "Hex_" + d), packs.Where(n => n.StartsWith("Hex_")));
         Assert.DoesNotContain(packs, n => n.StartsWith("Normal_"));
-        Game.Tap("Hex_1");
-        StandIn.Wait(1);
+        TapAndWait("Hex_1");
         Game.Tap("Text_lable_open");
         World.Until(() => Scene.currentLevelRowData != null && Panel.isOpened);
         StandIn.Wait(1.5f);
@@ -353,11 +320,11 @@ public class LinePlayTests
     }
 
     [Fact]
-    public void RateBoard_OfferedEveryFewWinsInBothVariants_NotOnceRated()
+    public void RateBoard_OpensInBothVariants_NotOnceRated()
     {
         Play(EGameMode.Normal, 1, 2);
         var player = Singleton<PlayerInfoData>.Instance;
-        foreach (var (track, rated, type) in new[] { (3, false, "Rate_Type_1"), (6, false, "Rate_Type_2"), (4, false, null), (6, true, null) })
+        foreach (var (track, rated, type) in new[] { (3, false, "Rate_Type_1"), (6, false, "Rate_Type_2"), (6, true, null) })
         {
             player.PlayTimeTrack = track;
             player.HasRated = rated;

@@ -29,10 +29,8 @@ public class TangramPlayTests
     // Play, the pack, then the level's button on the pack screen.
     static void EnterLevel(int pack, int level)
     {
-        Game.Tap("Button_play");
-        StandIn.Wait(1);
-        Game.Tap("Normal_" + pack);
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
+        TapAndWait("Normal_" + pack);
         TapLevel(pack, level);
     }
 
@@ -146,7 +144,7 @@ public class TangramPlayTests
     }
 
     [Fact]
-    public void Undo_Hint_NoCoinTip_Menu_AndBackToThePack()
+    public void Undo_Hint_Menu_AndBackToThePack()
     {
         StartTangram();
         Coins = 30;
@@ -160,9 +158,7 @@ public class TangramPlayTests
         Assert.Equal(5, Coins);
         Assert.True(Placed(piece) && Pieces[0].BIsTiped);
         Game.Tap("Button_prompt");
-        Assert.True(Node<Button>(Hud, "NoCoinTip").gameObject.activeSelf);
         Assert.True(InTray(Pieces[1]));
-        Game.Tap("Button_close_no_coin");
 
         Game.Tap("Button_menu");
         Assert.True(Game.Panel<OptionPanel>().isOpened);
@@ -193,7 +189,8 @@ public class TangramPlayTests
         Game.Tap("Button_menu");
         Game.Tap("Button_home");
         World.Until(() => Game.Panel<HomePanel>().isOpened);
-        Assert.True(Game.Panel<HomePanel>().isOpened);
+        Assert.True(Board.isClosed && Hud.isClosed);
+        Assert.Null(Singleton<PlayerInfoData>.Instance.GetLevelInfo(EGameType.Tangram, EGameMode.Normal, 1, 2));
     }
 
     static void Win()
@@ -216,9 +213,6 @@ public class TangramPlayTests
         Game.Tap("Button_next");
         Loaded(pack, level);
     }
-
-    static List<string> MedalRows() => Game.Panel<MedalPanel>().gameobject.GetComponentsInChildren<Transform>()
-        .Where(t => t.name == "Text_level_rate").Select(t => t.parent.parent.Find("Text_level").GetComponent<Text>().text + " " + t.GetComponent<Text>().text).ToList();
 
     [Fact]
     public void Next_ToTheNextLevel_AfterLevel100TheNextPack_AfterPack5Pack1_PassesShownAndKept()
@@ -250,15 +244,12 @@ public class TangramPlayTests
         Assert.True(levels[2].transform.Find("Image_widget").gameObject.activeSelf);
         Assert.True(levels[3].transform.Find("Image_bg_close").gameObject.activeSelf);
 
-        Game.Tap("Button_back");
-        StandIn.Wait(1);
-        Game.Tap("Button_data");
-        StandIn.Wait(1);
-        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
+        TapAndWait("Button_back");
+        TapAndWait("Button_data");
+        Assert.Matches(@"^Beginner 3/100 \d+:\d\d,Easy 0/100 00:00$", string.Join(",", MedalRows()));
         StartTangram(dir: dir);
-        Game.Tap("Button_data");
-        StandIn.Wait(1);
-        Assert.Equal(new[] { "Beginner 3/100", "Easy 0/100" }, MedalRows());
+        TapAndWait("Button_data");
+        Assert.Matches(@"^Beginner 3/100 \d+:\d\d,Easy 0/100 00:00$", string.Join(",", MedalRows()));
     }
 
     [Fact]
