@@ -67,12 +67,13 @@ public class ConfigTests
         Game.Start(EGameType.Line, dir, assets);
         Assert.Equal(0, WatchGui().calls);
 
-        File.WriteAllText(assets + "/config.ini", "UPDATE_MODE=off\nFORCE_LANGUAGE=chinese\nCLEAN_CACHE=true\nTIME_SCALE=2\nWWW_SYNC_NUM=10\nSHOW_GUI=true\nno separator here");
+        File.WriteAllText(assets + "/config.ini", "UPDATE_MODE=off\nFORCE_LANGUAGE=chinese\nCLEAN_CACHE=true\nTIME_SCALE=2\nWWW_SYNC_NUM=500\nSHOW_GUI=true\nNO_SUCH_KEY=1\nno separator here");
         string log = World.Log(() => Game.Start(EGameType.Line, dir, assets));
         Assert.Contains("无效配置,no separator here", log);
+        Assert.Contains("配置解析失败", log);
         Assert.Contains("需要缓存资源", log);
         Assert.Equal(2f, Time.timeScale);
-        Assert.Equal(10, WEntry.instance.config.www_max_num);
+        Assert.Equal(100, WEntry.instance.config.www_max_num);
         Assert.True(WatchGui().calls > 0);
         Assert.Contains("开始游戏", Texts(Game.Panel<HomePanel>()));
         Game.Tap("Button_setting");

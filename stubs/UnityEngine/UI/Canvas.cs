@@ -85,7 +85,6 @@ namespace UnityEngine
         static void Walk(Transform tf, Camera cam, int layer, int order, bool blocks, Clip clip, List<Node> nodes)
         {
             if (!tf.gameObject.activeInHierarchy) return;
-            var canvas = tf.GetComponent<Canvas>();
             var group = tf.GetComponent<CanvasGroup>();
             if (group != null && group.enabled) blocks = (blocks || group.ignoreParentGroups) && group.blocksRaycasts;
             nodes.Add(new Node { tf = tf, cam = cam, key = ((long)layer << 32) + order + int.MaxValue / 2, blocks = blocks, clip = clip });
