@@ -2,14 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Threading;
 using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// config.ini keys, the asset update from a CDN folder, the cross-promotion icon on home.
+// config.ini keys, the asset update from a CDN served over http, the cross-promotion icon on home.
 public class ConfigTests
 {
     const string TextSheet = "assets/wxlsxassets/text.asset.bundle";
@@ -31,14 +34,51 @@ public class ConfigTests
         return StandIn.streamingAssetsPath;
     }
 
-    // A CDN folder copied from the pack, with its own config.ini, named by the local config.ini; returns its bundle root.
-    static string Cdn(string dir, string assets)
+    // Serves a folder over http on a free localhost port, as a CDN does, until disposed.
+    sealed class HttpCdn : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+        public readonly string url;
+
+        public HttpCdn(string folder)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            _listener.Prefixes.Add(url + "/");
+            _listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = _listener.GetContext();
+                        string file = folder + Uri.UnescapeDataString(c.Request.Url.AbsolutePath);
+                        c.Response.StatusCode = File.Exists(file) ? 200 : 404;
+                        if (c.Response.StatusCode == 200) c.Response.OutputStream.Write(File.ReadAllBytes(file));
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => _listener.Close();
+    }
+
+    // A CDN folder copied from the pack, with its own config.ini, served over http and named by the local
+    // config.ini; root is its bundle root.
+    static HttpCdn Cdn(string dir, string assets, out string root)
     {
         World.UseStreamingCopy(Path.Combine(dir, "cdn"));
         string cdn = StandIn.streamingAssetsPath;
         File.WriteAllText(cdn + "/android/config.ini", "// the CDN's keys\nSHOW_GUI=false");
-        File.WriteAllText(assets + "/config.ini", "UPDATE_MODE=request\nCDN=file://" + cdn);
-        return cdn + "/android/bundle_resources/";
+        var server = new HttpCdn(cdn);
+        File.WriteAllText(assets + "/config.ini", "UPDATE_MODE=request\nCDN=" + server.url);
+        root = cdn + "/android/bundle_resources/";
+        return server;
     }
 
     static string Md5(string file) => Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))).ToLower();
@@ -90,28 +130,30 @@ public class ConfigTests
     }
 
     [Fact]
-    public void Cdn_ANewerTextSheetIsFetchedAlone_AFileCdnKeepsThePackManifest_ASecondStartUsesTheCache()
+    public void Cdn_ANewerTextSheetIsFetchedAloneOverHttp_TheCdnManifestIsKept_ASecondStartUsesTheCache()
     {
-        string dir = World.Reset(), assets = Streaming(dir), cdn = Cdn(dir, assets);
-        ChangeBundle(cdn, TextSheet, "\"english\":\"Play\"}", "\"english\":\"Play Now\"}");
+        string dir = World.Reset(), assets = Streaming(dir);
+        using HttpCdn cdn = Cdn(dir, assets, out string root);
+        ChangeBundle(root, TextSheet, "\"english\":\"Play\"}", "\"english\":\"Play Now\"}");
 
         string log = World.Log(() => Game.Start(EGameType.Line, dir, assets));
-        Assert.Equal(1, Count(log, "需要缓存资源,url file://"));
-        Assert.Contains("需要缓存资源,url file://" + cdn + TextSheet, log);
-        Assert.Equal(1, PlayerPrefs.GetInt(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString()));
-        Assert.Contains("Play", Texts(Game.Panel<HomePanel>()));
+        Assert.Equal(1, Count(log, "需要缓存资源,url http://"));
+        Assert.Contains("需要缓存资源,url " + cdn.url + "/android/bundle_resources/" + TextSheet, log);
+        Assert.Equal(2, PlayerPrefs.GetInt(WPlayerPrefsKey.Valid_full_manifest_version_code.ToString()));
+        Assert.Contains("Play Now", Texts(Game.Panel<HomePanel>()));
 
         log = World.Log(() => Game.Start(EGameType.Line, dir, assets));
         Assert.DoesNotContain("需要缓存资源", log);
-        Assert.Contains("Play", Texts(Game.Panel<HomePanel>()));
+        Assert.Contains("Play Now", Texts(Game.Panel<HomePanel>()));
     }
 
     [Fact]
-    public void Cdn_LackingABundleOrMissing_IsRetriedWithoutEnd_TheStartStaysLoading()
+    public void Cdn_LackingABundleOrGone_IsRetriedWithoutEnd_TheStartStaysLoading()
     {
-        string dir = World.Reset(), assets = Streaming(dir), cdn = Cdn(dir, assets);
-        ChangeBundle(cdn, TextSheet, "\"english\":\"Play\"}", "\"english\":\"Play Now\"}");
-        File.Delete(cdn + TextSheet);
+        string dir = World.Reset(), assets = Streaming(dir);
+        using HttpCdn cdn = Cdn(dir, assets, out string root);
+        ChangeBundle(root, TextSheet, "\"english\":\"Play\"}", "\"english\":\"Play Now\"}");
+        File.Delete(root + TextSheet);
         foreach (string missing in new[] { TextSheet, "assets/version.asset.bundle" })
         {
             string log = World.Log(() =>
@@ -123,7 +165,7 @@ public class ConfigTests
             Assert.True(Count(log, "重新加载 " + missing) > 3);
             Assert.True(WEntry.instance.gameMachine.isInState<WCDNAssetsCacheState>());
             Assert.False(Game.Panel<HomePanel>().isOpened);
-            if (missing == TextSheet) Directory.Delete(Path.Combine(dir, "cdn"), true);
+            if (missing == TextSheet) cdn.Dispose();
         }
     }
 

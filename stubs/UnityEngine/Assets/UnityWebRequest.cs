@@ -1,7 +1,9 @@
-// Stand-in for the Unity engine, not Unity: UnityWebRequest over local files only (paths and file:// urls).
-// Any other url fails like an unreachable host. A request completes on the frame after Send.
+// Stand-in for the Unity engine, not Unity: UnityWebRequest over local files (paths and file:// urls) and
+// http(s) urls, fetched on the frame after Send, which waits for the answer. Any other url fails like an
+// unreachable host. A bundle with a valid hash is cached by file name and hash and then read from the cache.
 using System;
 using System.IO;
+using System.Net.Http;
 
 namespace UnityEngine.Networking
 {
@@ -14,6 +16,7 @@ namespace UnityEngine.Networking
         private bool _done;
         private string _error;
         private readonly DownloadHandler _handler;
+        private static readonly HttpClient _http = new HttpClient();
 
         private UnityWebRequest(string url, bool isBundle, Hash128 hash)
         {
@@ -53,18 +56,25 @@ namespace UnityEngine.Networking
         {
             if (_done || _sendFrame < 0 || Time.frameCount <= _sendFrame) return;
             _done = true;
-            string path = LocalPath(_url);
-            if (path == null) { _error = "Cannot resolve destination host"; return; }
-            string cached = _isBundle && _hash.isValid ? Caching.CachedFile(path, _hash) : null;
-            if (cached != null && File.Exists(cached)) path = cached;
+            string path = LocalPath(_url), text;
+            bool http = _url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || _url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
+            if (path == null && !http) { _error = "Cannot resolve destination host"; return; }
+            string cached = _isBundle && _hash.isValid ? Caching.CachedFile(_url, _hash) : null;
+            if (cached != null && File.Exists(cached)) text = File.ReadAllText(cached);
+            else if (http)
+            {
+                try { text = _http.GetStringAsync(_url).GetAwaiter().GetResult(); }
+                catch (HttpRequestException e) { _error = e.Message; return; }
+            }
             else if (!File.Exists(path)) { _error = "Cannot connect to destination host"; return; }
-            else if (cached != null)
+            else text = File.ReadAllText(path);
+            if (cached != null && !File.Exists(cached))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(cached));
-                File.Copy(path, cached, true);
+                File.WriteAllText(cached, text);
             }
-            _handler._text = File.ReadAllText(path);
-            _handler._source = Path.GetFullPath(LocalPath(_url));
+            _handler._text = text;
+            _handler._source = http ? _url : Path.GetFullPath(path);
         }
 
         internal static string LocalPath(string url)
