@@ -60,7 +60,8 @@ namespace UnityEngine.Networking
             bool http = _url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || _url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
             if (path == null && !http) { _error = "Cannot resolve destination host"; return; }
             string cached = _isBundle && _hash.isValid ? Caching.CachedFile(_url, _hash) : null;
-            if (cached != null && File.Exists(cached)) text = File.ReadAllText(cached);
+            bool inCache = cached != null && File.Exists(cached);
+            if (inCache) text = File.ReadAllText(cached);
             else if (http)
             {
                 try { text = _http.GetStringAsync(_url).GetAwaiter().GetResult(); }
@@ -68,7 +69,7 @@ namespace UnityEngine.Networking
             }
             else if (!File.Exists(path)) { _error = "Cannot connect to destination host"; return; }
             else text = File.ReadAllText(path);
-            if (cached != null && !File.Exists(cached))
+            if (cached != null && !inCache)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(cached));
                 File.WriteAllText(cached, text);
