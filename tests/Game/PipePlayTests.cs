@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using FenvaNix;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +13,7 @@ public class PipePlayTests
     static PipeGamingScene Scene => (PipeGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene;
     static PlayerInfoData Player => Singleton<PlayerInfoData>.Instance;
     static bool Tappable(WPanel panel, string node) => Node(panel, node).GetComponent<Button>().interactable;
+    static int Boards => ((List<ManagerBase>)typeof(PipeGamingScene).GetField("_mgrList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene)).Count;
 
     static List<Transform> Cells()
     {
@@ -180,6 +182,7 @@ public class PipePlayTests
         StandIn.Wait(2);
         Assert.Equal(normal.rotZ, Z(normal.pos));
         Assert.Equal(3, Scene.CurLevel);
+        Assert.Equal(1, Boards);
 
         Game.Tap("Button_menu");
         Game.Tap("Button_choose");

@@ -195,6 +195,7 @@ public class PipeItem : WPoolUIComponent
     public override void DoClean()
     {
         _sonPipeCellBaseList.Clear();
+        _correctTipRotZList.Clear();
         CurGridPos = Vector2.zero;
         SetPipeTipType(false);
         PipeBtn.interactable = true;

@@ -197,6 +197,7 @@ namespace FenvaNix
             {
                 mgr.DoClean();
             }
+            _mgrList.Clear();
             _startTime = 0;
             base.DoClean();
         }

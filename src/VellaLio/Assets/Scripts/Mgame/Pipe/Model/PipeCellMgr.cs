@@ -154,7 +154,7 @@ public class PipeCellMgr : ManagerBase
         List<PipeItem> randomPipeItemList = new List<PipeItem>();
         for (int i = 0; i < pipeItems.Count; i++)
         {
-            randomPipeItemList.Insert(Random.Range(0,i) , pipeItems[i]);
+            randomPipeItemList.Insert(Random.Range(0,i + 1) , pipeItems[i]);
         }
 
         return randomPipeItemList;
@@ -201,7 +201,7 @@ public class PipeCellMgr : ManagerBase
             }
         }
 
-        PipeDataInfo[,] rotateMatrix = new PipeDataInfo[col, row];
+        PipeDataInfo[,] rotateMatrix = new PipeDataInfo[row, col];
 
         for (int i = 0; i < row; i++)
         {
@@ -213,19 +213,20 @@ public class PipeCellMgr : ManagerBase
 
         List<Pipe_mapRowData> toRotDataRows = new List<Pipe_mapRowData>();
 
-        for (int i = 0; i < row; i++)
+        for (int i = 0; i < col; i++)
         {
-            for (int j = 0; j < col; j++)
+            for (int j = 0; j < row; j++)
             {
                 if (rotateMatrix[j, i] != null)
                 {
                     foreach (Pipe_mapRowData pipeMapRowData in rotateMatrix[j, i].PipDataList)
                     {
-                        Pipe_mapRowData pipeMapRowData1 = pipeMapRowData;
+                        Pipe_mapRowData pipeMapRowData1 = new Pipe_mapRowData { key = pipeMapRowData.key, level = pipeMapRowData.level, type = pipeMapRowData.type,
+                            rotZ = pipeMapRowData.rotZ, rotTip = pipeMapRowData.rotTip, color = pipeMapRowData.color };
                         pipeMapRowData1.pos = new Vector2(j, i);
                         pipeMapRowData1.rotZ -= 90;
                         pipeMapRowData1.rotTip -= 90;
-                        toRotDataRows.Add(pipeMapRowData);
+                        toRotDataRows.Add(pipeMapRowData1);
                     }
                 }
             }
@@ -332,6 +333,14 @@ public class PipeCellMgr : ManagerBase
                 OnBackStep(autoRefreshState, isUnique);
                 return;
             }
+            if (!isUnique)
+            {
+                //同一格子上还在转的先转完 否则相对旋转都从同一角度开始
+                foreach (PipeCellBase pipeCellBase in _pipeItemRotateStack.Peek().GetSonList())
+                {
+                    pipeCellBase.gameObject.transform.DOComplete();
+                }
+            }
             PipeRot(_pipeItemRotateStack.Pop(), 90);
             if (autoRefreshState)
             {
@@ -411,6 +420,8 @@ public class PipeCellMgr : ManagerBase
         _tempEndPipeList.Clear();
         _pipeItemRotateStack.Clear();
         _pipeItemList.Clear();
+        _sumPipeList.Clear();
+        _collider_Pipe_Dic.Clear();
     }
 
     public override void DoClean()

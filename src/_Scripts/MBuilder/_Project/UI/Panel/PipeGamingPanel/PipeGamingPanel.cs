@@ -83,6 +83,7 @@ namespace FenvaNix
 
                 _button_menu.interactable = true;
                 _button_backStep.interactable = true;
+                _button_prompt.interactable = Singleton<PlayerInfoData>.Instance.coin >= 25;
             }
             PipeCellBg.anchoredPosition = new Vector2(0f, 50);
             UpdateEDifficulty(MyDefine.CurGameMode, diff, level); 
