@@ -70,4 +70,18 @@ public class BootTests
         Assert.Contains("工程的资源版本大于当前安装包版本", log);
         Assert.False(Cached("assets/wxlsxassets/text.asset.bundle"));
     }
+
+    [Fact]
+    public void FirstLoadingPanelInTheScene_WithATextAndNoSlider_CountsTheBootTo100()
+    {
+        World.Reset();
+        var panel = new GameObject(WDefine.FIRST_LOADING_PANEL);
+        panel.transform.SetParent(new GameObject(WDefine.UI_CANVAS_NAME).transform);
+        var text = new GameObject("progress_text").AddComponent<UnityEngine.UI.Text>();
+        text.transform.SetParent(panel.transform);
+        string log = World.Log(() => World.Boot());
+
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal("100%", text.text);
+    }
 }

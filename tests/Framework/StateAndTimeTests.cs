@@ -51,6 +51,19 @@ public class StateAndTimeTests
     }
 
     [Fact]
+    public void Machine_ABranchEnteringAnotherInItsUpdate_EveryBranchStillUpdatesOnceThatFrame()
+    {
+        World.Reset();
+        WGameMachine m = World.Boot().gameMachine;
+        m.Enter<BranchState>();
+        m.Enter<OtherBranchState>();
+        m.GetState<BranchState>().onUpdate = () => m.Enter<LastBranchState>();
+        StandIn.Frame();
+        Assert.Equal(1, m.GetState<BranchState>().updates);
+        Assert.Equal(1, m.GetState<OtherBranchState>().updates);
+    }
+
+    [Fact]
     public void Machine_RefusedEntersReportFalseAFrameLater()
     {
         World.Reset();
@@ -68,7 +81,7 @@ public class StateAndTimeTests
     }
 
     [Fact]
-    public void LoadingState_DrivesALoaderBatchByBatchToOneThenEntersTheNextState()
+    public void LoadingState_DrivesALoaderBatchByBatchToOneThenEntersTheNextState_TheLoaderCanBeEnteredAgain()
     {
         World.Reset();
         WGameMachine m = World.Boot().gameMachine;
@@ -84,10 +97,15 @@ public class StateAndTimeTests
         Assert.IsType<TrunkState>(m.currentTrunkState);
         Assert.Equal(1f, loader.progress);
         Assert.Equal(1, loader.completes);
+
+        // the completed current loader, entered again by its type, loads again
+        Assert.True(WEntry.instance.GetManager<WSceneLoaderManager>().EnterLoading<TestLoader>());
+        StandIn.Wait(0.5f);
+        Assert.Equal(2, loader.completes);
     }
 
     [Fact]
-    public void CallBack_FiresOnceItsDelayHasPassed_ARemovedOneNever()
+    public void CallBack_FiresOnceItsDelayHasPassed_ARemovedOneNever_AnEventItQueuesRunsNextFrame()
     {
         World.Reset();
         World.Boot();
@@ -96,12 +114,16 @@ public class StateAndTimeTests
         bool removedFired = false;
         callbacks.AddCallBack(0.5f, a => got = a, "x", 1);
         callbacks.RemoveCallBack(callbacks.AddCallBack(0.5f, a => removedFired = true));
+        bool queuedFired = false;
+        callbacks.AddCallBack(0.5f, a => callbacks.AddEventList(new WCallBackEvent { eventFunc = b => queuedFired = true }));
 
         StandIn.Wait(0.45f);
         Assert.Null(got);
         StandIn.Wait(0.1f);
         Assert.Equal(new object[] { "x", 1 }, got);
         Assert.False(removedFired);
+        StandIn.Frame();
+        Assert.True(queuedFired);
     }
 
     [Fact]

@@ -37,14 +37,17 @@ public class TestMachine : WGameMachine
         RegistState(new TrunkState(this));
         RegistState(new OtherTrunkState(this));
         RegistState(new BranchState(this));
+        RegistState(new OtherBranchState(this));
+        RegistState(new LastBranchState(this));
     }
 }
 
 public abstract class TestState : WGameState
 {
     public int updates;
+    public Action onUpdate;
     public TestState(WGameMachine machine) : base(machine) { }
-    public override void DoUpdate() => updates++;
+    public override void DoUpdate() { updates++; onUpdate?.Invoke(); }
     public void Finish() => _statePhase = EStatePhase.Complete;
 }
 
@@ -61,6 +64,18 @@ public class OtherTrunkState : TestState
 public class BranchState : TestState
 {
     public BranchState(WGameMachine machine) : base(machine) { }
+    public override EStateLevel stateLevel => EStateLevel.Branch;
+}
+
+public class OtherBranchState : TestState
+{
+    public OtherBranchState(WGameMachine machine) : base(machine) { }
+    public override EStateLevel stateLevel => EStateLevel.Branch;
+}
+
+public class LastBranchState : TestState
+{
+    public LastBranchState(WGameMachine machine) : base(machine) { }
     public override EStateLevel stateLevel => EStateLevel.Branch;
 }
 

@@ -34,6 +34,24 @@ public class SettingsAndRateTests
     }
 
     [Fact]
+    public void Audio_ExceptTheWheelSound_PauseResumeAndStopTheMusic()
+    {
+        Game.Start(EGameType.Line, Game.Returning());
+        World.Until(() => Game.Playing("main_music"));
+        Audio.Play(10021);
+        World.Until(() => Game.Playing("wheel_spin"));
+
+        Audio.Pause(10021, true);
+        Assert.False(Game.Playing("main_music"));
+        Assert.True(Game.Playing("wheel_spin"));
+        Audio.Resume(10021, true);
+        Assert.True(Game.Playing("main_music"));
+        Audio.Stop(10021, true);
+        Assert.False(Game.Playing("main_music"));
+        Assert.True(Game.Playing("wheel_spin"));
+    }
+
+    [Fact]
     public void Rate_AStarOpensThanks_OnlyFourOrFiveOpenTheStore()
     {
         Game.Start(EGameType.Line, Game.Returning());

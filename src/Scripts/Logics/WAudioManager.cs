@@ -172,13 +172,17 @@ public class WAudioManager : WLogicManager
     /// <param name="except">是否通过配置ID进行暂停， 如果为true 则 configID 传入的 是排除之外的 需要暂停的音频Id</param>
     public void Pause(int configID, bool except = false)
     {
-        if (_single_music != null && _single_music.config != null && _single_music.config.key == configID)
+        if (!except && _single_music != null && _single_music.config != null && _single_music.config.key == configID)
         {
             _single_music.Pause();
             return;
         }
         if (except)
         {
+            if (_single_music != null && _single_music.config != null && _single_music.config.key != configID)
+            {
+                _single_music.Pause();
+            }
             foreach (var data in _playingSoundEffectDict)
             {
                 if (data.Key.key != configID)
@@ -211,13 +215,17 @@ public class WAudioManager : WLogicManager
     /// <param name="except">是否通过配置ID进行恢复， 如果为true 则 configID 传入的 是排除之外的 需要恢复的音频Id</param>
     public void Resume(int configID, bool except = false)
     {
-        if (_single_music != null && _single_music.config != null && _single_music.config.key == configID)
+        if (!except && _single_music != null && _single_music.config != null && _single_music.config.key == configID)
         {
             _single_music.Resume();
             return;
         }
         if (except)
         {
+            if (_single_music != null && _single_music.config != null && _single_music.config.key != configID)
+            {
+                _single_music.Resume();
+            }
             foreach (var data in _playingSoundEffectDict)
             {
                 if (data.Key.key != configID)
@@ -248,13 +256,17 @@ public class WAudioManager : WLogicManager
     /// </summary>
     public void Stop(int configID, bool except = false)
     {
-        if (_single_music != null && _single_music.config != null && _single_music.config.key == configID)
+        if (!except && _single_music != null && _single_music.config != null && _single_music.config.key == configID)
         {
             _single_music.Stop();
             return;
         }
         if (except)
         {
+            if (_single_music != null && _single_music.config != null && _single_music.config.key != configID)
+            {
+                _single_music.Stop();
+            }
             foreach (var data in _playingSoundEffectDict)
             {
                 if (data.Key.key != configID)

@@ -97,7 +97,7 @@ public class WCallBackManager:WLogicManager
                 }
             }
 
-            this._waitCompleteEventList.Clear();
+            this._waitCompleteEventList.RemoveRange(0, count);
         }
     }
 

@@ -227,6 +227,8 @@ public class WConfig
 
                 this._server_asset_root_path = string.Empty;
 
+                this._server_config_file_path = string.Empty;
+
                 this.cdn_url = value;
 
                 break;

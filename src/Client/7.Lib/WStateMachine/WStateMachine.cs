@@ -384,11 +384,11 @@ public abstract class WStateMachine:WLogicManager
         //遍历BranchStates
         for (int i = 0,max = this._branchStates.Count; i < max; i++)
         {
-            if (max != this._branchStates.Count)
+            if (max > this._branchStates.Count)
             {
                 i--;
-                max--;
             }
+            max = this._branchStates.Count;
 
             if (this._branchStates[i].statePhase == EStatePhase.Complete || this._branchStates[i].statePhase == EStatePhase.Break)
             {
@@ -421,11 +421,11 @@ public abstract class WStateMachine:WLogicManager
         //遍历BranchStates
         for (int i = 0, max = this._branchStates.Count; i < max; i++)
         {
-            if (max != this._branchStates.Count)
+            if (max > this._branchStates.Count)
             {
                 i--;
-                max--;
             }
+            max = this._branchStates.Count;
 
             if (this._branchStates[i].statePhase == EStatePhase.Doing)
             {
@@ -449,11 +449,11 @@ public abstract class WStateMachine:WLogicManager
         //遍历BranchStates
         for (int i = 0, max = this._branchStates.Count; i < max; i++)
         {
-            if (max != this._branchStates.Count)
+            if (max > this._branchStates.Count)
             {
                 i--;
-                max--;
             }
+            max = this._branchStates.Count;
 
             if (this._branchStates[i].statePhase == EStatePhase.Doing)
             {
@@ -477,11 +477,11 @@ public abstract class WStateMachine:WLogicManager
         //遍历BranchStates
         for (int i = 0, max = this._branchStates.Count; i < max; i++)
         {
-            if (max != this._branchStates.Count)
+            if (max > this._branchStates.Count)
             {
                 i--;
-                max--;
             }
+            max = this._branchStates.Count;
 
             if (this._branchStates[i].statePhase == EStatePhase.Doing)
             {

@@ -19,7 +19,7 @@ public class WSceneLoaderManager : WLogicManager
     public bool EnterLoading<T>(params System.Object[] args) where T : WMultBatchLoader, new()
     {
         WMultBatchLoader loader = WEntry.instance.GetLogic<T>();
-        if (loader != _currentLoader)
+        if (loader != _currentLoader || loader.progress == 1)
         {
             if (loader.Enter(args))
             {

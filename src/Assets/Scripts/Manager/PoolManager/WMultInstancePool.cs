@@ -50,7 +50,7 @@ public abstract class WMultInstancePool : WNoneInstancePool
         {
             if (_path2Asset.ContainsKey(shortPath) || shortPath == string.Empty)
             {
-                for (int i = 0, imax = _path2PreLoadCallBack[shortPath].Count; i < imax; i++)
+                for (int i = 0; i < _path2PreLoadCallBack[shortPath].Count; i++)
                 {
                     if (_path2PreLoadCallBack[shortPath][i] != null)
                     {
@@ -72,7 +72,7 @@ public abstract class WMultInstancePool : WNoneInstancePool
         {
             if (_path2Asset.TryGetValue(shortPath, out asset))
             {
-                for (int i = 0, imax = _path2GetObjectCallBack[shortPath].Count; i < imax; i++)
+                for (int i = 0; i < _path2GetObjectCallBack[shortPath].Count; i++)
                 {
                     getObjectCallBack = _path2GetObjectCallBack[shortPath][i];
                     args = _path2GetObjectCallBackParams[shortPath][i];

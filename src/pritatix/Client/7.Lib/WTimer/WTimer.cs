@@ -85,6 +85,8 @@ public class WTimer
     /// <param name="time">增加计时器时间 单位 - 秒</param>
     public void AddTimer(float time)
     {
+        _intervalTime += time;
+
         _expireTime += time;
     }
 

@@ -41,6 +41,12 @@ public class WUIComponent : WLogic
         WEntry.instance.config.onLanguageChange -= UpdateLanguage;
     }
 
+    public override void DoDestroy()
+    {
+        WEntry.instance.config.onLanguageChange -= UpdateLanguage;
+        base.DoDestroy();
+    }
+
     public virtual void UpdateLanguage(SystemLanguage currentLanguage = SystemLanguage.Unknown)
     {
     }

@@ -56,13 +56,14 @@ public class WBaseLoadingPanel : WPanel
                 _currentRate = 1;
             }
 
+            float value = Mathf.RoundToInt(_currentRate * 100) / 100f;
             if (_progress_bar != null)
             {
-                _progress_bar.value = Mathf.RoundToInt(_currentRate * 100) / 100f;
+                _progress_bar.value = value;
             }
             if (_progress_text != null)
             {
-                _progress_text.text = (_progress_bar.value * 100) + "%";
+                _progress_text.text = (value * 100) + "%";
             }
         }
     }

@@ -124,6 +124,7 @@ public abstract class WAssetsCacheState : WGameState
                 else
                 {
                     webRequest.Abort();
+                    webRequest.Dispose();
                 }
             }
             webRequest = null;

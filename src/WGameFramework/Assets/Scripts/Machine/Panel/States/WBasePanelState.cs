@@ -32,6 +32,7 @@ public abstract class WBasePanelState : WState
             this.wbasePanelMachine.wBasePanel.gameobject.SetActive(!(this is WBasePanelClosedState));
             this.wbasePanelMachine.wBasePanel.canvasGroup.interactable = false;
             this.wbasePanelMachine.wBasePanel.canvasGroup.blocksRaycasts = true;
+            this._doneTriggerParams = false;
             if (this._wbasePanelMachine.wBasePanel.wAnimator.animator.isActiveAndEnabled)
             {
                 if (!this._wbasePanelMachine.wBasePanel.wAnimator.isInState(this.triggerParams))

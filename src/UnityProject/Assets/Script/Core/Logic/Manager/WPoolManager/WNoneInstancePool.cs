@@ -19,7 +19,7 @@ public abstract class WNoneInstancePool : WBasePool
         {
             if (_path2Asset.ContainsKey(shortPath) || shortPath == string.Empty)
             {
-                for (int i = 0, cnt = _path2PreLoadCallBack[shortPath].Count; i < cnt; i++)
+                for (int i = 0; i < _path2PreLoadCallBack[shortPath].Count; i++)
                 {
                     if (_path2PreLoadCallBack[shortPath][i] != null)
                         _path2PreLoadCallBack[shortPath][i](shortPath, _path2PreLoadCallBackArgs[shortPath][i]);
@@ -34,7 +34,7 @@ public abstract class WNoneInstancePool : WBasePool
         {
             if (_path2Asset.ContainsKey(shortPath) || shortPath == string.Empty)
             {
-                for (int i = 0, cnt = _path2GetObjectCallBack[shortPath].Count; i < cnt; i++)
+                for (int i = 0; i < _path2GetObjectCallBack[shortPath].Count; i++)
                 {
                     if (_path2GetObjectCallBack[shortPath][i] != null)
                         _path2GetObjectCallBack[shortPath][i](shortPath, shortPath == string.Empty ? null : _path2Asset[shortPath], _path2GetObjectCallBackParams[shortPath][i]);
