@@ -27,6 +27,7 @@ public class MyTangramTest : MonoBehaviour
         Gizmos.DrawLine(points[points.Length - 1], points[0]);
 
 
+        if (resultPoints == null || resultPoints.Length < points.Length) return;
         Gizmos.color = Color.red;
         for (int i = 0; i < points.Length - 1; i++)
         {
@@ -39,7 +40,7 @@ public class MyTangramTest : MonoBehaviour
     {
         Vector2[] resultPoints = new Vector2[tangramPoints.Length];
         Vector2[] tangramDirArray = new Vector2[tangramPoints.Length];
-        float maxY = -1;
+        float maxY = float.MinValue;
         int maxYIndex = -1;
         for (int i = 0; i < tangramPoints.Length; i++)
         {
@@ -84,7 +85,7 @@ public class MyTangramTest : MonoBehaviour
             float angle = Vector2.SignedAngle(nextDir, -lastDir);
             float angleToRad = angle * Mathf.Deg2Rad;
 
-            resultPoints[i] = tangramPoints[i] + scaleDis / angleToRad * (-lastDir + nextDir).normalized;
+            resultPoints[i] = tangramPoints[i] + scaleDis / Mathf.Sin(angleToRad / 2f) * (-lastDir + nextDir).normalized;
         }
 
         return resultPoints;

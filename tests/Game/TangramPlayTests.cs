@@ -285,7 +285,7 @@ public class TangramPlayTests
     }
 
     [Fact]
-    public void Hint_SkipsPlacedPieces_AndClearsUndo_GuideLocksTheOtherPieces()
+    public void Hint_SkipsPlacedPieces_AndClearsUndo_GuideLocksTheOtherPieces_LeftMidStepItsTweensStop()
     {
         StartTangram();
         Enter(1, 50);
@@ -306,5 +306,12 @@ public class TangramPlayTests
         Assert.True(InTray(Pieces[1]));
         Place(Pieces[0]);
         Assert.True(Placed(Pieces[0]));
+
+        var finger = Node<Image>(Game.Panel<TangramGuidePanel>(), "Image_finger").rectTransform;
+        string log = World.Log(() => { Game.Tap("Button_back"); World.Until(() => Game.Panel<DifficultyPanel>().isOpened); StandIn.Wait(1); });
+        Vector2 at = finger.anchoredPosition;
+        StandIn.Wait(0.5f);
+        Assert.Equal(at, finger.anchoredPosition);
+        Assert.DoesNotContain("DOTween", log);
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         public Collider2D() { all.Add(this); }
 
         internal bool live => this != null && enabled && gameObject.activeInHierarchy;
+        public bool OverlapPoint(Vector2 point) { return live && Contains(point); }
         internal virtual List<Vector2[]> WorldPaths() { return new List<Vector2[]>(); }
 
         protected Vector2[] World(IList<Vector2> local)

@@ -204,7 +204,7 @@ namespace FenvaNix {
                     float item_x = item.GetMaxX();
                     resultMaxX = item_x > resultMaxX ? item_x : resultMaxX;
 
-                    if (i <= leftItemCnt)
+                    if (i < leftItemCnt)
                     {
                         resultTotalLength += item_x;
                     }
@@ -326,7 +326,7 @@ namespace FenvaNix {
                     return;
                 }
                 Vector2 result = new Vector2();
-                result = Input.touches[0].position;
+                result = Input.mousePosition;
 
                 Vector2 resultMousePos;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(WEntry.instance.GetManager<UIManager>().canvas.transform as RectTransform, result, WEntry.instance.GetManager<UIManager>().canvas.worldCamera, out resultMousePos);
@@ -359,7 +359,7 @@ namespace FenvaNix {
             Camera camera = WEntry.instance.GetManager<UIManager>().camera;
             
             Vector2 result = new Vector2();
-            result = Input.touches[0].position;
+            result = Input.mousePosition;
                 
             var hit = Physics2D.Raycast(camera.ScreenToWorldPoint(result), Vector2.zero);
             if (hit.collider != null)

@@ -20,8 +20,8 @@ public class ImagePlus : UnityEngine.UI.Image {
         point.z = transform.position.z;
         Vector3 pos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, point.z);
         Vector3 v = eventCamera.ScreenToWorldPoint(pos);
-        RaycastHit2D hit = Physics2D.Raycast(v, eventCamera.transform.forward);
-        if(hit) {//射线射入物体
+        bool hit = polygonClollider2D.OverlapPoint(v);
+        if(hit) {//点落入多边形
             res = true;
         }else {//空气
             

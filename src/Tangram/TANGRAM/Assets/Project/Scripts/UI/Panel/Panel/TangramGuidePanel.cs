@@ -129,6 +129,8 @@ namespace FenvaNix
 
         public void ResetFinger()
         {
+            if (_fingerDragTween!=null) _fingerDragTween.Kill(false);
+            if (_colorFadeTween!=null) _colorFadeTween.Kill(false);
             _fingerImage.rectTransform.SetParent(_selfPanel);
             _fingerImage.gameObject.SetActive(false);
 
