@@ -1,17 +1,22 @@
+using System.Linq;
 using FenvaNix;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SettingsAndRateTests
 {
     static WAudioManager Audio => WEntry.instance.GetManager<WAudioManager>();
 
+    // The language list, built with the panels at the start, marks the current language (English here).
     [Fact]
-    public void Settings_SwitchesChangeAndKeepTheVolumes_BackReturnsHome()
+    public void Settings_SwitchesChangeAndKeepTheVolumes_BackReturnsHome_LanguageListMarksTheCurrent()
     {
         string dir = Game.Returning();
         Game.Start(EGameType.Line, dir);
         StandIn.Wait(1);
+        var languages = Game.Node(Game.Panel<LanguagePanel>(), "Content").GetComponentsInChildren<Toggle>(true);
+        Assert.Equal(new[] { false, true }, languages.Select(t => t.isOn));
         Game.Tap("Button_setting");
         Assert.True(Game.Panel<SettingPanel>().isOpened);
         Assert.False(Game.Panel<HomePanel>().isOpened);

@@ -16,7 +16,8 @@ namespace FenvaNix
                 center += renderer.bounds.center;
             }
 
-            center /= renderers.Length;
+            if (renderers.Length > 0)
+                center /= renderers.Length;
             Bounds bounds = new Bounds(center, Vector3.zero);
             foreach (Renderer renderer in renderers)
             {

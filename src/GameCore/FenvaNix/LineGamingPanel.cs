@@ -32,7 +32,7 @@ namespace FenvaNix
             LineGamingScene gamingScene = WEntry.instance.GetManager<WSceneManager>().currentScene as LineGamingScene;
             if (gamingScene != null)
             {
-                MagicSingleton<MagicSdk>.Instance.onEvent("use_back", MyTools.GetSDKLevelInfo(gamingScene.currentLevelRowData.difficulty, gamingScene.currentLevelRowData.index, EGameMode.Normal));
+                MagicSingleton<MagicSdk>.Instance.onEvent("use_back", MyTools.GetSDKLevelInfo(gamingScene.currentLevelRowData.difficulty, gamingScene.currentLevelRowData.index, MyDefine.CurGameMode));
                 gamingScene.Revoke();
             }
         }
@@ -44,7 +44,7 @@ namespace FenvaNix
                 LineGamingScene gamingScene = WEntry.instance.GetManager<WSceneManager>().currentScene as LineGamingScene;
                 if (gamingScene != null)
                 {
-                    MagicSingleton<MagicSdk>.Instance.onEvent("use_hint", MyTools.GetSDKLevelInfo(gamingScene.currentLevelRowData.difficulty, gamingScene.currentLevelRowData.index, EGameMode.Normal));
+                    MagicSingleton<MagicSdk>.Instance.onEvent("use_hint", MyTools.GetSDKLevelInfo(gamingScene.currentLevelRowData.difficulty, gamingScene.currentLevelRowData.index, MyDefine.CurGameMode));
                     gamingScene.Hint();
                     Singleton<PlayerInfoData>.Instance.coin -= 25;
                     RefreshGold(Singleton<PlayerInfoData>.Instance.coin, true);

@@ -58,17 +58,21 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => _isOn;
-            set
+            set => Set(value, true);
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        void Set(bool value, bool sendCallback)
+        {
+            if (_isOn == value) return;
+            _isOn = value;
+            if (_group != null && _group.isActiveAndEnabled && IsActive() && (_isOn || (!_group.AnyTogglesOn() && !_group.allowSwitchOff)))
             {
-                if (_isOn == value) return;
-                _isOn = value;
-                if (_group != null && _group.isActiveAndEnabled && IsActive() && (_isOn || (!_group.AnyTogglesOn() && !_group.allowSwitchOff)))
-                {
-                    _isOn = true;
-                    _group.NotifyToggleOn(this);
-                }
-                onValueChanged.Invoke(_isOn);
+                _isOn = true;
+                _group.NotifyToggleOn(this, sendCallback);
             }
+            if (sendCallback) onValueChanged.Invoke(_isOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -86,9 +90,14 @@ namespace UnityEngine.UI
         public void UnregisterToggle(Toggle toggle) { _toggles.Remove(toggle); }
         public bool AnyTogglesOn() { return _toggles.Exists(t => t.isOn); }
 
-        public void NotifyToggleOn(Toggle toggle)
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
-            foreach (var t in _toggles.ToArray()) if (t != toggle) t.isOn = false;
+            foreach (var t in _toggles.ToArray())
+                if (t != toggle)
+                {
+                    if (sendCallback) t.isOn = false;
+                    else t.SetIsOnWithoutNotify(false);
+                }
         }
 
         public void SetAllTogglesOff()

@@ -337,8 +337,8 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
     public bool UpdateLevelInfo(EGameType gameType, EGameMode gameMode, int eDiff, int levelIndex, float passTimes)
     {
         bool passed = true;
-        GameTypeMode gameTypeMode = new GameTypeMode(gameType, MyDefine.CurGameMode);
-        LevelInfoData levelInfo = GetLevelInfo(gameType, MyDefine.CurGameMode, eDiff, levelIndex);
+        GameTypeMode gameTypeMode = new GameTypeMode(gameType, gameMode);
+        LevelInfoData levelInfo = GetLevelInfo(gameType, gameMode, eDiff, levelIndex);
         if (levelInfo == null)
         {
             levelInfo = new LevelInfoData(gameTypeMode.GameType, gameMode, eDiff, levelIndex, passTimes);

@@ -144,6 +144,7 @@ public class ItemIconComponent : WPoolUIComponent
 
     public void ShowIcon()
     {
+        _button_icon.gameObject.transform.localPosition = Vector3.zero;
         if (Singleton<PlayerInfoData>.Instance.HasClickFlowGuideBtn == 0)
         {
             _award.gameObject.SetActive(true);

@@ -120,7 +120,7 @@ namespace FenvaNix
         public static string GetSDKLevelInfo(int difficulty, int level, EGameMode gameMode = EGameMode.Normal)
         {
             string prefixStr = string.Empty;
-            switch (MyDefine.CurGameMode)
+            switch (gameMode)
             {
                 case EGameMode.Normal:
                     prefixStr = "Level_";
@@ -252,7 +252,7 @@ namespace FenvaNix
 			List<T> newList = new List<T>(); 
 			foreach (T item in ListT) 
 			{ 
-				newList.Insert(random.Next(newList.Count), item); 
+				newList.Insert(random.Next(newList.Count + 1), item); 
 			} 
 			return newList; 
 		}
@@ -330,7 +330,7 @@ namespace FenvaNix
         {
             for (int i = 0; i < inputList.Count; i++)
             {
-                outputList.Insert(UnityEngine.Random.Range(0, outputList.Count - 1), inputList[i]);
+                outputList.Insert(UnityEngine.Random.Range(0, outputList.Count + 1), inputList[i]);
             }
         }
 

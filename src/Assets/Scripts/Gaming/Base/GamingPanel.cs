@@ -328,12 +328,15 @@ namespace FenvaNix
 			_clickBtnAdRecently = true;
 			if (MagicSingleton<MagicSdk>.Instance.HasVideo())
 			{
+				MagicSingleton<MagicAndroidSDK>.Instance.SetVideoCallBack(delegate()
+				{
+					PlayerInfoData.Instance.WatchVideoCount--;
+					PlayerInfoData.Instance.coin += 25;
+					WEntry.instance.GetManager<WAudioManager>().Play(10006);
+					RefreshGold(PlayerInfoData.Instance.coin, true);
+					RefreshVideoBtnState();
+				}, null);
 				MagicSingleton<MagicSdk>.Instance.ShowVideo();
-				PlayerInfoData.Instance.WatchVideoCount--;
-				PlayerInfoData.Instance.coin += 25;
-				WEntry.instance.GetManager<WAudioManager>().Play(10006);
-				RefreshGold(PlayerInfoData.Instance.coin, true);
-				RefreshVideoBtnState();
 			}
 
 			DOVirtual.DelayedCall(1, delegate()

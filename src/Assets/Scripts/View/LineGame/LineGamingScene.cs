@@ -240,7 +240,7 @@ namespace FenvaNix
             {
                 if (_currentLevelRowData != null)
                 {
-                    GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, EGameMode.Normal));
+                    GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, MyDefine.CurGameMode));
                 }
             }
             _currentLevelRowData = null;
@@ -610,7 +610,7 @@ namespace FenvaNix
             {
                 isFirstPass = PlayerInfoData.Instance.UpdateLevelInfo(EGameType.Line, MyDefine.CurGameMode, _currentLevelRowData.difficulty, _currentLevelRowData.index, time);
             }
-            GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, EGameMode.Normal));
+            GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, MyDefine.CurGameMode));
             CellParent.DOMoveX(-15f, 0.6f).SetEase(Ease.Linear);
             WEntry.instance.GetManager<UIManager>().GetPanel<LineGamingPanel>().BeginBottomAnimation(false);
             DOVirtual.DelayedCall(0.4f, () =>
@@ -676,7 +676,7 @@ namespace FenvaNix
             if (levelData != null && _currentLevelRowData != levelData)
             {
                 _currentLevelRowData = levelData;
-                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, EGameMode.Normal));
+                GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, MyDefine.CurGameMode));
                 CleanPass();
                 CellParent.localPosition = Vector3.zero;
                 _allMapCellArray = new LineCell[(int)Mathf.CeilToInt(_currentLevelRowData.row2column.x), (int)Mathf.CeilToInt(_currentLevelRowData.row2column.y)];

@@ -201,9 +201,9 @@ namespace FenvaNix
                 MyTools.DoClickScale(_button_ad_spin.gameObject, null, true);
                 if (MagicSingleton<MagicSdk>.Instance.HasVideo())
                 {
+                    MagicSingleton<MagicAndroidSDK>.Instance.SetVideoCallBack(() => { RotateDial(_button_ad_spin, false); }, null);
                     MagicSingleton<MagicSdk>.Instance.ShowVideo();
                 }
-                RotateDial(_button_ad_spin, false);
             });
             _button_close.onClick.AddListener(() =>
             {
@@ -552,7 +552,7 @@ namespace FenvaNix
             btn.interactable = false;
             _button_close.interactable = false;
 
-            var rate = UnityEngine.Random.Range(1, 100);
+            var rate = UnityEngine.Random.Range(1, 101);
             DialRowData dialRowData = null;
 
             var tmpRate = 0;

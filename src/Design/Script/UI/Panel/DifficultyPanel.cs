@@ -177,6 +177,7 @@ namespace FenvaNix
             if (_currentComponent != null && _currentComponent.isOpen)
             {
                 _currentComponent.ChangeState();
+                _currentComponent = null;
                 //如果不是第一次，关闭六边形
                 _scrollRect_hex.content.DOLocalMoveY(0, 0.01f);
             }
@@ -219,6 +220,7 @@ namespace FenvaNix
             if (_currentComponent != null && _currentComponent.isOpen)
             {
                 _currentComponent.ChangeState();
+                _currentComponent = null;
                 _scrollRect_normal.content.DOLocalMoveY(0, 0.01f);
             }
 

@@ -18,6 +18,7 @@ namespace FenvaNix
 
         private int _eDifficulty;
         private EGameType _eGameType;
+        private System.Action<GameTypeMode, int, int, float> _onLevelInfoChange;
 
         public MedalComponent(Transform parent, SkinColor color, int difficulty, string diffTitle) : base("medal_component", parent)
         {
@@ -32,7 +33,7 @@ namespace FenvaNix
             _image_time_bg = GetComponentInNode<Image>("Image_time_bg");
             _image_badge_light = GetComponentInNode<Image>("Image_badge_light");
             _image_badge_dark = GetComponentInNode<Image>("Image_badge_dark");
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (GameTypeMode arg1, int arg2, int arg3, float arg4) => {
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += _onLevelInfoChange = (GameTypeMode arg1, int arg2, int arg3, float arg4) => {
                  if (gameObject.activeInHierarchy && arg1.GameType == MyDefine.CurGameType && arg1.GameMode == MyDefine.CurGameMode)
                     RefreshData(arg1.GameType, arg1.GameMode);
             };
@@ -59,6 +60,7 @@ namespace FenvaNix
         }
         public override void DoDestroy()
         {
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange -= _onLevelInfoChange;
             base.DoDestroy();
         }
 

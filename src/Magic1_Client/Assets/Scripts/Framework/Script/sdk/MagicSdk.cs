@@ -15,6 +15,7 @@ public class MagicSdk : MagicSingleton<MagicSdk>
     private int _nativeHeight;
     private int _nativeX;
     private int _nativeY;
+    private string _nativePage;
     private string _toastData;
     private AndroidJavaObject _context;
 
@@ -151,6 +152,7 @@ public class MagicSdk : MagicSingleton<MagicSdk>
         _nativeHeight = height;
         _nativeX = x;
         _nativeY = y;
+        _nativePage = page;
 
         if (activity != null)
             activity.Call("runOnUiThread", new AndroidJavaRunnable(_ShowNative));
@@ -158,7 +160,7 @@ public class MagicSdk : MagicSingleton<MagicSdk>
 
     private void _ShowNative()
     {
-        SafeCall("showNative", activity, _nativeWidth, _nativeHeight, _nativeX, _nativeY, "main");
+        SafeCall("showNative", activity, _nativeWidth, _nativeHeight, _nativeX, _nativeY, _nativePage);
     }
 
     public void HideNative()
@@ -418,14 +420,15 @@ public class MagicSdk : MagicSingleton<MagicSdk>
                 _toastData = data;
             }
 
-            activity.Call("runOnUiThread", new AndroidJavaRunnable(_showToast));
+            string toastData = _toastData;
+            activity.Call("runOnUiThread", new AndroidJavaRunnable(() => _showToast(toastData)));
         }
     }
 
-    private void _showToast()
+    private void _showToast(string toastData)
     {
         AndroidJavaClass Toast = new AndroidJavaClass("android.widget.Toast");
-        AndroidJavaObject javaString = new AndroidJavaObject("java.lang.String", _toastData);
+        AndroidJavaObject javaString = new AndroidJavaObject("java.lang.String", toastData);
         AndroidJavaObject javaObject = Toast.CallStatic<AndroidJavaObject>("makeText", _context, javaString, Toast.GetStatic<int>("LENGTH_SHORT"));
         javaObject.Call("show");
     }

@@ -26,6 +26,7 @@ namespace FenvaNix
         private Text _home_text;
 
         private RectTransform _bgTransform;
+        private System.Action<GameObject> _onContinueClick, _onRestartClick, _onChooseClick, _onHomeClick;
         #endregion
 
         #region 基类方法
@@ -42,28 +43,28 @@ namespace FenvaNix
             WEventTriggerListener.Get(_close_btn.gameObject).onClick += OnClickBtn;
 
             _continue_btn = this.GetComponentInNode<Button>("Button_continue");
-            WEventTriggerListener.Get(_continue_btn.gameObject).onClick += (go) =>
+            WEventTriggerListener.Get(_continue_btn.gameObject).onClick += _onContinueClick = (go) =>
             {
                 MyTools.DoClickScale(go.gameObject, () => { OnClickBtn(go); }, false);
             };
             _continue_text = _continue_btn.transform.Find("Text_lable").GetComponent<Text>();
 
             _restart_btn = this.GetComponentInNode<Button>("Button_restart");
-            WEventTriggerListener.Get(_restart_btn.gameObject).onClick += (go) =>
+            WEventTriggerListener.Get(_restart_btn.gameObject).onClick += _onRestartClick = (go) =>
             {
                 MyTools.DoClickScale(go.gameObject, () => { OnClickBtn(go); }, true);
             };
             _restart_text = _restart_btn.transform.Find("Text_lable").GetComponent<Text>();
 
             _choose_btn = this.GetComponentInNode<Button>("Button_choose");
-            WEventTriggerListener.Get(_choose_btn.gameObject).onClick += (go) =>
+            WEventTriggerListener.Get(_choose_btn.gameObject).onClick += _onChooseClick = (go) =>
             {
                 MyTools.DoClickScale(go.gameObject, () => { OnClickBtn(go); }, true);
             };
             _choose_text = _choose_btn.transform.Find("Text_lable").GetComponent<Text>();
 
             _home_btn = this.GetComponentInNode<Button>("Button_home");
-            WEventTriggerListener.Get(_home_btn.gameObject).onClick += (go) =>
+            WEventTriggerListener.Get(_home_btn.gameObject).onClick += _onHomeClick = (go) =>
             {
                 MyTools.DoClickScale(go.gameObject, () => { OnClickBtn(go); }, false);
             };
@@ -79,10 +80,10 @@ namespace FenvaNix
             if (gameobject != null)
             {
                 WEventTriggerListener.Get(_close_btn.gameObject).onClick -= OnClickBtn;
-                WEventTriggerListener.Get(_continue_btn.gameObject).onClick -= OnClickBtn;
-                WEventTriggerListener.Get(_restart_btn.gameObject).onClick -= OnClickBtn;
-                WEventTriggerListener.Get(_choose_btn.gameObject).onClick -= OnClickBtn;
-                WEventTriggerListener.Get(_home_btn.gameObject).onClick -= OnClickBtn;
+                WEventTriggerListener.Get(_continue_btn.gameObject).onClick -= _onContinueClick;
+                WEventTriggerListener.Get(_restart_btn.gameObject).onClick -= _onRestartClick;
+                WEventTriggerListener.Get(_choose_btn.gameObject).onClick -= _onChooseClick;
+                WEventTriggerListener.Get(_home_btn.gameObject).onClick -= _onHomeClick;
             }
         }
 
@@ -189,8 +190,8 @@ namespace FenvaNix
                             int diff = (int)lgs.currentLevelRowData.difficulty;
                             int level = lgs.currentLevelRowData.index;
                             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, MyTools.GetSDKLevelInfo(diff,
-                                 level, EGameMode.Normal));
-                            MagicSingleton<MagicSdk>.Instance.onEvent("use_restart", MyTools.GetSDKLevelInfo(diff, level, EGameMode.Normal));
+                                 level, MyDefine.CurGameMode));
+                            MagicSingleton<MagicSdk>.Instance.onEvent("use_restart", MyTools.GetSDKLevelInfo(diff, level, MyDefine.CurGameMode));
                         }
                     }
                     break;

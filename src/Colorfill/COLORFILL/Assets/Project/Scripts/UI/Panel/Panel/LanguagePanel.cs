@@ -40,6 +40,7 @@ namespace FenvaNix
 
             if (_langeuage2componentDict.ContainsKey(WEntry.instance.config.currentLanguage))
             {
+                _langeuage2componentDict[WEntry.instance.config.currentLanguage].toggle.SetIsOnWithoutNotify(true);
                 _tog_group.NotifyToggleOn(_langeuage2componentDict[WEntry.instance.config.currentLanguage].toggle);
             }
             else
