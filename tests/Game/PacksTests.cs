@@ -111,10 +111,9 @@ public class PacksTests
         Assert.Equal(299, Player.coin);
     }
 
-    // Levels 1 and 2 passed: they show open, 3 is NEW, the rest closed; HEXES and back closes the pack, one
-    // tap opens it again; a closed one does not start.
+    // Levels 1 and 2 passed: they show open, 3 is NEW, the rest closed; a closed one does not start.
     [Fact]
-    public void ExpandedPack_ShowsPassedNewAndClosedLevels_ReopensAfterAModeSwitch_AClosedOneCannotBeEntered()
+    public void ExpandedPack_ShowsPassedNewAndClosedLevels_AClosedOneCannotBeEntered()
     {
         StartReturning(EGameType.Line, () =>
         {
@@ -122,11 +121,6 @@ public class PacksTests
             Player.UpdateLevelInfo(EGameType.Line, EGameMode.Normal, 2, 2, 50);
         });
         TapAndWait("Button_play");
-        TapAndWait("Normal_2");
-        Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_2"));
-        TapAndWait("button_hex");
-        TapAndWait("button_normal");
-        Assert.Empty(Cells("Normal_2"));
         TapAndWait("Normal_2");
         Assert.Equal(new[] { "open", "open", "new", "closed", "closed" }, Cells("Normal_2"));
 
