@@ -68,8 +68,8 @@ namespace FenvaNix
                 if (levelData != null)
                 {
                     Vector3 totalwh = Vector3.zero;
-                    totalwh.x = (levelData.width2height.x * levelData.row2column.x) / 2 - levelData.width2height.x / 2;
-                    totalwh.y = (levelData.width2height.y * levelData.row2column.y) / 2 - levelData.width2height.y / 2;
+                    totalwh.x = (levelData.width2height.x * levelData.row2column.y) / 2 - levelData.width2height.x / 2;
+                    totalwh.y = (levelData.width2height.y * levelData.row2column.x) / 2 - levelData.width2height.y / 2;
                     float hexWidth = 1.308526f;
                     float oddOffsetY = 0.75f;
                     this.transform.position = new Vector3(-totalwh.x + hexWidth * column, totalwh.y - row * HEX_HEIGHT + (column % 2 == 1 ? oddOffsetY : 0), 0);

@@ -28,6 +28,8 @@ public static class Game
     {
         typeof(Singleton<PlayerInfoData>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DifficultyPanel.Key2BigLevelDict = null;
+        foreach (string f in new[] { "_normal_diff2levelDataListDict", "_hex_diff2levelDataListDict" })
+            ((System.Collections.IDictionary)typeof(LineGamingScene).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     // A fresh folder holding a player past the first-play guides (they hold the home buttons), today's wheel spun.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using FenvaNix;
 using UnityEngine;
@@ -360,6 +361,40 @@ public class LinePlayTests
             StandIn.Wait(2);
         }
     }
+
+    // A pack copy whose Beginner 2 of both modes has 3 rows of 4 (cell = row * 4 + column): A 0,4,8,9  B 1,2,3,7  C 5,6,10,11
+    [Fact]
+    public void NonSquareBoard_IsFramedAndCentred_DrawnRestartedWonAndLeft()
+    {
+        string dir = Game.Returning();
+        World.UseStreamingCopy(dir);
+        foreach (string sheet in new[] { "line_level", "line_level_hexes" })
+        {
+            string file = World.PackRoot + "assets/wxlsxassets/" + sheet + ".asset.bundle", old = Md5(file);
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"index\":2,\"row2column\":{\"x\":3,\"y\":3}", "\"index\":2,\"row2column\":{\"x\":3,\"y\":4}")
+                .Replace("[{\"list\":[0,3,6]},{\"list\":[7,4,1]},{\"list\":[2,5,8]}]", "[{\"list\":[0,4,8,9]},{\"list\":[1,2,3,7]},{\"list\":[5,6,10,11]}]"));
+            File.WriteAllText(World.PackRoot + "bundle_resources", File.ReadAllText(World.PackRoot + "bundle_resources").Replace(old, Md5(file)));
+        }
+        Game.Start(EGameType.Line, dir, StandIn.streamingAssetsPath);
+        Enter(EGameMode.Normal, 1, 2);
+        var frame = Scene.CellParent.Find("CellBg").GetComponent<SpriteRenderer>().size;
+        Assert.True(frame.x > frame.y);
+        Draw(1, 2, 3);
+        Game.Tap("Button_menu");
+        Game.Tap("Button_restart");
+        Assert.Equal(new[] { 3 }, Line(3));
+        DrawSolution();
+        Assert.True(Scene.IsPass);
+        WaitForResult();
+        Game.Tap("Button_next");
+        Assert.Equal(15, Scene.GetCell(15).index);
+
+        Enter(EGameMode.Hex, 1, 2);
+        var xs = Enumerable.Range(0, 12).Select(i => Scene.GetCell(i).transform.position.x).ToList();
+        Assert.Equal(0, xs.Min() + xs.Max(), 3);
+    }
+
+    static string Md5(string file) => System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).ToLower();
 
     [Fact]
     public void ResultIcon_TapOpensTheResultLink()

@@ -59,7 +59,7 @@ public class HexModeGuide : IWeakGuide
         _curGuideStep--;
         if (_guideFinger != null)
         {
-            if (_curGuideStep + 1 > _fingerGuidePosArray.Length)
+            if (_curGuideStep < 0 || _curGuideStep + 1 > _fingerGuidePosArray.Length)
             {
                 EndGuide();
             }

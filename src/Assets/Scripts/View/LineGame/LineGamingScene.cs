@@ -753,7 +753,7 @@ namespace FenvaNix
                 {
                     _cellBgRender.enabled = true;
                     float paddingHeight = 0.2f;
-                    _cellBgRender.size = new Vector2(_currentLevelRowData.width2height.x * _currentLevelRowData.row2column.x + 0.06f + paddingHeight, _currentLevelRowData.width2height.y * _currentLevelRowData.row2column.y + 0.06f + paddingHeight);
+                    _cellBgRender.size = new Vector2(_currentLevelRowData.width2height.x * _currentLevelRowData.row2column.y + 0.06f + paddingHeight, _currentLevelRowData.width2height.y * _currentLevelRowData.row2column.x + 0.06f + paddingHeight);
 
                     _cellBgRender.transform.position = MyDefine.Line_Map_Offset;
                 }
@@ -805,9 +805,9 @@ namespace FenvaNix
             if (_allMapCellArray != null)
             {
 
-                for (int i = 0; i < _allMapCellArray.GetLength(1); i++)
+                for (int i = 0; i < _allMapCellArray.GetLength(0); i++)
                 {
-                    for (int j = 0; j < _allMapCellArray.GetLength(0); j++)
+                    for (int j = 0; j < _allMapCellArray.GetLength(1); j++)
                     {
                         if (!_allMapCellArray[i, j].isDestroyed)
                             _allMapCellArray[i, j].DoDestroy();
@@ -830,9 +830,9 @@ namespace FenvaNix
         {
             if (_allMapCellArray != null && _allMapCellArray.Length > 0)
             {
-                for (int i = 0; i < _allMapCellArray.GetLength(1); i++)
+                for (int i = 0; i < _allMapCellArray.GetLength(0); i++)
                 {
-                    for (int j = 0; j < _allMapCellArray.GetLength(0); j++)
+                    for (int j = 0; j < _allMapCellArray.GetLength(1); j++)
                     {
                         _allMapCellArray[i, j].DoSkinScale();
                     }
@@ -860,9 +860,9 @@ namespace FenvaNix
             _allHintCellType.Clear();
             if (_allMapCellArray != null)
             {
-                for (int i = 0; i < _allMapCellArray.GetLength(1); i++)
+                for (int i = 0; i < _allMapCellArray.GetLength(0); i++)
                 {
-                    for (int j = 0; j < _allMapCellArray.GetLength(0); j++)
+                    for (int j = 0; j < _allMapCellArray.GetLength(1); j++)
                     {
                         _allMapCellArray[i, j].preCell = null;
                         _allMapCellArray[i, j].nextCell = null;
@@ -927,7 +927,7 @@ namespace FenvaNix
             {
                 if (_allMapCellArray != null)
                 {
-                    var count = _allMapCellArray.GetLength(0);
+                    var count = _allMapCellArray.GetLength(1);
                     return GetCell(Mathf.FloorToInt(index / count), index % count);
                 }
             }
@@ -954,9 +954,9 @@ namespace FenvaNix
         /// <returns></returns>
         public LineCell GetCell(int row, int column)
         {
-            if (column >= 0 && _allMapCellArray.GetLength(0) > column)
+            if (column >= 0 && _allMapCellArray.GetLength(1) > column)
             {
-                if (row >= 0 && _allMapCellArray.GetLength(1) > row)
+                if (row >= 0 && _allMapCellArray.GetLength(0) > row)
                 {
                     return _allMapCellArray[row, column];
                 }
@@ -1326,7 +1326,7 @@ namespace FenvaNix
                 LineCell targetCell = openList[0];
                 for (int i = 0, max = openList.Count; i < max; i++)
                 {
-                    if (openList[i].fCost <= targetCell.fCost && openList[i].hCost < targetCell.hCost)
+                    if (openList[i].fCost < targetCell.fCost || (openList[i].fCost == targetCell.fCost && openList[i].hCost < targetCell.hCost))
                     {
 
                         targetCell = openList[i];
@@ -1415,9 +1415,9 @@ namespace FenvaNix
         private void PlayCreateCellAnimation()
         {
             var list = new List<Transform>();
-            for (int i = 0; i < _allMapCellArray.GetLength(1); i++)
+            for (int i = 0; i < _allMapCellArray.GetLength(0); i++)
             {
-                for (int j = 0; j < _allMapCellArray.GetLength(0); j++)
+                for (int j = 0; j < _allMapCellArray.GetLength(1); j++)
                 {
                     if (_allMapCellArray[i, j].cellType != CellType.Skin_None)
                     {
