@@ -63,7 +63,7 @@ namespace UnityEngine.UI
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
-        void Set(bool value, bool sendCallback)
+        internal void Set(bool value, bool sendCallback)
         {
             if (_isOn == value) return;
             _isOn = value;
@@ -92,12 +92,7 @@ namespace UnityEngine.UI
 
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
-            foreach (var t in _toggles.ToArray())
-                if (t != toggle)
-                {
-                    if (sendCallback) t.isOn = false;
-                    else t.SetIsOnWithoutNotify(false);
-                }
+            foreach (var t in _toggles.ToArray()) if (t != toggle) t.Set(false, sendCallback);
         }
 
         public void SetAllTogglesOff()
