@@ -143,6 +143,7 @@ public class DailyTests
     public void Daily_PlayStartsTheHead_NextPlaysTheNext_CompleteReturnsToThePanelWhichGrantsTheBonusOnce()
     {
         Home();
+        Player.HasRated = true; // else the rate board covers NEXT after a fifth win, as on a Saturday
         Game.Tap("Button_daily");
         var queue = Player.ChallengeLevelInfo.Split('&');
         int coins = 0, bonus = Player.DailyChallengeBonous;
