@@ -245,6 +245,24 @@ public class LinePlayTests
     }
 
     [Fact]
+    public void AtTheLastPlayerLevel_AWinStillShowsTheResult_HomeShowsAFullBar()
+    {
+        string dir = Game.Returning();
+        Game.Start(EGameType.Line, dir);
+        var player = Singleton<PlayerInfoData>.Instance;
+        while (player.level < 30) player.exp += MyTools.GetLevelRowData(player.level + 1).reqExp;
+        Enter(EGameMode.Normal, 1, 3);
+        DrawSolution();
+        WaitForResult();
+        Assert.Equal(30, player.level);
+
+        Game.Start(EGameType.Line, dir);
+        StandIn.Wait(1.5f);
+        Assert.Equal("30", Node<Text>(Game.Panel<HomePanel>(), "Text_lv").text);
+        Assert.Equal(1, Node<Slider>(Game.Panel<HomePanel>(), "Slider_exp").value);
+    }
+
+    [Fact]
     public void Hex_TheTabListsTheHexPacks_FirstHexWinUnlocksTheDailyChallenge_GoAndSeeShowsItsButtonAtHome()
     {
         Game.Start(EGameType.Line, Game.Returning());

@@ -136,7 +136,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
             {
                 _exp = value;
                 PlayerLevelRowData rowData = MyTools.GetLevelRowData(level + 1);
-                while (_exp >= rowData.reqExp)
+                while (rowData != null && _exp >= rowData.reqExp)
                 {
                     Debug.LogError("level up +++++++" + level);
                     level++;
@@ -145,7 +145,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
                     rowData = MyTools.GetLevelRowData(level + 1);
                 }
 
-                _expProgress = _exp / rowData.reqExp;
+                _expProgress = rowData != null ? _exp / rowData.reqExp : 1;
                 PlayerPrefs.SetInt(MyPlayerPrefsKey.exp.ToString(), (int) _exp);
                 PlayerPrefs.SetFloat(MyPlayerPrefsKey.exp_progress.ToString(), _expProgress);
                 if (onExpProgressChange != null)

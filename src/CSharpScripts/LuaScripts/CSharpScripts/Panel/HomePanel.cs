@@ -496,7 +496,7 @@ namespace FenvaNix
             var curLevel = Singleton<PlayerInfoData>.Instance.level;
             _lv_text.text = curLevel.ToString();
             var levelRowData = MyTools.GetLevelRowData(curLevel + 1);
-            _exp_slider.value = Singleton<PlayerInfoData>.Instance.exp / levelRowData.reqExp;
+            _exp_slider.value = levelRowData != null ? Singleton<PlayerInfoData>.Instance.exp / levelRowData.reqExp : 1;
         }
         
         public void UpdateGameLevelInfo()
