@@ -155,7 +155,7 @@ public abstract class WBasePool : WLogic
     /// <summary>
     /// 资源加载完成
     /// </summary>
-    protected virtual void OnAssetLoadBack(string interim, UnityEngine.Object asset)
+    protected virtual void OnAssetLoadBack(string shortPath, UnityEngine.Object asset)
     {
         
     }

@@ -342,25 +342,25 @@ public abstract class WMultInstancePool : WNoneInstancePool
     /// <summary>
     /// 资源加载完成
     /// </summary>
-    protected override void OnAssetLoadBack(string interim, UnityEngine.Object asset)
+    protected override void OnAssetLoadBack(string shortPath, UnityEngine.Object asset)
     {
-        base.OnAssetLoadBack(interim, asset);
+        base.OnAssetLoadBack(shortPath, asset);
 
-        if (_path2Asset.ContainsKey(interim))
+        if (_path2Asset.ContainsKey(shortPath))
         {
             //异步加载回来之前因为状态转变造成的资源清除这里就不处理了
             if (asset is GameObject)
             {
-                if (_path2PreLoadCountDict.ContainsKey(interim))
+                if (_path2PreLoadCountDict.ContainsKey(shortPath))
                 {
-                    uint inPreCount = _path2PreLoadCountDict[interim];
+                    uint inPreCount = _path2PreLoadCountDict[shortPath];
                     for (int i = 0; i < inPreCount; i++)
                     {
                         GameObject obj = GameObject.Instantiate(asset) as GameObject;
                         obj.transform.SetParent(_instanceRoot.transform);
-                        _path2IdleGameObjectListDict[interim].Add(obj);
+                        _path2IdleGameObjectListDict[shortPath].Add(obj);
                     }
-                    _path2PreLoadCountDict.Remove(interim);
+                    _path2PreLoadCountDict.Remove(shortPath);
                 }
             }
             else if (asset != null)

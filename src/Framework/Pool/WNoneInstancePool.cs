@@ -284,16 +284,16 @@ public abstract class WNoneInstancePool : WBasePool
     }
 
     //资源加载回调
-    protected override void OnAssetLoadBack(string interim, Object asset)
+    protected override void OnAssetLoadBack(string shortPath, Object asset)
     {
-        if (_inLoadingAssets.Contains(interim))
+        if (_inLoadingAssets.Contains(shortPath))
         {
-            if (!_path2Asset.ContainsKey(interim))
+            if (!_path2Asset.ContainsKey(shortPath))
             {
-                _path2Asset.Add(interim, asset);
+                _path2Asset.Add(shortPath, asset);
             }
 
-            _inLoadingAssets.Remove(interim);
+            _inLoadingAssets.Remove(shortPath);
 
             if (asset is GameObject)
             {
@@ -304,7 +304,7 @@ public abstract class WNoneInstancePool : WBasePool
         else
         {
             Object.DestroyImmediate(asset, true);
-            WEntry.instance.GetManager<WLoadManager>().UnLoadCacheBundle(interim, true);
+            WEntry.instance.GetManager<WLoadManager>().UnLoadCacheBundle(shortPath, true);
         }
     }
 }

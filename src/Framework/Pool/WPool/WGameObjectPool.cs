@@ -29,16 +29,16 @@ public class WGameObjectPool : WMultInstancePool
         return base.GetObjectSync<T>(shortPath);
     }
 
-    protected override void OnAssetLoadBack(string interim, UnityEngine.Object asset)
+    protected override void OnAssetLoadBack(string shortPath, UnityEngine.Object asset)
     {
-        interim = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
 
         if (!_path2Asset.ContainsKey("我是[特批]的TransfromPool允许的假资源地址~"))
         {
             asset = new GameObject("一个假的预设，避开动态实例化!");
         }
 
-        base.OnAssetLoadBack(interim, asset);
+        base.OnAssetLoadBack(shortPath, asset);
     }
 
     public override void UnLoadAsset(string shortPath)

@@ -60,13 +60,13 @@ public class WMainfestPool : WNoneInstancePool
         }
     }
 
-    protected override void OnAssetLoadBack(string interim, Object asset)
+    protected override void OnAssetLoadBack(string shortPath, Object asset)
     {
-        base.OnAssetLoadBack(interim, asset);
+        base.OnAssetLoadBack(shortPath, asset);
 
         foreach (var keyValue in project2manifestPath)
         {
-            if (interim == keyValue.Value)
+            if (shortPath == keyValue.Value)
             {
                 AssetBundleManifest manifest = asset as AssetBundleManifest;
                 if (!project2manifest.ContainsKey(keyValue.Key))

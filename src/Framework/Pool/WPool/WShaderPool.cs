@@ -18,14 +18,14 @@ public class WShaderPool : WNoneInstancePool
 
     protected override bool saveMainAssetBundle { get { return true; } }
 
-    protected override void OnAssetLoadBack(string interim, Object asset)
+    protected override void OnAssetLoadBack(string shortPath, Object asset)
     {
-        base.OnAssetLoadBack(interim, asset);
+        base.OnAssetLoadBack(shortPath, asset);
 
         Shader shader = asset as Shader;
         if (shader != null)
         {
-            string fileName = Path.GetFileName(interim.Replace(".bundle", string.Empty));
+            string fileName = Path.GetFileName(shortPath.Replace(".bundle", string.Empty));
             if (!_fileName2ShaderDict.ContainsKey(fileName))
             {
                 _fileName2ShaderDict.Add(fileName, shader);

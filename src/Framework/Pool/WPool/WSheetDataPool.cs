@@ -17,9 +17,9 @@ public class WSheetDataPool : WNoneInstancePool
 
     protected override bool saveMainAssetBundle { get { return false; } }
 
-    protected override void OnAssetLoadBack(string interim, Object asset)
+    protected override void OnAssetLoadBack(string shortPath, Object asset)
     {
-        base.OnAssetLoadBack(interim, asset);
+        base.OnAssetLoadBack(shortPath, asset);
 
         if (asset is ScriptableObject)
         {
