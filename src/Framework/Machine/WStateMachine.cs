@@ -286,7 +286,7 @@ public abstract class WStateMachine:WLogicManager
         return Leave(targetType);
     }
 
-    protected virtual void WhileThunkStateIsNull()
+    protected virtual void WhileTrunkStateIsNull()
     {
         
     }
@@ -402,7 +402,7 @@ public abstract class WStateMachine:WLogicManager
         //需要保持一个主状态,这个词可以删除
         if (this._currentTrunkState == null)
         {
-            WhileThunkStateIsNull();
+            WhileTrunkStateIsNull();
         }
     }
 

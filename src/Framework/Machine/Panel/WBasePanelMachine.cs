@@ -42,9 +42,9 @@ public class WBasePanelMachine : WStateMachine
         this.RegistState(new WBasePanelOpeningState(this));
     }
 
-    protected override void WhileThunkStateIsNull()
+    protected override void WhileTrunkStateIsNull()
     {
         this.Enter<WBasePanelClosedState>();
-        base.WhileThunkStateIsNull();
+        base.WhileTrunkStateIsNull();
     }
 }
