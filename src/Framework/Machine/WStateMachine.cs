@@ -23,7 +23,7 @@ public abstract class WStateMachine:WLogicManager
 
     protected List<WState> _branchStates = new List<WState>();
 
-    public Dictionary<Type, WState> id2StateDict
+    public Dictionary<Type, WState> type2StateDict
     {
         get { return _type2StateDict; }
     }
