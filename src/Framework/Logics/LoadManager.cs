@@ -103,7 +103,7 @@ public class WLoadManager : WLogicManager
     private WBundleLoader updateLoader;
     private WTimer _waitClearDependTimer;
     private List<string> _netErrorAssetPathList = new List<string>();
-    private List<string> _canLoadBundlePathList = new List<string>();
+    private List<string> _cantLoadBundlePathList = new List<string>();
     #endregion
     public void LoadBundle(BundleInfo bundleInfo, Action<string, UnityEngine.Object> loadCallBack, bool asDepend = false, bool requestAsset = true, bool cacheBundle = false)
     {
@@ -140,7 +140,7 @@ public class WLoadManager : WLogicManager
         {
             _loader.loadState = BundleUnitState.LOAD_COMPLETED;
         }
-        else if (_canLoadBundlePathList.Contains(bundleInfo.shortPath))
+        else if (_cantLoadBundlePathList.Contains(bundleInfo.shortPath))
         {
             _loader.loadState = BundleUnitState.LOAD_COMPLETED;
         }
@@ -270,9 +270,9 @@ public class WLoadManager : WLogicManager
                             updateLoader.www = null;
                             if (updateLoader.bundle == null)
                             {
-                                if (!_canLoadBundlePathList.Contains(updateLoader.bundleInfo.shortPath))
+                                if (!_cantLoadBundlePathList.Contains(updateLoader.bundleInfo.shortPath))
                                 {
-                                    _canLoadBundlePathList.Add(updateLoader.bundleInfo.shortPath);
+                                    _cantLoadBundlePathList.Add(updateLoader.bundleInfo.shortPath);
                                 }
                             }
                             if (updateLoader.bundle == null)
