@@ -15,7 +15,7 @@ public class WBatchLoader : WLogic
 
     private float _requestProgress = 1;
 
-    Dictionary<string, WBundleLoader> _allRequestList = new Dictionary<string, WBundleLoader>();
+    Dictionary<string, WBundleLoader> _allRequestDict = new Dictionary<string, WBundleLoader>();
 
     public WBatchLoader(float requestProgress, Action assetParseDelegate, bool needIniting = false)
     {
@@ -37,9 +37,9 @@ public class WBatchLoader : WLogic
     {
         if (_currentState == EAssetLoaderState.Adding)
         {
-            if (!_allRequestList.ContainsKey(info.bundleInfo.shortPath))
+            if (!_allRequestDict.ContainsKey(info.bundleInfo.shortPath))
             {
-                _allRequestList.Add(info.bundleInfo.shortPath, info);
+                _allRequestDict.Add(info.bundleInfo.shortPath, info);
             }
         }
     }
@@ -65,19 +65,19 @@ public class WBatchLoader : WLogic
                 break;
             case EAssetLoaderState.Loading:
 
-                if (_allRequestList.Count <= 0)
+                if (_allRequestDict.Count <= 0)
                 {
                     _tempProgress = 1;
                 }
                 else
                 {
                     _tempProgress = 0;
-                    foreach (var temp in _allRequestList)
+                    foreach (var temp in _allRequestDict)
                     {
                         _tempProgress += temp.Value.progress;
                     }
 
-                    _tempProgress = _tempProgress / _allRequestList.Count;
+                    _tempProgress = _tempProgress / _allRequestDict.Count;
                 }
 
                 if (_needIniting)
@@ -110,7 +110,7 @@ public class WBatchLoader : WLogic
                 {
                     _loadComplete = true;
                     LoadComplete();
-                    _allRequestList.Clear();
+                    _allRequestDict.Clear();
 
                     _currentState = EAssetLoaderState.Adding;
                     break;
