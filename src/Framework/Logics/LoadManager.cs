@@ -189,10 +189,10 @@ public class WLoadManager : WLogicManager
         {
             _waitBundleLoaderUnits.Add(_loader);
         }
-        WMultBatchLoader state = WEntry.instance.GetManager<WSceneLoaderManager>().currentLoader;
-        if (state != null)
+        WMultBatchLoader currentLoader = WEntry.instance.GetManager<WSceneLoaderManager>().currentLoader;
+        if (currentLoader != null)
         {
-            state.AddListenerTarget(_loader);
+            currentLoader.AddListenerTarget(_loader);
         }
     }
     public override void DoUpdate()
