@@ -18,18 +18,18 @@ public class WMainfestPool : WNoneInstancePool
         project2manifestPath = new Dictionary<EResourcesProject, string>();
         project2versionInfoPath = new Dictionary<EResourcesProject, string>();
 
-        int[] temp1 = System.Enum.GetValues(typeof(EResourcesProject)) as int[];
-        EResourcesProject temp2 = EResourcesProject.Min;
-        string temp3 = string.Empty;
-        for (int i = 0, cnt = temp1.Length; i < cnt; i++)
+        int[] values = System.Enum.GetValues(typeof(EResourcesProject)) as int[];
+        EResourcesProject project = EResourcesProject.Min;
+        string prefix = string.Empty;
+        for (int i = 0, cnt = values.Length; i < cnt; i++)
         {
-            temp2 = (EResourcesProject)temp1[i];
-            if (temp2 > EResourcesProject.Min && temp2 < EResourcesProject.Max)
+            project = (EResourcesProject)values[i];
+            if (project > EResourcesProject.Min && project < EResourcesProject.Max)
             {
-                temp3 = WTools.GetAssetPathPrefix(temp2);
+                prefix = WTools.GetAssetPathPrefix(project);
 
-                project2manifestPath.Add(temp2, temp3 + "/" + temp3);
-                project2versionInfoPath.Add(temp2, temp3 + "/assets/version.asset.bundle");
+                project2manifestPath.Add(project, prefix + "/" + prefix);
+                project2versionInfoPath.Add(project, prefix + "/assets/version.asset.bundle");
             }
         }
     }
@@ -45,16 +45,16 @@ public class WMainfestPool : WNoneInstancePool
 
     public void PreLoadAllManifest()
     {
-        int[] temp1 = System.Enum.GetValues(typeof(EResourcesProject)) as int[];
-        EResourcesProject temp2 = EResourcesProject.Min;
-        for (int i = 0, cnt = temp1.Length; i < cnt; i++)
+        int[] values = System.Enum.GetValues(typeof(EResourcesProject)) as int[];
+        EResourcesProject project = EResourcesProject.Min;
+        for (int i = 0, cnt = values.Length; i < cnt; i++)
         {
-            temp2 = (EResourcesProject)temp1[i];
-            if (temp2 > EResourcesProject.Min && temp2 < EResourcesProject.Max)
+            project = (EResourcesProject)values[i];
+            if (project > EResourcesProject.Min && project < EResourcesProject.Max)
             {
-                if (project2manifestPath.ContainsKey(temp2))
+                if (project2manifestPath.ContainsKey(project))
                 {
-                    Preload(project2manifestPath[temp2], 0);
+                    Preload(project2manifestPath[project], 0);
                 }
             }
         }
