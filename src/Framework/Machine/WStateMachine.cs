@@ -72,9 +72,7 @@ public abstract class WStateMachine:WLogicManager
     /// </summary>
     protected void DeRegistState<T>() where T : WState
     {
-        WState state = GetState<T>() as WState;
-
-        DeRegistState(state);
+        DeRegistState(GetState<T>());
     }
     /// <summary>
     /// 反注册指定 状态(遍历状态池,删除所有同类型状态)
