@@ -13,27 +13,27 @@ public class WGameObjectPool : WMultInstancePool
 
     public override void Preload(string shortPath, uint count = 1, Action<string, object[]> callBack = null, params object[] args)
     {
-        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = WDefine.GAMEOBJECT_POOL_ASSET;
         base.Preload(shortPath, count, callBack, args);
     }
 
     public override void GetObjectNoSync(string shortPath, Action<string, UnityEngine.Object, object[]> callBack = null, params object[] callBackArgs)
     {
-        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = WDefine.GAMEOBJECT_POOL_ASSET;
         base.GetObjectNoSync(shortPath, callBack, callBackArgs);
     }
 
     public override T GetObjectSync<T>(string shortPath)
     {
-        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = WDefine.GAMEOBJECT_POOL_ASSET;
         return base.GetObjectSync<T>(shortPath);
     }
 
     protected override void OnAssetLoadBack(string shortPath, UnityEngine.Object asset)
     {
-        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = WDefine.GAMEOBJECT_POOL_ASSET;
 
-        if (!_path2Asset.ContainsKey("我是[特批]的TransfromPool允许的假资源地址~"))
+        if (!_path2Asset.ContainsKey(WDefine.GAMEOBJECT_POOL_ASSET))
         {
             asset = new GameObject("一个假的预设，避开动态实例化!");
         }
@@ -43,7 +43,7 @@ public class WGameObjectPool : WMultInstancePool
 
     public override void UnLoadAsset(string shortPath)
     {
-        shortPath = "我是[特批]的TransfromPool允许的假资源地址~";
+        shortPath = WDefine.GAMEOBJECT_POOL_ASSET;
         base.UnLoadAsset(shortPath);
     }
 }
