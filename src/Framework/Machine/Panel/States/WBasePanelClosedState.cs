@@ -11,7 +11,7 @@ public class WBasePanelClosedState : WBasePanelState
     {
         get
         {
-            return "closed";
+            return WDefine.Closed;
         }
     }
 

@@ -11,7 +11,7 @@ public class WBasePanelClosingState : WBasePanelState
     {
         get
         {
-            return "closing";
+            return WDefine.Closing;
         }
     }
 

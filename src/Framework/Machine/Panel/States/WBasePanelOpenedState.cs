@@ -11,7 +11,7 @@ public class WBasePanelOpenedState : WBasePanelState
     {
         get
         {
-            return "opened";
+            return WDefine.Opened;
         }
     }
 

@@ -11,7 +11,7 @@ public class WBasePanelOpeningState : WBasePanelState
     {
         get
         {
-            return "opening";
+            return WDefine.Opening;
         }
     }
 
