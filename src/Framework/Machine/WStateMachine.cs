@@ -23,7 +23,7 @@ public abstract class WStateMachine:WLogicManager
 
     protected List<WState> _branchStates = new List<WState>();
 
-    public Dictionary<Type, WState> id2StateDict
+    public Dictionary<Type, WState> type2StateDict
     {
         get { return _type2StateDict; }
     }
@@ -72,9 +72,7 @@ public abstract class WStateMachine:WLogicManager
     /// </summary>
     protected void DeRegistState<T>() where T : WState
     {
-        WState state = GetState<T>() as WState;
-
-        DeRegistState(state);
+        DeRegistState(GetState<T>());
     }
     /// <summary>
     /// 反注册指定 状态(遍历状态池,删除所有同类型状态)
@@ -286,7 +284,7 @@ public abstract class WStateMachine:WLogicManager
         return Leave(targetType);
     }
 
-    protected virtual void WhileThunkStateIsNull()
+    protected virtual void WhileTrunkStateIsNull()
     {
         
     }
@@ -402,7 +400,7 @@ public abstract class WStateMachine:WLogicManager
         //需要保持一个主状态,这个词可以删除
         if (this._currentTrunkState == null)
         {
-            WhileThunkStateIsNull();
+            WhileTrunkStateIsNull();
         }
     }
 
