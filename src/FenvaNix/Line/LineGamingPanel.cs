@@ -39,14 +39,14 @@ namespace FenvaNix
 
         protected override void OnClickButtonPrompt()
         {
-            if (Singleton<PlayerInfoData>.Instance.coin >= 25)
+            if (Singleton<PlayerInfoData>.Instance.coin >= MyDefine.TIP_COST_COIN)
             {
                 LineGamingScene gamingScene = WEntry.instance.GetManager<WSceneManager>().currentScene as LineGamingScene;
                 if (gamingScene != null)
                 {
                     MagicSingleton<MagicSdk>.Instance.onEvent("use_hint", MyTools.GetSDKLevelInfo(gamingScene.currentLevelRowData.difficulty, gamingScene.currentLevelRowData.index, MyDefine.CurGameMode));
                     gamingScene.Hint();
-                    Singleton<PlayerInfoData>.Instance.coin -= 25;
+                    Singleton<PlayerInfoData>.Instance.coin -= MyDefine.TIP_COST_COIN;
                     RefreshGold(Singleton<PlayerInfoData>.Instance.coin, true);
                     base.OnClickButtonPrompt();
                 }

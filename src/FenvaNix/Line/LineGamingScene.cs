@@ -94,7 +94,7 @@ namespace FenvaNix
                         if (distTime > 0.5)
                         {
                             _errorClickCount++;
-                            if (_errorClickCount >= 4)
+                            if (_errorClickCount >= MyDefine.ErrorClickCount)
                             {
                                 _errorClickCount = 0;
                                 WEntry.instance.GetManager<WUIManager>().GetPanel<LineGamingPanel>().PlayTipShakeAnimation();
@@ -636,7 +636,7 @@ namespace FenvaNix
             else if (MyDefine.CurGameMode.Equals(EGameMode.Normal))
             {
                 PlayerInfoData.Instance.NormalPlayTime++;
-                bool isFirstNormalPlay = PlayerInfoData.Instance.NormalPlayTime == 5 && PlayerInfoData.Instance.HexPlayTime < 1;
+                bool isFirstNormalPlay = PlayerInfoData.Instance.NormalPlayTime == MyDefine.HexEnableShowTime && PlayerInfoData.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
                 if (isFirstNormalPlay)
                 {
                     WEntry.instance.GetManager<UIManager>().OpenPanel<NewModeTipPanel>(false);
@@ -1125,7 +1125,7 @@ namespace FenvaNix
         {
             _curDifficulty = _currentLevelRowData.difficulty;
             _curLevel = _currentLevelRowData.index;
-            _maxLineDifficulty = 5;
+            _maxLineDifficulty = MyDefine.MaxLineDifficulty;
         }
 
         /// <summary>
@@ -1147,7 +1147,7 @@ namespace FenvaNix
             RefreshLevelDifficultyInfo();
             int curDeff = _curDifficulty;
             int curLv = _curLevel;
-            _maxLineDifficulty = 5;//配表的时候从这里配的
+            _maxLineDifficulty = MyDefine.MaxLineDifficulty;//配表的时候从这里配的
             if (_curLevel.Equals(_maxLineLevel))
             {
                 WEntry.instance.GetManager<WUIManager>().GetPanel<LineGamingPanel>().BackToChooseDifficultyPanel();
