@@ -93,7 +93,7 @@ namespace FenvaNix
         protected override void InitGameObject()
         {
             base.InitGameObject();
-            MyTools.SetTag(loadGameobject.transform.parent.gameObject, "Line", true);
+            MyTools.SetTag(loadGameobject.transform.parent.gameObject, MyDefine.Tag_Line, true);
             if (scene is LineGamingScene)
             {
                 _corner_120_tr = (loadGameobject.transform.Find("corner_120_tr")).GetComponent<SpriteRenderer>();

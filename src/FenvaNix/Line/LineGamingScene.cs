@@ -904,7 +904,7 @@ namespace FenvaNix
 
             if (res.collider != null)
             {
-                if (res.collider.CompareTag("Line"))
+                if (res.collider.CompareTag(MyDefine.Tag_Line))
                 {
                     return this.GetLineCellByLoadGo(res.collider.gameObject);
                 }
