@@ -286,9 +286,9 @@ namespace FenvaNix
             }
 
         }
-        private void SetCellRenderLen(SpriteRenderer lineCell, float len)
+        private void SetCellRenderLen(SpriteRenderer render, float len)
         {
-            lineCell.transform.localScale = new Vector3(1, len, 1);
+            render.transform.localScale = new Vector3(1, len, 1);
         }
         public float GetAngle(LineCell lineCell_1, LineCell lineCell_2)
         {

@@ -450,7 +450,7 @@ namespace FenvaNix
             List<LineCell> temp_list = null;
             LineCell tempLineCell;
             Dictionary<CellType, List<LineCell>> cellType2ListDic = null;
-            var startCell = _currentCell != null ? _currentCell.rootCell.cellType : CellType.Skin_None;
+            var startCellType = _currentCell != null ? _currentCell.rootCell.cellType : CellType.Skin_None;
             var breakCellType = breakCell.rootCell.cellType;
             if (_allHintCellType.Contains(breakCellType))
             {
@@ -484,7 +484,7 @@ namespace FenvaNix
                         Debug.Log("3333333333333333333");
                     }
                     //---- 说明相交啦
-                    if (breakCell.cellType == CellType.Skin_None && startCell != breakCellType && cellType2ListDic == null)
+                    if (breakCell.cellType == CellType.Skin_None && startCellType != breakCellType && cellType2ListDic == null)
                     {
                         cellType2ListDic = new Dictionary<CellType, List<LineCell>>();
                         cellType2ListDic.Add(breakCellType, new List<LineCell>());
@@ -636,8 +636,8 @@ namespace FenvaNix
             else if (MyDefine.CurGameMode.Equals(EGameMode.Normal))
             {
                 PlayerInfoData.Instance.NormalPlayTime++;
-                bool isFirstNormalPlay = PlayerInfoData.Instance.NormalPlayTime == MyDefine.HexEnableShowTime && PlayerInfoData.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
-                if (isFirstNormalPlay)
+                bool showNewModeTip = PlayerInfoData.Instance.NormalPlayTime == MyDefine.HexEnableShowTime && PlayerInfoData.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
+                if (showNewModeTip)
                 {
                     WEntry.instance.GetManager<UIManager>().OpenPanel<NewModeTipPanel>(false);
                 }
