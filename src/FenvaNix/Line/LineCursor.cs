@@ -36,7 +36,7 @@ namespace FenvaNix
             if (MyTools.TouchIsDown())
             {
                 //使光标的世界坐标移动到屏幕位置
-                transform.transform.position =
+                transform.position =
                     _gamingScene.gamingCamera.camera.ScreenToWorldPoint(Input.mousePosition);
             }
         }

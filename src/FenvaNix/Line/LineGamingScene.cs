@@ -679,7 +679,7 @@ namespace FenvaNix
                 GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, MyDefine.CurGameMode));
                 CleanPass();
                 CellParent.localPosition = Vector3.zero;
-                _allMapCellArray = new LineCell[(int)Mathf.CeilToInt(_currentLevelRowData.row2column.x), (int)Mathf.CeilToInt(_currentLevelRowData.row2column.y)];
+                _allMapCellArray = new LineCell[Mathf.CeilToInt(_currentLevelRowData.row2column.x), Mathf.CeilToInt(_currentLevelRowData.row2column.y)];
                 LineCell tempCell = null;
                 int index = -1;
                 for (int i = 0; i < _currentLevelRowData.row2column.x; i++)
@@ -1403,8 +1403,7 @@ namespace FenvaNix
             {
                 var aPos = (Vector2)a.loadGameobject.transform.position;
                 var bPos = (Vector2)b.loadGameobject.transform.position;
-                float dist = Vector2.Distance(aPos, bPos);
-                return (int)dist;
+                return (int)Vector2.Distance(aPos, bPos);
             }
 
 
