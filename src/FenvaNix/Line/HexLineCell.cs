@@ -93,7 +93,7 @@ namespace FenvaNix
         protected override void InitGameObject()
         {
             base.InitGameObject();
-            MyTools.SetTag(loadGameobject.transform.parent.gameObject, "Line", true);
+            MyTools.SetTag(loadGameobject.transform.parent.gameObject, MyDefine.Tag_Line, true);
             if (scene is LineGamingScene)
             {
                 _corner_120_tr = (loadGameobject.transform.Find("corner_120_tr")).GetComponent<SpriteRenderer>();
@@ -286,9 +286,9 @@ namespace FenvaNix
             }
 
         }
-        private void SetCellRenderLen(SpriteRenderer lineCell, float len)
+        private void SetCellRenderLen(SpriteRenderer render, float len)
         {
-            lineCell.transform.localScale = new Vector3(1, len, 1);
+            render.transform.localScale = new Vector3(1, len, 1);
         }
         public float GetAngle(LineCell lineCell_1, LineCell lineCell_2)
         {

@@ -94,7 +94,7 @@ namespace FenvaNix
                         if (distTime > 0.5)
                         {
                             _errorClickCount++;
-                            if (_errorClickCount >= 4)
+                            if (_errorClickCount >= MyDefine.ErrorClickCount)
                             {
                                 _errorClickCount = 0;
                                 WEntry.instance.GetManager<WUIManager>().GetPanel<LineGamingPanel>().PlayTipShakeAnimation();
@@ -450,7 +450,7 @@ namespace FenvaNix
             List<LineCell> temp_list = null;
             LineCell tempLineCell;
             Dictionary<CellType, List<LineCell>> cellType2ListDic = null;
-            var startCell = _currentCell != null ? _currentCell.rootCell.cellType : CellType.Skin_None;
+            var startCellType = _currentCell != null ? _currentCell.rootCell.cellType : CellType.Skin_None;
             var breakCellType = breakCell.rootCell.cellType;
             if (_allHintCellType.Contains(breakCellType))
             {
@@ -484,7 +484,7 @@ namespace FenvaNix
                         Debug.Log("3333333333333333333");
                     }
                     //---- 说明相交啦
-                    if (breakCell.cellType == CellType.Skin_None && startCell != breakCellType && cellType2ListDic == null)
+                    if (breakCell.cellType == CellType.Skin_None && startCellType != breakCellType && cellType2ListDic == null)
                     {
                         cellType2ListDic = new Dictionary<CellType, List<LineCell>>();
                         cellType2ListDic.Add(breakCellType, new List<LineCell>());
@@ -636,8 +636,8 @@ namespace FenvaNix
             else if (MyDefine.CurGameMode.Equals(EGameMode.Normal))
             {
                 PlayerInfoData.Instance.NormalPlayTime++;
-                bool isFirstNormalPlay = PlayerInfoData.Instance.NormalPlayTime == 5 && PlayerInfoData.Instance.HexPlayTime < 1;
-                if (isFirstNormalPlay)
+                bool showNewModeTip = PlayerInfoData.Instance.NormalPlayTime == MyDefine.HexEnableShowTime && PlayerInfoData.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
+                if (showNewModeTip)
                 {
                     WEntry.instance.GetManager<UIManager>().OpenPanel<NewModeTipPanel>(false);
                 }
@@ -679,7 +679,7 @@ namespace FenvaNix
                 GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, MyTools.GetSDKLevelInfo(_currentLevelRowData.difficulty, _currentLevelRowData.index, MyDefine.CurGameMode));
                 CleanPass();
                 CellParent.localPosition = Vector3.zero;
-                _allMapCellArray = new LineCell[(int)Mathf.CeilToInt(_currentLevelRowData.row2column.x), (int)Mathf.CeilToInt(_currentLevelRowData.row2column.y)];
+                _allMapCellArray = new LineCell[Mathf.CeilToInt(_currentLevelRowData.row2column.x), Mathf.CeilToInt(_currentLevelRowData.row2column.y)];
                 LineCell tempCell = null;
                 int index = -1;
                 for (int i = 0; i < _currentLevelRowData.row2column.x; i++)
@@ -904,7 +904,7 @@ namespace FenvaNix
 
             if (res.collider != null)
             {
-                if (res.collider.CompareTag("Line"))
+                if (res.collider.CompareTag(MyDefine.Tag_Line))
                 {
                     return this.GetLineCellByLoadGo(res.collider.gameObject);
                 }
@@ -1125,7 +1125,7 @@ namespace FenvaNix
         {
             _curDifficulty = _currentLevelRowData.difficulty;
             _curLevel = _currentLevelRowData.index;
-            _maxLineDifficulty = 5;
+            _maxLineDifficulty = MyDefine.MaxLineDifficulty;
         }
 
         /// <summary>
@@ -1147,7 +1147,7 @@ namespace FenvaNix
             RefreshLevelDifficultyInfo();
             int curDeff = _curDifficulty;
             int curLv = _curLevel;
-            _maxLineDifficulty = 5;//配表的时候从这里配的
+            _maxLineDifficulty = MyDefine.MaxLineDifficulty;//配表的时候从这里配的
             if (_curLevel.Equals(_maxLineLevel))
             {
                 WEntry.instance.GetManager<WUIManager>().GetPanel<LineGamingPanel>().BackToChooseDifficultyPanel();
@@ -1403,8 +1403,7 @@ namespace FenvaNix
             {
                 var aPos = (Vector2)a.loadGameobject.transform.position;
                 var bPos = (Vector2)b.loadGameobject.transform.position;
-                float dist = Vector2.Distance(aPos, bPos);
-                return (int)dist;
+                return (int)Vector2.Distance(aPos, bPos);
             }
 
 
