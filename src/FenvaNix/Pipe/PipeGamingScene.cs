@@ -296,17 +296,17 @@ namespace FenvaNix
             {
                 if(_diff2levelDataListDict.Count == 0)
                 {
-                    int afind = 1;
-                    List<BaseLevelData> key;
+                    int diff = 1;
+                    List<BaseLevelData> levelList;
                     foreach (var info in WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_levelSheetData>(string.Empty).key2RowDataDict)
                     {
-                        afind = info.Value.difficulty;
-                        if(!_diff2levelDataListDict.TryGetValue(afind, out key))
+                        diff = info.Value.difficulty;
+                        if(!_diff2levelDataListDict.TryGetValue(diff, out levelList))
                         {
-                            key = new List<BaseLevelData>();
-                            _diff2levelDataListDict.Add(afind, key);
+                            levelList = new List<BaseLevelData>();
+                            _diff2levelDataListDict.Add(diff, levelList);
                         }
-                        key.Add(info.Value);
+                        levelList.Add(info.Value);
                     }
                 }
                 return _diff2levelDataListDict;
