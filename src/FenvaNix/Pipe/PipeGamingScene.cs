@@ -210,8 +210,8 @@ namespace FenvaNix
             }
             BIsGameSuccess = true;
             float gameTime = Time.time - _startTime;
-            bool isNewBest = PlayerInfoData.Instance.UpdateLevelInfo(EGameType.Pipe, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, gameTime);
-            WEntry.instance.GetManager<UIManager>().GetPanel<PipeGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, isNewBest);
+            bool isFirstPass = PlayerInfoData.Instance.UpdateLevelInfo(EGameType.Pipe, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, gameTime);
+            WEntry.instance.GetManager<UIManager>().GetPanel<PipeGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, isFirstPass);
             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(CurDifficulty, CurLevel, EGameMode.Normal));
             Debug.LogError("PlayerInfoData.Instance.PlayTimeTrack  " + PlayerInfoData.Instance.PlayTimeTrack);
             bool canShowSpecialRating = false;
