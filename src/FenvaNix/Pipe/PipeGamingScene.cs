@@ -114,12 +114,12 @@ namespace FenvaNix
                     _pipeCellMgr.ClearMap();
 
                     _curLevel = _curLevel + 1;
-                    if (_curLevel > 50)
+                    if (_curLevel > MyDefine.MaxPipeLevel)
                     {
                         Debug.Log("该难度没有下一关 进入下一难度");
                         _curLevel = 1;
                         _curDifficulty = _curDifficulty + 1;
-                        if (_curDifficulty > 5)
+                        if (_curDifficulty > MyDefine.MaxPipeDifficulty)
                         {
                             Debug.Log("已经全部通关,没有下一关了返回第一关");
                             _curDifficulty = 1;
@@ -252,13 +252,13 @@ namespace FenvaNix
             int selectDifficulty = _curDifficulty;
             int selectLevel = _curLevel;
 
-            if (CurDifficulty == 5 && _curLevel.Equals(50)) 
+            if (CurDifficulty == MyDefine.MaxPipeDifficulty && _curLevel.Equals(MyDefine.MaxPipeLevel)) 
             {
                 //返回第一关
                 selectDifficulty = 1;
                 selectLevel = 1;
             }
-            else if (_curLevel.Equals(50))
+            else if (_curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 selectDifficulty = selectDifficulty + 1;
                 selectLevel = 1;
@@ -279,11 +279,11 @@ namespace FenvaNix
 
         public bool NeedJumpDifficulty()
         {
-            if(_curDifficulty == 5 && _curLevel.Equals(50))
+            if(_curDifficulty == MyDefine.MaxPipeDifficulty && _curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 return true;
             }
-            else if (_curLevel.Equals(50))
+            else if (_curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 return true;
             }
