@@ -137,7 +137,7 @@ namespace FenvaNix
         private void CreateWorld(int difficulty, int level)
         {
             _curModelLevel = GetModelLevel(difficulty, level);
-            BIsInGuideMode = _curModelLevel.Equals(10001);
+            BIsInGuideMode = _curModelLevel.Equals(MyDefine.GuideLevel);
 
             _uiMgr.GetPanel<PipeGamingPanel>().OnSelectMap(CurDifficulty, level, BIsInGuideMode);
 
@@ -238,7 +238,7 @@ namespace FenvaNix
         {
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), 10001, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
             _curDifficulty, _curLevel},
             typeof(GamingState)
             );
@@ -270,7 +270,7 @@ namespace FenvaNix
 
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), 10001, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
             selectDifficulty, selectLevel},
             typeof(GamingState)
             );
