@@ -83,7 +83,7 @@ namespace FenvaNix
 
                 _button_menu.interactable = true;
                 _button_backStep.interactable = true;
-                _button_prompt.interactable = Singleton<PlayerInfoData>.Instance.coin >= 25;
+                _button_prompt.interactable = Singleton<PlayerInfoData>.Instance.coin >= MyDefine.TIP_COST_COIN;
             }
             PipeCellBg.anchoredPosition = new Vector2(0f, 50);
             UpdateEDifficulty(MyDefine.CurGameMode, diff, level); 
@@ -117,10 +117,10 @@ namespace FenvaNix
 
         protected override void OnClickButtonPrompt()
         {
-            if (Singleton<PlayerInfoData>.Instance.coin < 25 || _curScene.BIsGameSuccess)
+            if (Singleton<PlayerInfoData>.Instance.coin < MyDefine.TIP_COST_COIN || _curScene.BIsGameSuccess)
                 return;
             base.OnClickButtonPrompt();
-            Singleton<PlayerInfoData>.Instance.coin -= 25;
+            Singleton<PlayerInfoData>.Instance.coin -= MyDefine.TIP_COST_COIN;
             RefreshGold(Singleton<PlayerInfoData>.Instance.coin, true);
             _curScene.OnTip();
         }
