@@ -309,7 +309,7 @@ public class PipeCellMgr : ManagerBase
     {
         foreach (PipeCellBase pipeCellBase in toRotPipe.GetSonList())
         {
-            _rotateTween = pipeCellBase.gameObject.transform.DOLocalRotate(new Vector3(0, 0, angle), 0.5f).
+            _rotateTween = pipeCellBase.gameObject.transform.DOLocalRotate(new Vector3(0, 0, angle), MyDefine.Pipe_Rot_Time).
                             SetRelative(true).OnComplete(RefreshLinkState);
 
         }
@@ -344,7 +344,7 @@ public class PipeCellMgr : ManagerBase
             PipeRot(_pipeItemRotateStack.Pop(), 90);
             if (autoRefreshState)
             {
-                DOVirtual.DelayedCall(0.5f, RefreshLinkState);
+                DOVirtual.DelayedCall(MyDefine.Pipe_Rot_Time, RefreshLinkState);
             }
         }
     }

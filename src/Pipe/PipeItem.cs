@@ -179,7 +179,7 @@ public class PipeItem : WPoolUIComponent
     {
         for (int i = 0; i < _sonPipeCellBaseList.Count; i++)
         {
-            _sonPipeCellBaseList[i].gameObject.transform.DOLocalRotate(new Vector3(0, 0, _correctTipRotZList[i]), 0.5f)
+            _sonPipeCellBaseList[i].gameObject.transform.DOLocalRotate(new Vector3(0, 0, _correctTipRotZList[i]), MyDefine.Pipe_Rot_Time)
                 .SetRelative(false)
                 .OnComplete(() =>
                 {
