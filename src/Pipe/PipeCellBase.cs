@@ -290,7 +290,7 @@ public class PipeCellBase : WPoolUIComponent
     private void onTriggerEnter2D(Collider2D collider2D)
     {
         //命中健康管道
-        if (collider2D.gameObject.CompareTag("Pipe"))
+        if (collider2D.gameObject.CompareTag(MyDefine.Tag_Pipe))
         {
             _toGetPipeCellBase = _pipeCellMgr.GetPipeByCollider(collider2D);
 

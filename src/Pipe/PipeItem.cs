@@ -43,8 +43,8 @@ public class PipeItem : WPoolUIComponent
         rtPipeItem.transform.localPosition = Vector3.zero;
         rtPipeItem.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
         rtPipeItem.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 0);
-        _pipe_img_box = WEntry.instance.GetLogic<FenvaNix.GameAtlasPool>().GetSprite(FenvaNix.EAtlasType.pipe, "img_box_original");
-        _pipe_img_box_tiped = WEntry.instance.GetLogic<FenvaNix.GameAtlasPool>().GetSprite(FenvaNix.EAtlasType.pipe, "img_box_tipped");
+        _pipe_img_box = WEntry.instance.GetLogic<FenvaNix.GameAtlasPool>().GetSprite(FenvaNix.EAtlasType.pipe, MyDefine.img_box_original);
+        _pipe_img_box_tiped = WEntry.instance.GetLogic<FenvaNix.GameAtlasPool>().GetSprite(FenvaNix.EAtlasType.pipe, MyDefine.img_box_tipped);
 
         CurGridPos = new Vector2(x, y);
 
