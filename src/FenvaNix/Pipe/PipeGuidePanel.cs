@@ -11,7 +11,7 @@ namespace FenvaNix
         private RectTransform _selfPanel = null;
         List<PipeItem> _guidePipeList = new List<PipeItem>();
         int _curGuideIndex = -1;
-        public PipeGuidePanel() : base("pipe_guide_panel", -2147483648)
+        public PipeGuidePanel() : base("pipe_guide_panel", int.MinValue)
         {
             _curScene = WEntry.instance.GetManager<SceneManager>().GetLogic<PipeGamingScene>();
         }

@@ -19,7 +19,7 @@ namespace FenvaNix
         Text _titleText;
 
         List<PipeItem> _guidePipeList = new List<PipeItem>();
-        public PipeSuccessPanel() : base("pipe_success_panel", -2147483648)
+        public PipeSuccessPanel() : base("pipe_success_panel", int.MinValue)
         {
             _curScene = WEntry.instance.GetManager<SceneManager>().GetLogic<PipeGamingScene>();
         }
