@@ -127,7 +127,7 @@ namespace FenvaNix
         protected override void OnClickButtonBack()
         {
             base.OnClickButtonBack();
-            ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+            WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
             _curScene.OnBackSelectLevel();
         }
 

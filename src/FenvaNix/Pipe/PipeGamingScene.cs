@@ -97,7 +97,7 @@ namespace FenvaNix
             {
                 if(com)
                 {
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, null, EGameType.Pipe, _curDifficulty);
                 }
             });
