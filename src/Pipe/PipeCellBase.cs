@@ -112,7 +112,7 @@ public class PipeCellBase : WPoolUIComponent
         //颜色设置
         ChangePipeColor(new Color(color.x, color.y, color.z));
         //设置管道类型
-        CurPipeType = SetSelfPipeType(type);
+        CurPipeType = GetSelfPipeType(type);
         //重命名管道名
         gameObject.name = type;
 
@@ -261,7 +261,7 @@ public class PipeCellBase : WPoolUIComponent
     /// <summary>
     /// 设置自己的Pipe类型
     /// </summary>
-    private PipeType SetSelfPipeType(string type)
+    private PipeType GetSelfPipeType(string type)
     {
         switch (type)
         {
