@@ -112,7 +112,7 @@ public class PipeCellBase : WPoolUIComponent
         //颜色设置
         ChangePipeColor(new Color(color.x, color.y, color.z));
         //设置管道类型
-        CurPipeType = SetSelfPipeType(type);
+        CurPipeType = GetSelfPipeType(type);
         //重命名管道名
         gameObject.name = type;
 
@@ -261,7 +261,7 @@ public class PipeCellBase : WPoolUIComponent
     /// <summary>
     /// 设置自己的Pipe类型
     /// </summary>
-    private PipeType SetSelfPipeType(string type)
+    private PipeType GetSelfPipeType(string type)
     {
         switch (type)
         {
@@ -290,7 +290,7 @@ public class PipeCellBase : WPoolUIComponent
     private void onTriggerEnter2D(Collider2D collider2D)
     {
         //命中健康管道
-        if (collider2D.gameObject.CompareTag("Pipe"))
+        if (collider2D.gameObject.CompareTag(MyDefine.Tag_Pipe))
         {
             _toGetPipeCellBase = _pipeCellMgr.GetPipeByCollider(collider2D);
 

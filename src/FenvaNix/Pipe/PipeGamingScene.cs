@@ -97,7 +97,7 @@ namespace FenvaNix
             {
                 if(com)
                 {
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, null, EGameType.Pipe, _curDifficulty);
                 }
             });
@@ -114,12 +114,12 @@ namespace FenvaNix
                     _pipeCellMgr.ClearMap();
 
                     _curLevel = _curLevel + 1;
-                    if (_curLevel > 50)
+                    if (_curLevel > MyDefine.MaxPipeLevel)
                     {
                         Debug.Log("该难度没有下一关 进入下一难度");
                         _curLevel = 1;
                         _curDifficulty = _curDifficulty + 1;
-                        if (_curDifficulty > 5)
+                        if (_curDifficulty > MyDefine.MaxPipeDifficulty)
                         {
                             Debug.Log("已经全部通关,没有下一关了返回第一关");
                             _curDifficulty = 1;
@@ -137,7 +137,7 @@ namespace FenvaNix
         private void CreateWorld(int difficulty, int level)
         {
             _curModelLevel = GetModelLevel(difficulty, level);
-            BIsInGuideMode = _curModelLevel.Equals(10001);
+            BIsInGuideMode = _curModelLevel.Equals(MyDefine.GuideLevel);
 
             _uiMgr.GetPanel<PipeGamingPanel>().OnSelectMap(CurDifficulty, level, BIsInGuideMode);
 
@@ -210,8 +210,8 @@ namespace FenvaNix
             }
             BIsGameSuccess = true;
             float gameTime = Time.time - _startTime;
-            bool isNewBest = PlayerInfoData.Instance.UpdateLevelInfo(EGameType.Pipe, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, gameTime);
-            WEntry.instance.GetManager<UIManager>().GetPanel<PipeGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, isNewBest);
+            bool isFirstPass = PlayerInfoData.Instance.UpdateLevelInfo(EGameType.Pipe, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, gameTime);
+            WEntry.instance.GetManager<UIManager>().GetPanel<PipeGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, isFirstPass);
             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(CurDifficulty, CurLevel, EGameMode.Normal));
             Debug.LogError("PlayerInfoData.Instance.PlayTimeTrack  " + PlayerInfoData.Instance.PlayTimeTrack);
             bool canShowSpecialRating = false;
@@ -238,7 +238,7 @@ namespace FenvaNix
         {
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), 10001, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
             _curDifficulty, _curLevel},
             typeof(GamingState)
             );
@@ -252,13 +252,13 @@ namespace FenvaNix
             int selectDifficulty = _curDifficulty;
             int selectLevel = _curLevel;
 
-            if (CurDifficulty == 5 && _curLevel.Equals(50)) 
+            if (CurDifficulty == MyDefine.MaxPipeDifficulty && _curLevel.Equals(MyDefine.MaxPipeLevel)) 
             {
                 //返回第一关
                 selectDifficulty = 1;
                 selectLevel = 1;
             }
-            else if (_curLevel.Equals(50))
+            else if (_curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 selectDifficulty = selectDifficulty + 1;
                 selectLevel = 1;
@@ -270,7 +270,7 @@ namespace FenvaNix
 
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), 10001, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
             selectDifficulty, selectLevel},
             typeof(GamingState)
             );
@@ -279,11 +279,11 @@ namespace FenvaNix
 
         public bool NeedJumpDifficulty()
         {
-            if(_curDifficulty == 5 && _curLevel.Equals(50))
+            if(_curDifficulty == MyDefine.MaxPipeDifficulty && _curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 return true;
             }
-            else if (_curLevel.Equals(50))
+            else if (_curLevel.Equals(MyDefine.MaxPipeLevel))
             {
                 return true;
             }
@@ -296,17 +296,17 @@ namespace FenvaNix
             {
                 if(_diff2levelDataListDict.Count == 0)
                 {
-                    int afind = 1;
-                    List<BaseLevelData> key;
+                    int diff = 1;
+                    List<BaseLevelData> levelList;
                     foreach (var info in WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_levelSheetData>(string.Empty).key2RowDataDict)
                     {
-                        afind = info.Value.difficulty;
-                        if(!_diff2levelDataListDict.TryGetValue(afind, out key))
+                        diff = info.Value.difficulty;
+                        if(!_diff2levelDataListDict.TryGetValue(diff, out levelList))
                         {
-                            key = new List<BaseLevelData>();
-                            _diff2levelDataListDict.Add(afind, key);
+                            levelList = new List<BaseLevelData>();
+                            _diff2levelDataListDict.Add(diff, levelList);
                         }
-                        key.Add(info.Value);
+                        levelList.Add(info.Value);
                     }
                 }
                 return _diff2levelDataListDict;
