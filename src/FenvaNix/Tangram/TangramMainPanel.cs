@@ -35,11 +35,11 @@ namespace FenvaNix {
 
         public string GetTangramTexById(int texId)
         {
-            foreach (var pair in _tangramTextureDic.Values)
+            foreach (var row in _tangramTextureDic.Values)
             {
-                if (pair.texId.Equals(texId))
+                if (row.texId.Equals(texId))
                 {
-                    return pair.resPath;
+                    return row.resPath;
                 }
             }
             Debug.LogError("没有 找到 texid  " + texId);
@@ -48,11 +48,11 @@ namespace FenvaNix {
         
         public Vector3 GetColorByColorId(int colorId)
         {
-            foreach (var pair in _tangramColorDic.Values)
+            foreach (var row in _tangramColorDic.Values)
             {
-                if (pair.colorId.Equals(colorId))
+                if (row.colorId.Equals(colorId))
                 {
-                    return pair.colorValue;
+                    return row.colorValue;
                 }
             }
             Debug.LogError("没有 找到 colorId  " + colorId);
