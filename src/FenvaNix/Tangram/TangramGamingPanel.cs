@@ -56,13 +56,13 @@ namespace FenvaNix
                 return;
             }
 
-            if (Singleton<PlayerInfoData>.Instance.coin<25 ||_curScene.BIsSuccess)
+            if (Singleton<PlayerInfoData>.Instance.coin<MyDefine.TIP_COST_COIN ||_curScene.BIsSuccess)
             {
                 return;
             }
 
             base.OnClickButtonPrompt();
-            Singleton<PlayerInfoData>.Instance.coin -= 25;
+            Singleton<PlayerInfoData>.Instance.coin -= MyDefine.TIP_COST_COIN;
             RefreshGold(Singleton<PlayerInfoData>.Instance.coin, true);
             _curScene.OnTip();                  
         }

@@ -228,15 +228,15 @@ namespace FenvaNix
         {
             int toEnterDifficulty = CurDifficulty;
             int toEnterLevel = CurLevel;
-            if ((CurDifficulty == 5 && CurLevel.Equals(100)))
+            if ((CurDifficulty == MyDefine.MaxTangramDifficulty && CurLevel.Equals(MyDefine.MaxTangramLevel)))
             {
-                toEnterDifficulty = 1;
-                toEnterLevel = 1;
+                toEnterDifficulty = MyDefine.MinMode;
+                toEnterLevel = MyDefine.MinLevel;
             }
-            else if (CurLevel.Equals(100))
+            else if (CurLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 toEnterDifficulty++;
-                toEnterLevel = 1;
+                toEnterLevel = MyDefine.MinLevel;
             }
             else
             {
@@ -248,11 +248,11 @@ namespace FenvaNix
         //是否需要跳出当前地图关卡难度
         public bool NeedJumpDifficulty()
         {
-            if (_curDifficulty == 5 && _curLevel.Equals(100))
+            if (_curDifficulty == MyDefine.MaxTangramDifficulty && _curLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 return true;
             }
-            if (_curLevel.Equals(100))
+            if (_curLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 return true;
             }

@@ -180,13 +180,13 @@ namespace FenvaNix {
             float tangramSizeMaxY = 0;
             float tangramSizeMaxX = 0;
 
-            bool bOnlyBottomLeftShow = colorFillItemCnt <= 8;
+            bool bOnlyBottomLeftShow = colorFillItemCnt <= MyDefine.Max_Tangram_Num_OneLine;
 
             float resultTotalLength = 0f;
             float resultMaxX = -1;
             
             TangramComponent item;
-            int leftItemCnt = colorFillItemCnt <= 8 ? colorFillItemCnt : Mathf.CeilToInt((float) colorFillItemCnt / 2f);
+            int leftItemCnt = colorFillItemCnt <= MyDefine.Max_Tangram_Num_OneLine ? colorFillItemCnt : Mathf.CeilToInt((float) colorFillItemCnt / 2f);
             
             //create tangram && find max_x
             for (int i = 0; i < colorFillItemCnt; i++)
@@ -257,7 +257,7 @@ namespace FenvaNix {
                 tangramComponent.ResetToOriginalPos(false);
             }
             ShowAllTangramWithDepth(false);
-            DOVirtual.DelayedCall(0.5f, () =>
+            DOVirtual.DelayedCall(MyDefine.Start_Delay_Show_Tangram_Time, () =>
             {
                 ShowAllTangramWithDepth(true);
             });
