@@ -181,7 +181,7 @@ namespace FenvaNix
             {
                 if (com)
                 {
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel();
+                    WEntry.instance.GetManager<UIManager>().ClosePanel();
                     WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, null, EGameType.Tangram, CurDifficulty);
                 }
             });
@@ -199,7 +199,7 @@ namespace FenvaNix
                 WEntry.instance.GetManager<UIManager>().GetPanel<TangramMainPanel>().ShowAllTangramWithDepth(false);
                 var endTime = Time.time;
                 var usedTime = endTime - _startTime;
-                var newRecord=Singleton<PlayerInfoData>.Instance.UpdateLevelInfo(EGameType.Tangram, MyDefine.CurGameMode, CurDifficulty, (int)_curLevelInfo[_curModelLevel].index, usedTime);
+                var newRecord=Singleton<PlayerInfoData>.Instance.UpdateLevelInfo(EGameType.Tangram, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, usedTime);
                 WEntry.instance.GetManager<UIManager>().GetPanel<TangramGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, newRecord);
                 GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(CurDifficulty, CurLevel, EGameMode.Normal));
             }, true);
