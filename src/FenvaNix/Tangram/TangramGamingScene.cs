@@ -181,7 +181,7 @@ namespace FenvaNix
             {
                 if (com)
                 {
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel();
+                    WEntry.instance.GetManager<UIManager>().ClosePanel();
                     WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, null, EGameType.Tangram, CurDifficulty);
                 }
             });
@@ -199,7 +199,7 @@ namespace FenvaNix
                 WEntry.instance.GetManager<UIManager>().GetPanel<TangramMainPanel>().ShowAllTangramWithDepth(false);
                 var endTime = Time.time;
                 var usedTime = endTime - _startTime;
-                var newRecord=Singleton<PlayerInfoData>.Instance.UpdateLevelInfo(EGameType.Tangram, MyDefine.CurGameMode, CurDifficulty, (int)_curLevelInfo[_curModelLevel].index, usedTime);
+                var newRecord=Singleton<PlayerInfoData>.Instance.UpdateLevelInfo(EGameType.Tangram, MyDefine.CurGameMode, CurDifficulty, _curLevelInfo[_curModelLevel].index, usedTime);
                 WEntry.instance.GetManager<UIManager>().GetPanel<TangramGamingPanel>().OnGameSuccess(_curLevelInfo[_curModelLevel].exp, newRecord);
                 GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, MyTools.GetSDKLevelInfo(CurDifficulty, CurLevel, EGameMode.Normal));
             }, true);
@@ -228,15 +228,15 @@ namespace FenvaNix
         {
             int toEnterDifficulty = CurDifficulty;
             int toEnterLevel = CurLevel;
-            if ((CurDifficulty == 5 && CurLevel.Equals(100)))
+            if ((CurDifficulty == MyDefine.MaxTangramDifficulty && CurLevel.Equals(MyDefine.MaxTangramLevel)))
             {
-                toEnterDifficulty = 1;
-                toEnterLevel = 1;
+                toEnterDifficulty = MyDefine.MinMode;
+                toEnterLevel = MyDefine.MinLevel;
             }
-            else if (CurLevel.Equals(100))
+            else if (CurLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 toEnterDifficulty++;
-                toEnterLevel = 1;
+                toEnterLevel = MyDefine.MinLevel;
             }
             else
             {
@@ -248,11 +248,11 @@ namespace FenvaNix
         //是否需要跳出当前地图关卡难度
         public bool NeedJumpDifficulty()
         {
-            if (_curDifficulty == 5 && _curLevel.Equals(100))
+            if (_curDifficulty == MyDefine.MaxTangramDifficulty && _curLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 return true;
             }
-            if (_curLevel.Equals(100))
+            if (_curLevel.Equals(MyDefine.MaxTangramLevel))
             {
                 return true;
             }
@@ -262,7 +262,7 @@ namespace FenvaNix
         private void ChangeScene(int toEnterDifficulty, int toEnterLevel)
         {
             CleanWorld();
-            LoadingStateArgs loadingStateArgs = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(), new object[] { WEntry.instance.GetLogic<TangramGamingScene>(), 10001, EGameType.Tangram, toEnterDifficulty, toEnterLevel }, typeof(GamingState));
+            LoadingStateArgs loadingStateArgs = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(), new object[] { WEntry.instance.GetLogic<TangramGamingScene>(), MyDefine.PipeLevelId, EGameType.Tangram, toEnterDifficulty, toEnterLevel }, typeof(GamingState));
             WEntry.instance.gameMachine.Enter<WLoadingState>(loadingStateArgs);
         }
         public int CurDifficulty
