@@ -2,8 +2,8 @@ using ProtoBuf;
 
 namespace Protocol
 {
-    [ProtoContract(Name = "JalvonorID")]
-    public enum JalvonorID
+    [ProtoContract(Name = "MsgID")]
+    public enum MsgID
     {
         [ProtoEnum(Name = "Min", Value = 1000)]
         Min = 1000,

@@ -3,15 +3,15 @@ using ProtoBuf;
 
 namespace Protocol
 {
-    [global::ProtoBuf.ProtoContract(Name=@"EmptyJalvonor")]
+    [global::ProtoBuf.ProtoContract(Name=@"EmptyMsg")]
     [Serializable]
-    public partial class EmptyJalvonor : global::ProtoBuf.IExtensible
+    public partial class EmptyMsg : global::ProtoBuf.IExtensible
     {
         private int _holder;
 		
         private global::ProtoBuf.IExtension extensionObject;
 		
-        public EmptyJalvonor() {}
+        public EmptyMsg() {}
         
         [global::ProtoBuf.ProtoMember(1, IsRequired = true, Name=@"holder", DataFormat = global::ProtoBuf.DataFormat.TwosComplement)]
         public int holder
