@@ -81,33 +81,33 @@ public class MagicAndroidSDK : MagicSingleton<MagicAndroidSDK>
         
         switch (adType)
         {
-            case ST.TYPE_INTERSTITIAL:
-                if (messageType == ST.MT_onAdClosed) {
+            case MagicConst.TYPE_INTERSTITIAL:
+                if (messageType == MagicConst.MT_onAdClosed) {
                     if (_dict2IsAdCallBack.ContainsKey(messageType) && _dict2IsAdCallBack[messageType] != null) {
                         _dict2IsAdCallBack[messageType]();
                     }
-                } else if (messageType == ST.MT_onAdClicked) {
+                } else if (messageType == MagicConst.MT_onAdClicked) {
                     if (OnClickInterstitialADCallBack != null) {
                         OnClickInterstitialADCallBack(adType , messageType);
                     }
                 }
                 break;
 
-            case ST.TYPE_VIDEO:
-                if (messageType == ST.MT_onRewarded) {
+            case MagicConst.TYPE_VIDEO:
+                if (messageType == MagicConst.MT_onRewarded) {
                     if (_dict2VideoCallBack.ContainsKey(messageType) && _dict2VideoCallBack[messageType] != null) {
                         _dict2VideoCallBack[messageType]();
                         _dict2VideoCallBack["onAdClosed"] = null;
 
                         Debug.Log("广告视频回调，成功获取奖励");
                     }
-                } else if (messageType == ST.MT_onAdClosed) {
+                } else if (messageType == MagicConst.MT_onAdClosed) {
                     if (_dict2VideoCallBack.ContainsKey(messageType) && _dict2VideoCallBack[messageType] != null) {
                         _dict2VideoCallBack[messageType]();
                         Debug.Log("广告视频回调，中途关闭视频");
                     }
 
-                } else if (messageType == ST.MT_onAdClicked) {
+                } else if (messageType == MagicConst.MT_onAdClicked) {
                     if (OnClickVideoADCallBack != null) {
                         OnClickVideoADCallBack(adType,messageType);
                     }

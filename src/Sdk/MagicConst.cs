@@ -1,4 +1,4 @@
-public class ST
+public class MagicConst
 {
     //广告类型
     public const string TYPE_INTERSTITIAL = "interstitial";
