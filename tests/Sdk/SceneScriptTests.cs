@@ -7,10 +7,10 @@ using Xunit;
 public class SceneScriptTests
 {
     [Fact]
-    public void TTTPrintsItsCountOnStart()
+    public void TriangularNumberTestPrintsItsCountOnStart()
     {
         StandIn.Reset(Directory.CreateTempSubdirectory().FullName);
-        new GameObject("ttt").AddComponent<TTT>();
+        new GameObject("triangular").AddComponent<TriangularNumberTest>();
         var log = new StringWriter();
         var stderr = Console.Error;
         Console.SetError(log);
@@ -27,10 +27,10 @@ public class SceneScriptTests
     }
 
     [Fact]
-    public void TTT2SpaceFlipsBackThenForwardAndRCompletesAndResets()
+    public void CardFlipTestSpaceFlipsBackThenForwardAndRCompletesAndResets()
     {
         StandIn.Reset(Directory.CreateTempSubdirectory().FullName);
-        var card = new GameObject("card").AddComponent<TTT2>();
+        var card = new GameObject("card").AddComponent<CardFlipTest>();
         card.back = new GameObject("back").AddComponent<RectTransform>();
         card.forward = new GameObject("forward").AddComponent<RectTransform>();
         StandIn.Key(KeyCode.R);

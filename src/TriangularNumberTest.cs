@@ -1,14 +1,14 @@
 using UnityEngine;
 
-public class TTT : MonoBehaviour
+public class TriangularNumberTest : MonoBehaviour
 {
     // Use this for initialization
     void Start()
     {
-        print(GG(22073, 61575));
+        print(CountSumsDivisibleByThree(22073, 61575));
     }
 
-    int GG(int min,int max)
+    int CountSumsDivisibleByThree(int min,int max)
     {
         int count = 0;
         for (int i = min; i <= max; i++)

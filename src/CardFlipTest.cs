@@ -1,7 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 
-public class TTT2 : MonoBehaviour
+public class CardFlipTest : MonoBehaviour
 {
     public RectTransform forward;
     public RectTransform back;
