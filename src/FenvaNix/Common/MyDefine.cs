@@ -31,7 +31,7 @@ namespace FenvaNix
         /// <summary>
         /// 游戏提示 没钱时 引导价格
         /// </summary>
-        public static int FLOW_GUIDE_COIN = MyDefine.MaxTangramLevel;
+        public static int FLOW_GUIDE_COIN = 100;
 
         /// <summary>
         /// 页面风格色
