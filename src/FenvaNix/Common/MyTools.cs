@@ -239,7 +239,7 @@ namespace FenvaNix
         {
             if (DateTime.Now.DayOfYear >= Singleton<PlayerInfoData>.Instance.NextRefreshShopAdDay || (DateTime.Now.Year - Singleton<PlayerInfoData>.Instance.NextRefreshShopAdYear >= 1))
             {
-                Singleton<PlayerInfoData>.Instance.WatchVideoCount = 4;
+                Singleton<PlayerInfoData>.Instance.WatchVideoCount = MyDefine.WATCH_VIDEO_COUNT;
                 Singleton<PlayerInfoData>.Instance.NextRefreshShopAdDay = (DateTime.Now.DayOfYear + 1);
                 Singleton<PlayerInfoData>.Instance.NextRefreshShopAdYear = DateTime.Now.Year;
             }
@@ -312,7 +312,7 @@ namespace FenvaNix
         {  
             if (playDefaultEffect)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
             Sequence sequence = DOTween.Sequence();
             Tweener tween0 = go.transform.DOScale(Vector3.one*0.9f, 0.1f);
