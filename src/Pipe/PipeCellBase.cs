@@ -141,7 +141,7 @@ public class PipeCellBase : WPoolUIComponent
     {
         set
         {
-            _curPipeColorType = value.GetPipeTypeByConfigColor();
+            _curPipeColorType = value.GetPipeColorTypeByConfigColor();
             _configColor = value;
         }
         get => _configColor;

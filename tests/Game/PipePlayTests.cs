@@ -31,7 +31,7 @@ public class PipePlayTests
     static Transform Piece(Vector2 pos) => Cell(pos).GetChild(0);
     static int Z(Vector2 pos) => Mathf.RoundToInt(Piece(pos).rotation.eulerAngles.z) % 360;
     static Color Colour(Vector2 pos) => Piece(pos).GetComponent<Image>().color;
-    static Color Shown(Vector3 config) => new Color(config.x, config.y, config.z).GetPipeTypeByConfigColor().GetTrueColorByPipeColorType();
+    static Color Shown(Vector3 config) => new Color(config.x, config.y, config.z).GetPipeColorTypeByConfigColor().GetTrueColorByPipeColorType();
     static Vector2 Arm(int rotZ) => new[] { new Vector2(1, 0), new Vector2(0, -1), new Vector2(-1, 0), new Vector2(0, 1) }[rotZ / 90 % 4];
 
     static void TapCell(Vector2 pos)

@@ -43,7 +43,7 @@ namespace FenvaNix
             }
             return new Color(_cellType2ColorDict[cType].r,_cellType2ColorDict[cType].g,_cellType2ColorDict[cType].b,alpha);
         }
-        public static PipeColorType GetPipeTypeByConfigColor(this Color configColor)
+        public static PipeColorType GetPipeColorTypeByConfigColor(this Color configColor)
         {
             if (configColor.Equals(new Color(1.0f,0.0f,0.0f)))
             {
