@@ -297,8 +297,8 @@ public class MagicSdk : MagicSingleton<MagicSdk>
     {
         if (adjustClass != null)
         {
-            AndroidJavaObject test = new AndroidJavaObject("com.adjust.sdk.AdjustEvent", eventName);
-            adjustClass.CallStatic("trackEvent", test);
+            AndroidJavaObject adjustEvent = new AndroidJavaObject("com.adjust.sdk.AdjustEvent", eventName);
+            adjustClass.CallStatic("trackEvent", adjustEvent);
             Debug.Log("Adjust统计事件ID ： " + eventName + " , 发送成功！");
         }
     }
