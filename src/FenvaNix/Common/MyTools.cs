@@ -43,7 +43,7 @@ namespace FenvaNix
             }
             return new Color(_cellType2ColorDict[cType].r,_cellType2ColorDict[cType].g,_cellType2ColorDict[cType].b,alpha);
         }
-        public static PipeColorType GetPipeTypeByConfigColor(this Color configColor)
+        public static PipeColorType GetPipeColorTypeByConfigColor(this Color configColor)
         {
             if (configColor.Equals(new Color(1.0f,0.0f,0.0f)))
             {
@@ -229,7 +229,7 @@ namespace FenvaNix
         }
 
         public static void BackToMainScene(Action<bool> callback = null){
-            WEntry.instance.gameMachine.Enter<WLoadingState>(new LoadingStateArgs(WEntry.instance.GetLogic<MainSceneLoader>(),new object[]{WEntry.instance.GetLogic<MainScene>(),MyDefine.PipeLevelId},typeof(GamingState),null, callback));
+            WEntry.instance.gameMachine.Enter<WLoadingState>(new LoadingStateArgs(WEntry.instance.GetLogic<MainSceneLoader>(),new object[]{WEntry.instance.GetLogic<MainScene>(),10001},typeof(GamingState),null, callback));
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace FenvaNix
         {
             if (DateTime.Now.DayOfYear >= Singleton<PlayerInfoData>.Instance.NextRefreshShopAdDay || (DateTime.Now.Year - Singleton<PlayerInfoData>.Instance.NextRefreshShopAdYear >= 1))
             {
-                Singleton<PlayerInfoData>.Instance.WatchVideoCount = 4;
+                Singleton<PlayerInfoData>.Instance.WatchVideoCount = MyDefine.WATCH_VIDEO_COUNT;
                 Singleton<PlayerInfoData>.Instance.NextRefreshShopAdDay = (DateTime.Now.DayOfYear + 1);
                 Singleton<PlayerInfoData>.Instance.NextRefreshShopAdYear = DateTime.Now.Year;
             }
@@ -312,7 +312,7 @@ namespace FenvaNix
         {  
             if (playDefaultEffect)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
             Sequence sequence = DOTween.Sequence();
             Tweener tween0 = go.transform.DOScale(Vector3.one*0.9f, 0.1f);
@@ -353,7 +353,7 @@ namespace FenvaNix
             switch (eGameType)
             {
                 case EGameType.Line:
-                LoadingStateArgs args = new LoadingStateArgs(WEntry.instance.GetLogic<LineGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<LineGamingScene>(),MyDefine.PipeLevelId,levelRowData.key},typeof(GamingState),null,delegate(bool obj)
+                LoadingStateArgs args = new LoadingStateArgs(WEntry.instance.GetLogic<LineGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<LineGamingScene>(),10001,levelRowData.key},typeof(GamingState),null,delegate(bool obj)
                 {
                     if (obj)
                     {
@@ -363,11 +363,11 @@ namespace FenvaNix
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
                 case EGameType.Pipe:
-                args = new LoadingStateArgs(WEntry.instance.GetLogic<PipeGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<PipeGamingScene>(),MyDefine.PipeLevelId,EGameType.Pipe,levelRowData.difficulty,(levelRowData as Pipe_levelRowData).level},typeof(GamingState));
+                args = new LoadingStateArgs(WEntry.instance.GetLogic<PipeGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<PipeGamingScene>(),10001,EGameType.Pipe,levelRowData.difficulty,(levelRowData as Pipe_levelRowData).level},typeof(GamingState));
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
                 case EGameType.Tangram:
-                args = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<TangramGamingScene>(),MyDefine.PipeLevelId,EGameType.Tangram,levelRowData.difficulty,(levelRowData as Colorfill_levelRowData).index},typeof(GamingState));
+                args = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<TangramGamingScene>(),10001,EGameType.Tangram,levelRowData.difficulty,(levelRowData as Colorfill_levelRowData).index},typeof(GamingState));
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
             }
