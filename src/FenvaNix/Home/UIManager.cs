@@ -5,7 +5,7 @@ namespace FenvaNix {
         {
             base.Initialize();
 
-            AddLogic<FloatJalvonorPanel>();
+            AddLogic<FloatMsgPanel>();
             AddLogic<HomePanel>();
             AddLogic<MedalPanel>();
             AddLogic<SettingPanel>();

@@ -4,14 +4,14 @@ using DG.Tweening;
 
 namespace FenvaNix
 {
-    public class FloatJalvonorComponent : WUIComponent
+    public class FloatMsgComponent : WUIComponent
     {  
         private string _content;
         private Transform _poolTf;
         private CanvasGroup _canvas_group;
         private Text _content_tex;
 
-        public FloatJalvonorComponent(string content, GameObject gb, Transform poolTf) : base(gb) {
+        public FloatMsgComponent(string content, GameObject gb, Transform poolTf) : base(gb) {
             _content = content;
             if (gameObject != null)
             {
