@@ -33,7 +33,7 @@ namespace FenvaNix
 
             _button_back.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 WEntry.instance.GetManager<UIManager>().OpenPanel<HomePanel>(false, null, MyDefine.CurGameType);
                 Close();
             });

@@ -106,7 +106,7 @@ namespace FenvaNix
             _button_hex.onClick.AddListener(() => { OnClickHexBtn(); });
             _back_button.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickBack();
             });
 
@@ -171,7 +171,7 @@ namespace FenvaNix
         {
             if (!isFirstOpen)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
 
             if (_currentComponent != null && _currentComponent.isOpen)
@@ -214,7 +214,7 @@ namespace FenvaNix
         {
             if (!isFirstOpen)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
 
             if (_currentComponent != null && _currentComponent.isOpen)

@@ -307,7 +307,7 @@ namespace FenvaNix
 
 		protected virtual void OnClickButtonHome()
 		{
-			WEntry.instance.GetManager<WAudioManager>().Play(10003);
+			WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
 			var ui = WEntry.instance.GetManager<UIManager>();
 			ui.ClosePanel();
 			MyTools.BackToMainScene();
@@ -357,7 +357,7 @@ namespace FenvaNix
 
 		protected virtual void OnClickButtonBack()
 		{
-			WEntry.instance.GetManager<WAudioManager>().Play(10003);
+			WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
 		}
 
 		protected virtual void OnClickButtonPlus()

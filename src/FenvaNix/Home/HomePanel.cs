@@ -207,7 +207,7 @@ namespace FenvaNix
             });
             _button_close.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 _dial_parent.gameObject.SetActive(false);
             });
 

@@ -52,7 +52,7 @@ namespace FenvaNix
 
         private void OnClickBtn()
         {
-            WEntry.instance.GetManager<WAudioManager>().Play(10003);
+            WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
             Close(false);
         }
     }

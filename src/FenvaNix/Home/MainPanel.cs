@@ -34,7 +34,7 @@ namespace FenvaNix
 
         void OnButtonClick(Button btn)
         {
-            WEntry.instance.GetManager<WAudioManager>().Play(10002);
+            WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             if (btn.Equals(_button_rate))
             {
                 // 只要进入过评分界面，判断为已经评分过了

@@ -58,7 +58,7 @@ namespace FenvaNix
             _image_top_banner = GetComponentInNode<Image>("Image_top_banner");
             _button_back.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 WEntry.instance.GetManager<UIManager>().OpenPanel<HomePanel>(false, null, eGameType);
                 Close();
             });
@@ -110,7 +110,7 @@ namespace FenvaNix
         {
             if (!isFirstOpen)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
 
             _button_normal.interactable = false;
@@ -127,7 +127,7 @@ namespace FenvaNix
 
         private void OnClickHexBtn()
         {
-            WEntry.instance.GetManager<WAudioManager>().Play(10002);
+            WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             _button_hex.interactable = false;
             _button_normal.interactable = true;
             _button_normal.image.color = _enableColor;

@@ -24,7 +24,7 @@ namespace FenvaNix
 
         private void BackToHomePanel()
         {
-            WEntry.instance.GetManager<WAudioManager>().Play(10003);
+            WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
             WEntry.instance.GetManager<UIManager>().OpenPanel<HomePanel>();
             Close();
         }

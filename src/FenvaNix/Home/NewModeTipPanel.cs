@@ -57,12 +57,12 @@ namespace FenvaNix
         {
             if (obj == _close_btn.gameObject)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickCloseBtn();
             }
             else
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
                 OnClickChooseBtn();
             }
         }

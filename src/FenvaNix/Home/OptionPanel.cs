@@ -118,7 +118,7 @@ namespace FenvaNix
         {
             if (gb == _close_btn.gameObject || gb == _continue_btn.gameObject)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickCloseBtn();
             }
             else if (gb == _choose_btn.gameObject)
@@ -127,7 +127,7 @@ namespace FenvaNix
             }
             else if (gb == _home_btn.gameObject)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickHomeBtn();
             }
             else if (gb == _restart_btn.gameObject)

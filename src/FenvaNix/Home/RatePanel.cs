@@ -68,7 +68,7 @@ namespace FenvaNix
             {
                 Singleton<PlayerInfoData>.Instance.HasRated = true;
 
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 Close(false);
             });
             _button_rate.onClick.AddListener(() =>

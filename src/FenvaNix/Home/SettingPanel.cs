@@ -98,7 +98,7 @@ namespace FenvaNix
             _button_back = GetComponentInNode<Button>("Button_back");
 
             _button_back.onClick.AddListener(() => {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 WEntry.instance.GetManager<UIManager>().OpenPanel<HomePanel>();
                 Close();
             });
