@@ -198,7 +198,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
 
     public int WatchVideoCount
     {
-        get { return PlayerPrefs.GetInt("WatchVideoCount", 4); }
+        get { return PlayerPrefs.GetInt("WatchVideoCount", MyDefine.WATCH_VIDEO_COUNT); }
         set { PlayerPrefs.SetInt("WatchVideoCount", value); }
     }
 

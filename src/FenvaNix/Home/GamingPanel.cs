@@ -331,7 +331,7 @@ namespace FenvaNix
 				MagicSingleton<MagicAndroidSDK>.Instance.SetVideoCallBack(delegate()
 				{
 					PlayerInfoData.Instance.WatchVideoCount--;
-					PlayerInfoData.Instance.coin += 25;
+					PlayerInfoData.Instance.coin += MyDefine.WATCH_VIDEO_COIN;
 					WEntry.instance.GetManager<WAudioManager>().Play(10006);
 					RefreshGold(PlayerInfoData.Instance.coin, true);
 					RefreshVideoBtnState();
@@ -440,13 +440,13 @@ namespace FenvaNix
 				_coin_tweener = _coin_text.DOText(targetGold.ToString(), 1, true, ScrambleMode.Numerals);
 				_coin_tweener.OnComplete(() =>
 				{
-					_button_prompt.interactable = targetGold >= 25;
+					_button_prompt.interactable = targetGold >= MyDefine.TIP_COST_COIN;
 				});
 			}
 			else
 			{
 				_coin_text.text = targetGold.ToString();
-				_button_prompt.interactable = targetGold >= 25;
+				_button_prompt.interactable = targetGold >= MyDefine.TIP_COST_COIN;
 			}
 
 		}
@@ -454,8 +454,8 @@ namespace FenvaNix
 		public override void UpdateLanguage(SystemLanguage currentLanguage)
 		{
 			base.UpdateLanguage(currentLanguage);
-			_ad_award_text.text = "+" + 25.ToString();
-			_prompt_cost_text.text = 25.ToString();
+			_ad_award_text.text = "+" + MyDefine.WATCH_VIDEO_COIN.ToString();
+			_prompt_cost_text.text = MyDefine.TIP_COST_COIN.ToString();
 			_balance_text_title.text = 105001.GetLanguageText();
 			_button_next_text.text = 105003.GetLanguageText();
 			_text_congratulation_title.text = 105004.GetLanguageText();
