@@ -66,7 +66,7 @@ namespace FenvaNix
         private List<ScrollRect> _welcomeScollRectList=new List<ScrollRect>();
         #endregion
 
-        public DifficultyPanel() : base("difficulty_panel", true, -2147483648)
+        public DifficultyPanel() : base("difficulty_panel", true, int.MinValue)
         {
 
         }

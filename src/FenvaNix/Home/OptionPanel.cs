@@ -30,7 +30,7 @@ namespace FenvaNix
         #endregion
 
         #region 基类方法
-        public OptionPanel() : base("option_panel", true, -2147483648)
+        public OptionPanel() : base("option_panel", true, int.MinValue)
         {
         }
 

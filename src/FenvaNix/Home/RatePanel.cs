@@ -30,7 +30,7 @@ namespace FenvaNix
         #region 基类方法
 
 
-        public RatePanel() : base("rate_panel", true, -2147483648)
+        public RatePanel() : base("rate_panel", true, int.MinValue)
         {
         }
 

@@ -13,7 +13,7 @@ namespace FenvaNix
         Text _button_ok_text;
         Image _img_title_bg;
         #endregion
-        public RateThanksPanel() : base("rate_thanks_panel", true, -2147483648)
+        public RateThanksPanel() : base("rate_thanks_panel", true, int.MinValue)
         {
         }
 
