@@ -157,8 +157,8 @@ public class ItemIconComponent : WPoolUIComponent
 
     private void Deal2Icon()
     {
-        _effect_quan.gameObject.layer = 5;
-        _effect_guang.gameObject.layer = 5;
+        _effect_quan.gameObject.layer = WDefine.Layer_UI;
+        _effect_guang.gameObject.layer = WDefine.Layer_UI;
         _text_award.text = "+" + MyDefine.FLOW_GUIDE_COIN.ToString();
     }
 }

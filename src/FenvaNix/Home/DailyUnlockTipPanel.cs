@@ -83,7 +83,7 @@ namespace FenvaNix{
             base.UpdateLanguage(currentLanguage);
             _title_text.text = WTools.GetLanguageText(110006);
             _text_unlock_tip.text = WTools.GetLanguageText(110007);
-            _text_go_and_see.text = WTools.GetLanguageText(110008);
+            _text_go_and_see.text = WTools.GetLanguageText((int)I18NDefine.Theme_Key.theme_go_and_see);
         }
 
         public override void Open(bool direct = false,params object[] args)

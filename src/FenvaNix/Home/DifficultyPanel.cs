@@ -451,7 +451,7 @@ namespace FenvaNix
                 switch (eGameType)
                 {
                     case EGameType.Line:
-                        isOpenGuide = Singleton<PlayerInfoData>.Instance.NormalPlayTime >= 5 && Singleton<PlayerInfoData>.Instance.HexPlayTime < 1;
+                        isOpenGuide = Singleton<PlayerInfoData>.Instance.NormalPlayTime >= MyDefine.HexEnableShowTime && Singleton<PlayerInfoData>.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
                         if (isOpenGuide)
                         {
                             _newModeGuide = new HexModeGuide();

@@ -113,7 +113,7 @@ namespace FenvaNix
                                 {
                                     WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                                 WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, null
-                                        , EGameType.Line, (byte)21, _targetMode, _targetDiff);
+                                        , EGameType.Line, (byte)UIPanelRefreshType.ChangeSkin, _targetMode, _targetDiff);
                             }
                         });
                         }

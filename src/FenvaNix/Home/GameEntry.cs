@@ -24,7 +24,7 @@ namespace FenvaNix
             }
 
             //只保留UI层之间的2D碰撞
-            Physics2D.IgnoreLayerCollision(5, 5, false);
+            Physics2D.IgnoreLayerCollision(WDefine.Layer_UI, WDefine.Layer_UI, false);
             base.Start();
         }
 
