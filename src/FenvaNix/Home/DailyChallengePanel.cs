@@ -93,8 +93,8 @@ namespace FenvaNix
         {
             base.DrawPanelSkin();
             _button_back.image.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, MyTools.GetGameTypeName(MyDefine.CurGameType) + "_btn_back");
-            _image_bg.color = (Color)MyTools.GetMainColorByGameType();
-            _title_text.color = (Color)MyTools.GetTextColorByGameType();
+            _image_bg.color = MyTools.GetMainColorByGameType();
+            _title_text.color = MyTools.GetTextColorByGameType();
         }
     }
 }

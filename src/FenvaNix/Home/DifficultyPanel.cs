@@ -678,11 +678,11 @@ namespace FenvaNix
             base.DrawPanelSkin();
             _back_button.image.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, MyTools.GetGameTypeName(MyDefine.CurGameType) + "_btn_back");
 
-            _image_top_banner.color = (Color)MyTools.GetDifficultyTopColor();
+            _image_top_banner.color = MyTools.GetDifficultyTopColor();
 
-            _image_bg.color = (Color)MyTools.GetMainColorByGameType();
+            _image_bg.color = MyTools.GetMainColorByGameType();
 
-            _title_text.color = _text_hex.color = _text_normal.color = (Color)MyTools.GetTextColorByGameType();
+            _title_text.color = _text_hex.color = _text_normal.color = MyTools.GetTextColorByGameType();
 
         }
     }

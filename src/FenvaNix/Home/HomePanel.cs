@@ -537,7 +537,7 @@ namespace FenvaNix
                     _welcomeGuide = null;
                 }
 
-                ((WUIManager) WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                 WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, panel => { Close(false);}, eGameType);
             }
             else if (gb == _lv_text.gameObject || gb == _button_star.gameObject)

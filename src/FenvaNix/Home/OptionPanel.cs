@@ -159,11 +159,11 @@ namespace FenvaNix
                     WEntry.instance.GetManager<UIManager>().GetPanel<LineGamingPanel>().BackToChooseDifficultyPanel();
                     break;
                 case EGameType.Pipe:
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     ((PipeGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene).OnBackSelectLevel();
                     break;
                 case EGameType.Tangram:
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     ((TangramGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene).OnBackSelectLevel();
                     break;
             }
@@ -172,7 +172,7 @@ namespace FenvaNix
 
         public void OnClickHomeBtn()
         {
-            ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+            WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
             MyTools.BackToMainScene(null);
 
         }
@@ -187,7 +187,7 @@ namespace FenvaNix
                     {
                         if (lgs.ResetPass())
                         {
-                            int diff = (int)lgs.currentLevelRowData.difficulty;
+                            int diff = lgs.currentLevelRowData.difficulty;
                             int level = lgs.currentLevelRowData.index;
                             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, MyTools.GetSDKLevelInfo(diff,
                                  level, MyDefine.CurGameMode));
@@ -208,7 +208,7 @@ namespace FenvaNix
         {
             base.DrawPanelSkin();
             _close_btn.image.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, MyTools.GetGameTypeName(MyDefine.CurGameType) + "_btn_close");
-            _title_text.color = (Color)MyTools.GetFunColorByGameType();
+            _title_text.color = MyTools.GetFunColorByGameType();
         }
 
     }

@@ -158,8 +158,8 @@ namespace FenvaNix
         {
             base.DrawPanelSkin();
 
-            _img_title_bg.color = (Color)MyTools.GetMainColorByGameType();
-            Color _funColor = (Color)MyTools.GetFunColorByGameType();
+            _img_title_bg.color = MyTools.GetMainColorByGameType();
+            Color _funColor = MyTools.GetFunColorByGameType();
             _text_fun.color = _funColor;
             _text_title.color = _funColor;
         }

@@ -59,10 +59,10 @@ namespace FenvaNix
         public override void DrawPanelSkin()
         {
             base.DrawPanelSkin();
-            Color _funColor = (Color)MyTools.GetFunColorByGameType();
+            Color _funColor = MyTools.GetFunColorByGameType();
             _text_fun.color = _funColor;
             _text_title.color = _funColor;
-            _img_title_bg.color = (Color)MyTools.GetMainColorByGameType();
+            _img_title_bg.color = MyTools.GetMainColorByGameType();
         }
     }
 }
