@@ -60,8 +60,7 @@ namespace FenvaNix
                 {
                     Singleton<PlayerInfoData>.Instance.HasRated = true;
 
-                    int indexValue = index;
-                    OnRate(indexValue >= STAR_RATE - 1);
+                    OnRate(index >= STAR_RATE - 1);
                 });
             }
             _button_thanks.onClick.AddListener(() =>
