@@ -85,8 +85,8 @@ public class ChallengeMgr : MagicSingleton<ChallengeMgr>
                 switch (rowData.mode)
                 {
                     case 1:
-                        var keysN = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_levelSheetData>(string.Empty).key2RowDataDict.Values;
-                        foreach (var val in keysN)
+                        var normalRows = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_levelSheetData>(string.Empty).key2RowDataDict.Values;
+                        foreach (var val in normalRows)
                         {
                             if (val.difficulty == rowData.index)
                             {
@@ -97,8 +97,8 @@ public class ChallengeMgr : MagicSingleton<ChallengeMgr>
                         keys.Clear();
                         break;
                     case 2:
-                        var keysH = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_level_hexesSheetData>(string.Empty).key2RowDataDict.Values;
-                        foreach (var val in keysH)
+                        var hexRows = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_level_hexesSheetData>(string.Empty).key2RowDataDict.Values;
+                        foreach (var val in hexRows)
                         {
                             if (val.difficulty == rowData.index)
                             {

@@ -307,24 +307,24 @@ namespace FenvaNix
         /// <param name="gameMode"></param>
         private void PlayUiAnimation(EGameMode gameMode)
         {
-            RectTransform _outCurScrollRect = null;
+            RectTransform _curScrollContent = null;
             List<RectTransform> _curDifficultyComponentList = null;
 
             switch (gameMode)
             {
                 case EGameMode.Normal:
-                    _outCurScrollRect = _scrollRect_normal.content;
+                    _curScrollContent = _scrollRect_normal.content;
                     _curDifficultyComponentList = _difficultyComponentList_normal;
                     break;
                 case EGameMode.Hex:
-                    _outCurScrollRect = _scrollRect_hex.content;
+                    _curScrollContent = _scrollRect_hex.content;
                     _curDifficultyComponentList = _difficultyComponentList_hex;
                     break;
                 default:
                     break;
             }
 
-            _outCurScrollRect.GetComponent<VerticalLayoutGroup>().enabled = false;
+            _curScrollContent.GetComponent<VerticalLayoutGroup>().enabled = false;
 
             if (_curDifficultyComponentList != null)
             {
@@ -333,7 +333,7 @@ namespace FenvaNix
                     v.anchoredPosition = new Vector2(700, v.anchoredPosition.y);
                 }
 
-                BeginUIAnimation(_curDifficultyComponentList, _outCurScrollRect.GetComponent<VerticalLayoutGroup>());
+                BeginUIAnimation(_curDifficultyComponentList, _curScrollContent.GetComponent<VerticalLayoutGroup>());
             }
         }
 
@@ -503,22 +503,22 @@ namespace FenvaNix
                     switch (MyDefine.CurGameType)
                     {
                         case EGameType.Line:
-                            var list_1 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_1)
+                            var lineBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in lineBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }
                             break;
                         case EGameType.Pipe:
-                            var list_2 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_2)
+                            var pipeBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in pipeBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }
                             break;
                         case EGameType.Tangram:
-                            var list_3 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Tangram_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_3)
+                            var tangramBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Tangram_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in tangramBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }

@@ -67,7 +67,7 @@ namespace FenvaNix
         public void RefreshData(EGameType gameType, EGameMode gameMode)
         {
             _eGameType = gameType;
-            int dayCountInOneDic = 0;
+            int levelCount = 0;
             System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<BaseLevelData>> levelInfo;
             switch (_eGameType)
             {
@@ -76,7 +76,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -103,7 +103,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -124,9 +124,9 @@ namespace FenvaNix
 
             sum /= LevelInfoDataList.Count;
 
-            _text_level_rate.text = LevelInfoDataList.Count + "/" + dayCountInOneDic;
-            _image_badge_light.gameObject.SetActive(LevelInfoDataList.Count == dayCountInOneDic);
-            _image_badge_dark.gameObject.SetActive(LevelInfoDataList.Count != dayCountInOneDic);
+            _text_level_rate.text = LevelInfoDataList.Count + "/" + levelCount;
+            _image_badge_light.gameObject.SetActive(LevelInfoDataList.Count == levelCount);
+            _image_badge_dark.gameObject.SetActive(LevelInfoDataList.Count != levelCount);
             if(LevelInfoDataList.Count != 0)
             _text_time_rate.text = MyTools.FormationTimes(sum);
             else _text_time_rate.text = "00:00";
