@@ -559,11 +559,11 @@ namespace FenvaNix
 			if (_hasOpenFlowGuideBtn)
 			{
 				PlayerInfoData.Instance.ShowFlowGuideNumber++;
-				int gameType = MagicSDKUtil.GetInfo2OverIcon();
+				int iconStyle = MagicSDKUtil.GetInfo2OverIcon();
 				_flowGuide = new ItemIconComponent(this, gameobject.GetComponent<RectTransform>(), IconType.overIcon);
 				_flowGuide.gameObject.transform.localPosition = new Vector3(500, -50);
 				_flowGuide.gameObject.transform.DOLocalMoveX(250, 0.75f);
-				_flowGuide.ShowOtherGameIcon( gameType);
+				_flowGuide.ShowOtherGameIcon( iconStyle);
 			}
 
 			switch (MyDefine.CurGameType)

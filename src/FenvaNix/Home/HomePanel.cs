@@ -169,7 +169,7 @@ namespace FenvaNix
             Singleton<PlayerInfoData>.Instance.onCoinChange += value => _coin_text.text = value.ToString();
             Singleton<PlayerInfoData>.Instance.onLevelChange += value => UpdatePlayerLevelInfo();
             Singleton<PlayerInfoData>.Instance.onExpChange += value => UpdatePlayerLevelInfo();
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameType, maxLevel, curLevel, diff) => UpdateGameLevelInfo();
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, diff, levelIndex, passTimes) => UpdateGameLevelInfo();
             
             WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false,
                         panel => { WEntry.instance.GetManager<UIManager>().ClosePanel<DifficultyPanel>(false); });

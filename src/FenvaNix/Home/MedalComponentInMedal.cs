@@ -29,7 +29,7 @@ namespace FenvaNix
             _text_time_lab = GetComponentInNode<Text>("Image_time_bg/Text_lab");
             _text_time_rate = GetComponentInNode<Text>("Image_time_bg/Text_rate");
 
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, level, difficulty, time) =>
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, diff, levelIndex, passTimes) =>
             {
                 if (gameObject.activeInHierarchy && gameTypeMode.GameType == MyDefine.CurGameType &&
                     gameTypeMode.GameMode == MyDefine.CurGameMode)
