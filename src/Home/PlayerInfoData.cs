@@ -379,7 +379,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
         return passed;
     }
 
-    public List<LevelInfoData> GetEDifficulty(EGameType gametype, EGameMode gameMode, int eDiff)
+    public List<LevelInfoData> GetLevelInfoList(EGameType gametype, EGameMode gameMode, int eDiff)
     {
         GameTypeMode gameTypeMode = new GameTypeMode(gametype, gameMode);
         if (game2diff2levelListDict.ContainsKey(gameTypeMode) && game2diff2levelListDict[gameTypeMode].ContainsKey(eDiff))

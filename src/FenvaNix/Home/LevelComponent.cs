@@ -151,7 +151,7 @@ namespace FenvaNix
                     Debug.LogError("已进入过新手关,但未通关,再次进入");
                     MagicSingleton<MagicSdk>.Instance.onEvent("Enter_First_Level", "2");
                 }
-                else if (Singleton<PlayerInfoData>.Instance.GetEDifficulty(_eGameType, EGameMode.Normal, 1).Count == 1)
+                else if (Singleton<PlayerInfoData>.Instance.GetLevelInfoList(_eGameType, EGameMode.Normal, 1).Count == 1)
                 {
                     if (Singleton<PlayerInfoData>.Instance.HasEnterOtherModelLevel)
                     {

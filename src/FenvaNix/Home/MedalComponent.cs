@@ -117,7 +117,7 @@ namespace FenvaNix
                     break;
             }
 
-            var LevelInfoDataList = Singleton<PlayerInfoData>.Instance.GetEDifficulty(_eGameType, gameMode, _eDifficulty);
+            var LevelInfoDataList = Singleton<PlayerInfoData>.Instance.GetLevelInfoList(_eGameType, gameMode, _eDifficulty);
             float sum = 0;
             for (int i = 0, imax = LevelInfoDataList.Count; i < imax; i++)
                 sum += LevelInfoDataList[i].passTimes;

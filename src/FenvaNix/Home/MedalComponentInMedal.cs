@@ -103,7 +103,7 @@ namespace FenvaNix
                     break;
             }
 
-            List<LevelInfoData> levelInfoDatas = Singleton<PlayerInfoData>.Instance.GetEDifficulty(_eGameType, gameMode, _eDifficulty);
+            List<LevelInfoData> levelInfoDatas = Singleton<PlayerInfoData>.Instance.GetLevelInfoList(_eGameType, gameMode, _eDifficulty);
             float averageTime = 0f;
             foreach (LevelInfoData levelInfoData in levelInfoDatas)
             {
