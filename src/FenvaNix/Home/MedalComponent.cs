@@ -33,9 +33,9 @@ namespace FenvaNix
             _image_time_bg = GetComponentInNode<Image>("Image_time_bg");
             _image_badge_light = GetComponentInNode<Image>("Image_badge_light");
             _image_badge_dark = GetComponentInNode<Image>("Image_badge_dark");
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += _onLevelInfoChange = (GameTypeMode arg1, int arg2, int arg3, float arg4) => {
-                 if (gameObject.activeInHierarchy && arg1.GameType == MyDefine.CurGameType && arg1.GameMode == MyDefine.CurGameMode)
-                    RefreshData(arg1.GameType, arg1.GameMode);
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += _onLevelInfoChange = (GameTypeMode gameTypeMode, int diff, int levelIndex, float passTimes) => {
+                 if (gameObject.activeInHierarchy && gameTypeMode.GameType == MyDefine.CurGameType && gameTypeMode.GameMode == MyDefine.CurGameMode)
+                    RefreshData(gameTypeMode.GameType, gameTypeMode.GameMode);
             };
             _text_level.text = diffTitle;
 
