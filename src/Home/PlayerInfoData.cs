@@ -198,7 +198,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
 
     public int WatchVideoCount
     {
-        get { return PlayerPrefs.GetInt("WatchVideoCount", 4); }
+        get { return PlayerPrefs.GetInt("WatchVideoCount", MyDefine.WATCH_VIDEO_COUNT); }
         set { PlayerPrefs.SetInt("WatchVideoCount", value); }
     }
 
@@ -379,7 +379,7 @@ public class PlayerInfoData : Singleton<PlayerInfoData>
         return passed;
     }
 
-    public List<LevelInfoData> GetEDifficulty(EGameType gametype, EGameMode gameMode, int eDiff)
+    public List<LevelInfoData> GetLevelInfoList(EGameType gametype, EGameMode gameMode, int eDiff)
     {
         GameTypeMode gameTypeMode = new GameTypeMode(gametype, gameMode);
         if (game2diff2levelListDict.ContainsKey(gameTypeMode) && game2diff2levelListDict[gameTypeMode].ContainsKey(eDiff))

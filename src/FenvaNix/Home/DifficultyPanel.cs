@@ -66,7 +66,7 @@ namespace FenvaNix
         private List<ScrollRect> _welcomeScollRectList=new List<ScrollRect>();
         #endregion
 
-        public DifficultyPanel() : base("difficulty_panel", true, -2147483648)
+        public DifficultyPanel() : base("difficulty_panel", true, int.MinValue)
         {
 
         }
@@ -106,7 +106,7 @@ namespace FenvaNix
             _button_hex.onClick.AddListener(() => { OnClickHexBtn(); });
             _back_button.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickBack();
             });
 
@@ -171,7 +171,7 @@ namespace FenvaNix
         {
             if (!isFirstOpen)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
 
             if (_currentComponent != null && _currentComponent.isOpen)
@@ -214,7 +214,7 @@ namespace FenvaNix
         {
             if (!isFirstOpen)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10002);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.MainButtonClick);
             }
 
             if (_currentComponent != null && _currentComponent.isOpen)
@@ -307,24 +307,24 @@ namespace FenvaNix
         /// <param name="gameMode"></param>
         private void PlayUiAnimation(EGameMode gameMode)
         {
-            RectTransform _outCurScrollRect = null;
+            RectTransform _curScrollContent = null;
             List<RectTransform> _curDifficultyComponentList = null;
 
             switch (gameMode)
             {
                 case EGameMode.Normal:
-                    _outCurScrollRect = _scrollRect_normal.content;
+                    _curScrollContent = _scrollRect_normal.content;
                     _curDifficultyComponentList = _difficultyComponentList_normal;
                     break;
                 case EGameMode.Hex:
-                    _outCurScrollRect = _scrollRect_hex.content;
+                    _curScrollContent = _scrollRect_hex.content;
                     _curDifficultyComponentList = _difficultyComponentList_hex;
                     break;
                 default:
                     break;
             }
 
-            _outCurScrollRect.GetComponent<VerticalLayoutGroup>().enabled = false;
+            _curScrollContent.GetComponent<VerticalLayoutGroup>().enabled = false;
 
             if (_curDifficultyComponentList != null)
             {
@@ -333,7 +333,7 @@ namespace FenvaNix
                     v.anchoredPosition = new Vector2(700, v.anchoredPosition.y);
                 }
 
-                BeginUIAnimation(_curDifficultyComponentList, _outCurScrollRect.GetComponent<VerticalLayoutGroup>());
+                BeginUIAnimation(_curDifficultyComponentList, _curScrollContent.GetComponent<VerticalLayoutGroup>());
             }
         }
 
@@ -451,7 +451,7 @@ namespace FenvaNix
                 switch (eGameType)
                 {
                     case EGameType.Line:
-                        isOpenGuide = Singleton<PlayerInfoData>.Instance.NormalPlayTime >= 5 && Singleton<PlayerInfoData>.Instance.HexPlayTime < 1;
+                        isOpenGuide = Singleton<PlayerInfoData>.Instance.NormalPlayTime >= MyDefine.HexEnableShowTime && Singleton<PlayerInfoData>.Instance.HexPlayTime < MyDefine.HexEnterHintTime;
                         if (isOpenGuide)
                         {
                             _newModeGuide = new HexModeGuide();
@@ -503,22 +503,22 @@ namespace FenvaNix
                     switch (MyDefine.CurGameType)
                     {
                         case EGameType.Line:
-                            var list_1 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_1)
+                            var lineBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Line_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in lineBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }
                             break;
                         case EGameType.Pipe:
-                            var list_2 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_2)
+                            var pipeBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Pipe_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in pipeBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }
                             break;
                         case EGameType.Tangram:
-                            var list_3 = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Tangram_big_levelSheetData>(string.Empty).key2RowDataDict;
-                            foreach (var v in list_3)
+                            var tangramBigLevelDict = WEntry.instance.GetLogic<WSheetDataPool>().GetSheet<Tangram_big_levelSheetData>(string.Empty).key2RowDataDict;
+                            foreach (var v in tangramBigLevelDict)
                             {
                                 _key2bigLevelDict.Add(v.Key, v.Value);
                             }
@@ -678,11 +678,11 @@ namespace FenvaNix
             base.DrawPanelSkin();
             _back_button.image.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, MyTools.GetGameTypeName(MyDefine.CurGameType) + "_btn_back");
 
-            _image_top_banner.color = (Color)MyTools.GetDifficultyTopColor();
+            _image_top_banner.color = MyTools.GetDifficultyTopColor();
 
-            _image_bg.color = (Color)MyTools.GetMainColorByGameType();
+            _image_bg.color = MyTools.GetMainColorByGameType();
 
-            _title_text.color = _text_hex.color = _text_normal.color = (Color)MyTools.GetTextColorByGameType();
+            _title_text.color = _text_hex.color = _text_normal.color = MyTools.GetTextColorByGameType();
 
         }
     }

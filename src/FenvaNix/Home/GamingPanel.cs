@@ -307,7 +307,7 @@ namespace FenvaNix
 
 		protected virtual void OnClickButtonHome()
 		{
-			WEntry.instance.GetManager<WAudioManager>().Play(10003);
+			WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
 			var ui = WEntry.instance.GetManager<UIManager>();
 			ui.ClosePanel();
 			MyTools.BackToMainScene();
@@ -331,7 +331,7 @@ namespace FenvaNix
 				MagicSingleton<MagicAndroidSDK>.Instance.SetVideoCallBack(delegate()
 				{
 					PlayerInfoData.Instance.WatchVideoCount--;
-					PlayerInfoData.Instance.coin += 25;
+					PlayerInfoData.Instance.coin += MyDefine.WATCH_VIDEO_COIN;
 					WEntry.instance.GetManager<WAudioManager>().Play(10006);
 					RefreshGold(PlayerInfoData.Instance.coin, true);
 					RefreshVideoBtnState();
@@ -357,7 +357,7 @@ namespace FenvaNix
 
 		protected virtual void OnClickButtonBack()
 		{
-			WEntry.instance.GetManager<WAudioManager>().Play(10003);
+			WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
 		}
 
 		protected virtual void OnClickButtonPlus()
@@ -440,13 +440,13 @@ namespace FenvaNix
 				_coin_tweener = _coin_text.DOText(targetGold.ToString(), 1, true, ScrambleMode.Numerals);
 				_coin_tweener.OnComplete(() =>
 				{
-					_button_prompt.interactable = targetGold >= 25;
+					_button_prompt.interactable = targetGold >= MyDefine.TIP_COST_COIN;
 				});
 			}
 			else
 			{
 				_coin_text.text = targetGold.ToString();
-				_button_prompt.interactable = targetGold >= 25;
+				_button_prompt.interactable = targetGold >= MyDefine.TIP_COST_COIN;
 			}
 
 		}
@@ -454,8 +454,8 @@ namespace FenvaNix
 		public override void UpdateLanguage(SystemLanguage currentLanguage)
 		{
 			base.UpdateLanguage(currentLanguage);
-			_ad_award_text.text = "+" + 25.ToString();
-			_prompt_cost_text.text = 25.ToString();
+			_ad_award_text.text = "+" + MyDefine.WATCH_VIDEO_COIN.ToString();
+			_prompt_cost_text.text = MyDefine.TIP_COST_COIN.ToString();
 			_balance_text_title.text = 105001.GetLanguageText();
 			_button_next_text.text = 105003.GetLanguageText();
 			_text_congratulation_title.text = 105004.GetLanguageText();
@@ -559,11 +559,11 @@ namespace FenvaNix
 			if (_hasOpenFlowGuideBtn)
 			{
 				PlayerInfoData.Instance.ShowFlowGuideNumber++;
-				int gameType = MagicSDKUtil.GetInfo2OverIcon();
+				int iconStyle = MagicSDKUtil.GetInfo2OverIcon();
 				_flowGuide = new ItemIconComponent(this, gameobject.GetComponent<RectTransform>(), IconType.overIcon);
 				_flowGuide.gameObject.transform.localPosition = new Vector3(500, -50);
 				_flowGuide.gameObject.transform.DOLocalMoveX(250, 0.75f);
-				_flowGuide.ShowOtherGameIcon( gameType);
+				_flowGuide.ShowOtherGameIcon( iconStyle);
 			}
 
 			switch (MyDefine.CurGameType)

@@ -169,7 +169,7 @@ namespace FenvaNix
             Singleton<PlayerInfoData>.Instance.onCoinChange += value => _coin_text.text = value.ToString();
             Singleton<PlayerInfoData>.Instance.onLevelChange += value => UpdatePlayerLevelInfo();
             Singleton<PlayerInfoData>.Instance.onExpChange += value => UpdatePlayerLevelInfo();
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameType, maxLevel, curLevel, diff) => UpdateGameLevelInfo();
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, diff, levelIndex, passTimes) => UpdateGameLevelInfo();
             
             WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false,
                         panel => { WEntry.instance.GetManager<UIManager>().ClosePanel<DifficultyPanel>(false); });
@@ -207,7 +207,7 @@ namespace FenvaNix
             });
             _button_close.onClick.AddListener(() =>
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 _dial_parent.gameObject.SetActive(false);
             });
 
@@ -537,7 +537,7 @@ namespace FenvaNix
                     _welcomeGuide = null;
                 }
 
-                ((WUIManager) WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                 WEntry.instance.GetManager<UIManager>().OpenPanel<DifficultyPanel>(false, panel => { Close(false);}, eGameType);
             }
             else if (gb == _lv_text.gameObject || gb == _button_star.gameObject)

@@ -33,9 +33,9 @@ namespace FenvaNix
             _image_time_bg = GetComponentInNode<Image>("Image_time_bg");
             _image_badge_light = GetComponentInNode<Image>("Image_badge_light");
             _image_badge_dark = GetComponentInNode<Image>("Image_badge_dark");
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += _onLevelInfoChange = (GameTypeMode arg1, int arg2, int arg3, float arg4) => {
-                 if (gameObject.activeInHierarchy && arg1.GameType == MyDefine.CurGameType && arg1.GameMode == MyDefine.CurGameMode)
-                    RefreshData(arg1.GameType, arg1.GameMode);
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += _onLevelInfoChange = (GameTypeMode gameTypeMode, int diff, int levelIndex, float passTimes) => {
+                 if (gameObject.activeInHierarchy && gameTypeMode.GameType == MyDefine.CurGameType && gameTypeMode.GameMode == MyDefine.CurGameMode)
+                    RefreshData(gameTypeMode.GameType, gameTypeMode.GameMode);
             };
             _text_level.text = diffTitle;
 
@@ -67,7 +67,7 @@ namespace FenvaNix
         public void RefreshData(EGameType gameType, EGameMode gameMode)
         {
             _eGameType = gameType;
-            int dayCountInOneDic = 0;
+            int levelCount = 0;
             System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<BaseLevelData>> levelInfo;
             switch (_eGameType)
             {
@@ -76,7 +76,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -103,7 +103,7 @@ namespace FenvaNix
                     if (levelInfo.ContainsKey(_eDifficulty))
                     {
                         gameObject.SetActive(true);
-                        dayCountInOneDic = levelInfo[_eDifficulty].Count;
+                        levelCount = levelInfo[_eDifficulty].Count;
                     }
                     else
                     {
@@ -117,16 +117,16 @@ namespace FenvaNix
                     break;
             }
 
-            var LevelInfoDataList = Singleton<PlayerInfoData>.Instance.GetEDifficulty(_eGameType, gameMode, _eDifficulty);
+            var LevelInfoDataList = Singleton<PlayerInfoData>.Instance.GetLevelInfoList(_eGameType, gameMode, _eDifficulty);
             float sum = 0;
             for (int i = 0, imax = LevelInfoDataList.Count; i < imax; i++)
                 sum += LevelInfoDataList[i].passTimes;
 
             sum /= LevelInfoDataList.Count;
 
-            _text_level_rate.text = LevelInfoDataList.Count + "/" + dayCountInOneDic;
-            _image_badge_light.gameObject.SetActive(LevelInfoDataList.Count == dayCountInOneDic);
-            _image_badge_dark.gameObject.SetActive(LevelInfoDataList.Count != dayCountInOneDic);
+            _text_level_rate.text = LevelInfoDataList.Count + "/" + levelCount;
+            _image_badge_light.gameObject.SetActive(LevelInfoDataList.Count == levelCount);
+            _image_badge_dark.gameObject.SetActive(LevelInfoDataList.Count != levelCount);
             if(LevelInfoDataList.Count != 0)
             _text_time_rate.text = MyTools.FormationTimes(sum);
             else _text_time_rate.text = "00:00";

@@ -29,7 +29,7 @@ namespace FenvaNix
             _text_time_lab = GetComponentInNode<Text>("Image_time_bg/Text_lab");
             _text_time_rate = GetComponentInNode<Text>("Image_time_bg/Text_rate");
 
-            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, level, difficulty, time) =>
+            Singleton<PlayerInfoData>.Instance.onLevelInfoChange += (gameTypeMode, diff, levelIndex, passTimes) =>
             {
                 if (gameObject.activeInHierarchy && gameTypeMode.GameType == MyDefine.CurGameType &&
                     gameTypeMode.GameMode == MyDefine.CurGameMode)
@@ -103,7 +103,7 @@ namespace FenvaNix
                     break;
             }
 
-            List<LevelInfoData> levelInfoDatas = Singleton<PlayerInfoData>.Instance.GetEDifficulty(_eGameType, gameMode, _eDifficulty);
+            List<LevelInfoData> levelInfoDatas = Singleton<PlayerInfoData>.Instance.GetLevelInfoList(_eGameType, gameMode, _eDifficulty);
             float averageTime = 0f;
             foreach (LevelInfoData levelInfoData in levelInfoDatas)
             {

@@ -30,7 +30,7 @@ namespace FenvaNix
         #endregion
 
         #region 基类方法
-        public OptionPanel() : base("option_panel", true, -2147483648)
+        public OptionPanel() : base("option_panel", true, int.MinValue)
         {
         }
 
@@ -118,7 +118,7 @@ namespace FenvaNix
         {
             if (gb == _close_btn.gameObject || gb == _continue_btn.gameObject)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickCloseBtn();
             }
             else if (gb == _choose_btn.gameObject)
@@ -127,7 +127,7 @@ namespace FenvaNix
             }
             else if (gb == _home_btn.gameObject)
             {
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 OnClickHomeBtn();
             }
             else if (gb == _restart_btn.gameObject)
@@ -159,11 +159,11 @@ namespace FenvaNix
                     WEntry.instance.GetManager<UIManager>().GetPanel<LineGamingPanel>().BackToChooseDifficultyPanel();
                     break;
                 case EGameType.Pipe:
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     ((PipeGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene).OnBackSelectLevel();
                     break;
                 case EGameType.Tangram:
-                    ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+                    WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
                     ((TangramGamingScene)WEntry.instance.GetManager<SceneManager>().currentScene).OnBackSelectLevel();
                     break;
             }
@@ -172,7 +172,7 @@ namespace FenvaNix
 
         public void OnClickHomeBtn()
         {
-            ((WUIManager)WEntry.instance.GetManager<UIManager>()).ClosePanel(null, true);
+            WEntry.instance.GetManager<UIManager>().ClosePanel(null, true);
             MyTools.BackToMainScene(null);
 
         }
@@ -187,7 +187,7 @@ namespace FenvaNix
                     {
                         if (lgs.ResetPass())
                         {
-                            int diff = (int)lgs.currentLevelRowData.difficulty;
+                            int diff = lgs.currentLevelRowData.difficulty;
                             int level = lgs.currentLevelRowData.index;
                             GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, MyTools.GetSDKLevelInfo(diff,
                                  level, MyDefine.CurGameMode));
@@ -208,7 +208,7 @@ namespace FenvaNix
         {
             base.DrawPanelSkin();
             _close_btn.image.sprite = WEntry.instance.GetLogic<GameAtlasPool>().GetSprite(EAtlasType.widgets, MyTools.GetGameTypeName(MyDefine.CurGameType) + "_btn_close");
-            _title_text.color = (Color)MyTools.GetFunColorByGameType();
+            _title_text.color = MyTools.GetFunColorByGameType();
         }
 
     }

@@ -30,7 +30,7 @@ namespace FenvaNix
         #region 基类方法
 
 
-        public RatePanel() : base("rate_panel", true, -2147483648)
+        public RatePanel() : base("rate_panel", true, int.MinValue)
         {
         }
 
@@ -60,15 +60,14 @@ namespace FenvaNix
                 {
                     Singleton<PlayerInfoData>.Instance.HasRated = true;
 
-                    int indexValue = index;
-                    OnRate(indexValue >= STAR_RATE - 1);
+                    OnRate(index >= STAR_RATE - 1);
                 });
             }
             _button_thanks.onClick.AddListener(() =>
             {
                 Singleton<PlayerInfoData>.Instance.HasRated = true;
 
-                WEntry.instance.GetManager<WAudioManager>().Play(10003);
+                WEntry.instance.GetManager<WAudioManager>().Play((int)Constants.Common_DefineKey.SecondaryButtonClick);
                 Close(false);
             });
             _button_rate.onClick.AddListener(() =>
@@ -158,8 +157,8 @@ namespace FenvaNix
         {
             base.DrawPanelSkin();
 
-            _img_title_bg.color = (Color)MyTools.GetMainColorByGameType();
-            Color _funColor = (Color)MyTools.GetFunColorByGameType();
+            _img_title_bg.color = MyTools.GetMainColorByGameType();
+            Color _funColor = MyTools.GetFunColorByGameType();
             _text_fun.color = _funColor;
             _text_title.color = _funColor;
         }

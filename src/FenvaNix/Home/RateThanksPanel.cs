@@ -13,7 +13,7 @@ namespace FenvaNix
         Text _button_ok_text;
         Image _img_title_bg;
         #endregion
-        public RateThanksPanel() : base("rate_thanks_panel", true, -2147483648)
+        public RateThanksPanel() : base("rate_thanks_panel", true, int.MinValue)
         {
         }
 
@@ -59,10 +59,10 @@ namespace FenvaNix
         public override void DrawPanelSkin()
         {
             base.DrawPanelSkin();
-            Color _funColor = (Color)MyTools.GetFunColorByGameType();
+            Color _funColor = MyTools.GetFunColorByGameType();
             _text_fun.color = _funColor;
             _text_title.color = _funColor;
-            _img_title_bg.color = (Color)MyTools.GetMainColorByGameType();
+            _img_title_bg.color = MyTools.GetMainColorByGameType();
         }
     }
 }
