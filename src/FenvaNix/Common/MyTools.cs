@@ -229,7 +229,7 @@ namespace FenvaNix
         }
 
         public static void BackToMainScene(Action<bool> callback = null){
-            WEntry.instance.gameMachine.Enter<WLoadingState>(new LoadingStateArgs(WEntry.instance.GetLogic<MainSceneLoader>(),new object[]{WEntry.instance.GetLogic<MainScene>(),10001},typeof(GamingState),null, callback));
+            WEntry.instance.gameMachine.Enter<WLoadingState>(new LoadingStateArgs(WEntry.instance.GetLogic<MainSceneLoader>(),new object[]{WEntry.instance.GetLogic<MainScene>(),WDefine.EmptySceneID},typeof(GamingState),null, callback));
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace FenvaNix
             switch (eGameType)
             {
                 case EGameType.Line:
-                LoadingStateArgs args = new LoadingStateArgs(WEntry.instance.GetLogic<LineGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<LineGamingScene>(),10001,levelRowData.key},typeof(GamingState),null,delegate(bool obj)
+                LoadingStateArgs args = new LoadingStateArgs(WEntry.instance.GetLogic<LineGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<LineGamingScene>(),WDefine.EmptySceneID,levelRowData.key},typeof(GamingState),null,delegate(bool obj)
                 {
                     if (obj)
                     {
@@ -363,11 +363,11 @@ namespace FenvaNix
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
                 case EGameType.Pipe:
-                args = new LoadingStateArgs(WEntry.instance.GetLogic<PipeGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<PipeGamingScene>(),10001,EGameType.Pipe,levelRowData.difficulty,(levelRowData as Pipe_levelRowData).level},typeof(GamingState));
+                args = new LoadingStateArgs(WEntry.instance.GetLogic<PipeGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<PipeGamingScene>(),WDefine.EmptySceneID,EGameType.Pipe,levelRowData.difficulty,(levelRowData as Pipe_levelRowData).level},typeof(GamingState));
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
                 case EGameType.Tangram:
-                args = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<TangramGamingScene>(),10001,EGameType.Tangram,levelRowData.difficulty,(levelRowData as Colorfill_levelRowData).index},typeof(GamingState));
+                args = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(),new object[]{WEntry.instance.GetLogic<TangramGamingScene>(),WDefine.EmptySceneID,EGameType.Tangram,levelRowData.difficulty,(levelRowData as Colorfill_levelRowData).index},typeof(GamingState));
                 WEntry.instance.gameMachine.Enter<WLoadingState>(args);
                 break;
             }

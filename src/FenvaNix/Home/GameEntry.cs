@@ -51,7 +51,7 @@ namespace FenvaNix
             GameAnalytics.Initialize();
 
             var gamingArgs = new LoadingStateArgs(WEntry.instance.GetLogic<MainSceneLoader>(),
-                new object[] { WEntry.instance.GetLogic<MainScene>(), 10001 }, typeof(GamingState), null, null);
+                new object[] { WEntry.instance.GetLogic<MainScene>(), WDefine.EmptySceneID }, typeof(GamingState), null, null);
             var launchArgs = new LoadingStateArgs(WEntry.instance.GetLogic<LaunchLoader>(), null,
                 typeof(WLoadingState), gamingArgs, null);
             gameMachine.Enter<WLoadingState>(launchArgs);

@@ -238,7 +238,7 @@ namespace FenvaNix
         {
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), WDefine.EmptySceneID, EGameType.Pipe,
             _curDifficulty, _curLevel},
             typeof(GamingState)
             );
@@ -270,7 +270,7 @@ namespace FenvaNix
 
             LoadingStateArgs stateArgs = new LoadingStateArgs(
             WEntry.instance.GetLogic<PipeGamingSceneLoader>(),
-            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), MyDefine.PipeLevelId, EGameType.Pipe,
+            new object[] { WEntry.instance.GetLogic<PipeGamingScene>(), WDefine.EmptySceneID, EGameType.Pipe,
             selectDifficulty, selectLevel},
             typeof(GamingState)
             );

@@ -262,7 +262,7 @@ namespace FenvaNix
         private void ChangeScene(int toEnterDifficulty, int toEnterLevel)
         {
             CleanWorld();
-            LoadingStateArgs loadingStateArgs = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(), new object[] { WEntry.instance.GetLogic<TangramGamingScene>(), MyDefine.PipeLevelId, EGameType.Tangram, toEnterDifficulty, toEnterLevel }, typeof(GamingState));
+            LoadingStateArgs loadingStateArgs = new LoadingStateArgs(WEntry.instance.GetLogic<TangramGamingSceneLoader>(), new object[] { WEntry.instance.GetLogic<TangramGamingScene>(), WDefine.EmptySceneID, EGameType.Tangram, toEnterDifficulty, toEnterLevel }, typeof(GamingState));
             WEntry.instance.gameMachine.Enter<WLoadingState>(loadingStateArgs);
         }
         public int CurDifficulty
