@@ -364,7 +364,7 @@ namespace FenvaNix {
             var hit = Physics2D.Raycast(camera.ScreenToWorldPoint(result), Vector2.zero);
             if (hit.collider != null)
             {
-                if (hit.collider.CompareTag("Tangram"))
+                if (hit.collider.CompareTag(MyDefine.Tag_Tangram))
                 {
                     _curSelectTangram = GetTangramByCollider(hit.collider);
                     if (_curSelectTangram != null)
