@@ -116,10 +116,12 @@ public class ConfigTests
         Assert.Equal(100, WEntry.instance.config.www_max_num);
         Assert.True(WatchGui().calls > 0);
         Assert.Contains("开始游戏", Texts(Game.Panel<HomePanel>()));
+        StandIn.Wait(1);
         Game.Tap("Button_setting");
         Assert.Contains("设置", Texts(Game.Panel<SettingPanel>()));
         Game.Tap("Button_back");
         World.Until(() => Game.Panel<HomePanel>().isOpened);
+        StandIn.Wait(1);
         Game.Tap("Button_play");
         Assert.Contains("入门", Texts(Game.Panel<DifficultyPanel>()));
 

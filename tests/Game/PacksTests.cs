@@ -163,8 +163,7 @@ public class PacksTests
         UntilOpened(playing);
         int hints = 0;
         for (; hints < 20 && Player.GetLevelInfo(EGameType.Line, EGameMode.Normal, 1, index) == null; hints++) Game.Tap("Button_prompt");
-        var next = Node(playing, "Button_next").GetComponent<Button>();
-        World.Until(() => next.isActiveAndEnabled && next.interactable);
+        WaitForResult();
         TapAndWait("Button_next");
         UntilOpened(playing);
         TapAndWait("Button_back");

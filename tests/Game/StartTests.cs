@@ -24,4 +24,19 @@ public class StartTests
 
         Assert.DoesNotContain("需要缓存资源", World.Log(() => Game.Start(EGameType.Tangram, dir)));
     }
+
+    // A new player back from Settings taps Play while the home buttons pop in again: a button scaled to zero takes no tap.
+    [Fact]
+    public void Home_PlayTappedSoonAfterSettings_OpensThePacksNotSettings()
+    {
+        Game.Start(EGameType.Pipe);
+        StandIn.Wait(1);
+        Tap("Button_setting");
+        StandIn.Wait(1);
+        Tap("Button_back");
+        Tap("Button_play");
+        StandIn.Wait(1);
+        Assert.True(Game.Panel<DifficultyPanel>().isOpened);
+        Assert.False(Game.Panel<SettingPanel>().isOpened);
+    }
 }

@@ -127,7 +127,7 @@ namespace UnityEngine
                 if (s != 0 && sign != 0 && s != sign) return false;
                 if (s != 0) sign = s;
             }
-            return true;
+            return sign != 0; // a rect with no area (all corners on a line) contains no point
         }
 
         // StandIn.TapNode and the host: the topmost active UI node named so, or ending with the path a/b/c
