@@ -31,11 +31,9 @@ public class StartTests
     {
         Game.Start(EGameType.Pipe);
         StandIn.Wait(1);
-        Tap("Button_setting");
-        StandIn.Wait(1);
+        TapAndWait("Button_setting");
         Tap("Button_back");
-        Tap("Button_play");
-        StandIn.Wait(1);
+        TapAndWait("Button_play");
         Assert.True(Game.Panel<DifficultyPanel>().isOpened);
         Assert.False(Game.Panel<SettingPanel>().isOpened);
     }
